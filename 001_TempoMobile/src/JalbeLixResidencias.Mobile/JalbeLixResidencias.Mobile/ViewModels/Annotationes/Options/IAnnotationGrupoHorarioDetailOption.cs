@@ -1,0 +1,6 @@
+namespace TempoMobile.ViewModels.Annotationes
+{
+    internal interface IAnnotationGrupoHorarioDetailOption : IAnnotationDetailOption
+    {
+    }
+}

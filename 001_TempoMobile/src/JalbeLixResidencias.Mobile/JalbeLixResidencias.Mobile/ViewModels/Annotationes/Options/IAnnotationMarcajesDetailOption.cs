@@ -1,0 +1,7 @@
+namespace TempoMobile.ViewModels.Annotationes
+{
+    internal interface IAnnotationMarcajesDetailOption : IAnnotationDetailOption
+    {
+
+    }
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+
+namespace TempoMobile.ViewModels.Base
+{
+    public abstract class BaseViewModelWithValidation : TMBaseViewModel, IValidateViewModel
+    {
+        private bool _isValid;
+        /// <summary>
+        /// El modelo es válido si todos sus campos son correctos
+        /// </summary>
+        public bool IsValid
+        {
+            get { return _isValid; }
+            set { SetProperty(ref _isValid, value); }
+        }
+
+        private List<string> _errors;
+        /// <summary>
+        /// Lista de errores del modelo 
+        /// </summary>
+        public List<string> Errors
+        {
+            get {
+                if (_errors == null)
+                {
+                    _errors = new List<string>();
+                }
+                return _errors;
+            }
+            set { _errors = value; }
+        }
+
+        public abstract void Validate();
+
+        public BaseViewModelWithValidation() : this(null, true) { }
+        public BaseViewModelWithValidation(string titulo) : this(titulo, true) { }
+        public BaseViewModelWithValidation(bool requestBaseDataToServerOnNavigation) : this(null, requestBaseDataToServerOnNavigation) { }
+        public BaseViewModelWithValidation(bool requestBaseDataToServerOnNavigation,
+                                            bool requestBaseDataToServerOnResume) : this(null, requestBaseDataToServerOnNavigation, requestBaseDataToServerOnResume) { }
+
+        public BaseViewModelWithValidation(string titulo, bool requestBaseDataToServerOnNavigation) : this(titulo, requestBaseDataToServerOnNavigation, true) { }
+
+        public BaseViewModelWithValidation(string titulo, bool requestBaseDataToServerOnNavigation, bool requestBaseDataToServerOnResume)
+            : base(titulo, requestBaseDataToServerOnNavigation, requestBaseDataToServerOnResume)
+        {
+            base.ValidateModel = Validate;
+            //force refresh first time
+            Validate();
+        }
+    }
+}

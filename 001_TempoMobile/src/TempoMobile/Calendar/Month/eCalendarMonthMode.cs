@@ -1,0 +1,8 @@
+namespace TempoMobile.Calendar.Month
+{
+    public enum eCalendarMonthMode
+    {
+        Expanded,
+        Compact
+    }
+}

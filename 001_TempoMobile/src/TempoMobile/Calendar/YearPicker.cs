@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace TempoMobile.Calendar
+{
+    public class YearPicker : Picker
+	{
+        public YearPicker()
+		{ }
+	}
+}

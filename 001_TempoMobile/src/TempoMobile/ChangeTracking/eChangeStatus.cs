@@ -1,0 +1,10 @@
+namespace TempoMobile.ChangeTracking
+{
+    public enum eChangeStatus
+    {
+        Unchanged,
+        Added,
+        Changed,
+        Deleted
+    }
+}

@@ -1,0 +1,8 @@
+namespace TempoMobile.Controls
+{
+    public enum PersonaPresenteListViewType
+    {
+        Pendiente,
+        Confirmado
+    }
+}

@@ -1,0 +1,9 @@
+namespace TempoMobile.Enumerations
+{
+    public enum BackgroundStyle
+    {
+        Fill,
+        CircleFill,
+        Circle
+    }
+}

@@ -1,0 +1,9 @@
+namespace TempoMobile.Enumerations
+{
+    public enum eEstadoFiltroEquipo
+    {
+        Ausente,
+        Presente,
+        Ambos
+    }
+}

@@ -1,0 +1,9 @@
+namespace TempoMobile.Enumerations
+{
+    public enum eFontThickness
+    {
+        UltraLight,
+        Light,
+        Normal
+    }
+}

@@ -1,0 +1,8 @@
+namespace TempoMobile.Enumerations
+{
+    public enum eOrientation
+    {
+        Vertical,
+        Horizontal
+    }
+}

@@ -1,0 +1,8 @@
+namespace TempoMobile.Helpers
+{
+    public enum eNombreCompletoOrden
+    {
+        ApellidosNombre,
+        NombreApellidos
+    }
+}

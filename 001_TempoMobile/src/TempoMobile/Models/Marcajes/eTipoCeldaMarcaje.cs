@@ -1,0 +1,8 @@
+namespace TempoMobile.Models.Marcajes
+{
+    public enum eTipoCeldaMarcaje
+    {
+        Normal,
+        Hueco
+    }
+}

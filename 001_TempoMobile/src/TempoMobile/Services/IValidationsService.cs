@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace TempoMobile.Services
+{
+    public interface IValidationsService
+    {
+        Task RecalculatePendingValidationsAsync();
+        void ResetValidationsPendientes();
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TempoMobile.Calendar
+{
+	public partial class YearDayWithEventCell : ViewCell
+	{
+		public YearDayWithEventCell()
+		{
+			InitializeComponent();
+		}
+	}
+}

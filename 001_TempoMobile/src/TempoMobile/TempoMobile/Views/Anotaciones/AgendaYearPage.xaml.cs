@@ -1,0 +1,37 @@
+using FenveRix.Controls;
+using TempoMobile.Core.TMResources;
+using TempoMobile.Core.TMSettings;
+using TempoMobile.Resx;
+using TempoMobile.ViewModels.Anotaciones;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using TempoMobile.Core.Extensions;
+using FenveRix.Views;
+using TempoMobile.Calendar;
+
+namespace TempoMobile.Views.Anotaciones
+{
+    public partial class AgendaYearPage : BaseContentPage
+    {
+        public AgendaYearPage()
+        {
+            InitializeComponent();
+            
+            if (PermisosSettings.SOLICITAR_ANOTACION_INCIDENCIA || PermisosSettings.SOLICITAR_ANOTACION_INCIDENCIA_POR_HORAS)
+            {
+                var newAnnotation = new ToolbarItem();
+                newAnnotation.Priority = 1;
+                newAnnotation.Order = ToolbarItemOrder.Primary;
+                newAnnotation.Icon = "ic_toolbar_add.png";
+                newAnnotation.Text = null;
+                if (Device.RuntimePlatform == Device.UWP)
+                {
+                    newAnnotation.Text = string.Empty;
+                }
+                newAnnotation.SetBinding(MenuItem.CommandProperty, nameof(AgendaYearViewModel.NewAnnotationCommand));
+
+                ToolbarItems.Add(newAnnotation);
+            }
+        }
+    }
+}

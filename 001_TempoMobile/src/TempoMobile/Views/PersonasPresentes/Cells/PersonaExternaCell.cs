@@ -1,0 +1,25 @@
+using FenveRix.Controls;
+using TempoMobile.Core;
+using TempoMobile.Styles;
+using Xamarin.Forms;
+
+namespace TempoMobile.Views.PersonasPresentes.Cells
+{
+	public class PersonaExternaCell : BasePersonaPresenteCell
+	{
+		protected override void SetPersonImageSource(View image)
+		{
+            if (Device.RuntimePlatform != Device.Android)
+            {
+                (image as Image).Source = ImageSource.FromResource("persona_externa");
+		        (image as ImageCircle.Forms.Plugin.Abstractions.CircleImage).BorderColor = Colors.GetMainColor();
+            }
+            else
+            {
+                (image as TMCircleImage).Placeholder = "persona_externa.png";
+		        (image as TMCircleImage).BorderColor = Colors.GetMainColor();
+            }
+            
+		}
+	}
+}

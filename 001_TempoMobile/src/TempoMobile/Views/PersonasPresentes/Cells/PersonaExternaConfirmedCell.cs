@@ -1,0 +1,16 @@
+using TempoMobile.Core;
+using TempoMobile.Messages.PersonasPresentes;
+using Xamarin.Forms;
+
+namespace TempoMobile.Views.PersonasPresentes.Cells
+{
+	public class PersonaExternaConfirmedCell : PersonaExternaCell
+	{
+		protected override void SetActionInCell()
+		{
+			MenuItem pendienteAction = new MenuItem() { Text = TMSettings.Textos.PENDIENTE};
+            pendienteAction.SetBinding(MenuItem.CommandProperty, "PendienteCommand");
+			ContextActions.Add(pendienteAction);
+		}
+	}
+}

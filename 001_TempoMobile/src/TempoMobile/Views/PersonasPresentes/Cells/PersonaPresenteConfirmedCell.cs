@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using TempoMobile.Messages.PersonasPresentes;
+using TempoMobile.Core;
+
+namespace TempoMobile.Views.PersonasPresentes.Cells
+{
+	public class PersonaPresenteConfirmedCell : PersonaPresenteCell
+	{
+		protected override void SetActionInCell()
+		{
+			MenuItem pendienteAction = new MenuItem() { Text = TMSettings.Textos.PENDIENTE };
+            pendienteAction.SetBinding(MenuItem.CommandProperty, "PendienteCommand");
+			ContextActions.Add(pendienteAction);
+		}
+	}
+}

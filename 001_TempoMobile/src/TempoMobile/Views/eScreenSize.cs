@@ -1,0 +1,9 @@
+namespace TempoMobile.Views
+{
+    public enum eScreenSize
+    {
+        Small,
+        Normal,
+        Large
+    }
+}

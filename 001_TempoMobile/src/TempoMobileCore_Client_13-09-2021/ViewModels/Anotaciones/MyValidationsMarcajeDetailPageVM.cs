@@ -1,0 +1,6 @@
+namespace TempoMobile.ViewModels.Anotaciones
+{
+    public class MyValidationsMarcajeDetailPageVM : MyValidationsDetailPageVM
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace TempoMobile.Views.Anotaciones
+{
+    public partial class FiltroAnotacionesCell : ViewCell
+    {
+        public FiltroAnotacionesCell ()
+        {
+            InitializeComponent ();
+        }
+    }
+}

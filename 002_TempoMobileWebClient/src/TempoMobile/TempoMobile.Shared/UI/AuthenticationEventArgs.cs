@@ -1,0 +1,21 @@
+using System;
+using TempoMobile.Core.Common;
+using TempoMobile.Core.Services.Interfaces;
+using TempoMobile.Core.TMSettings;
+using TempoMobile.Core.CrashReporting;
+using FenveRix.SharedUtils;
+using TempoMobile.Core;
+
+namespace TempoMobile.Shared
+{
+    public class AuthenticationEventArgs : EventArgs
+    {
+        public eAuthenticationResult Result { get; }
+        public string Url { get; set; }
+        public string Error { get; set; }
+        public AuthenticationEventArgs(eAuthenticationResult result)
+        {
+            Result = result;
+        }
+    }
+}

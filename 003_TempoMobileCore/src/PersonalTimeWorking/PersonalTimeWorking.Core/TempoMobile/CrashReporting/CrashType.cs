@@ -1,0 +1,8 @@
+namespace TempoMobile.Core.CrashReporting
+{
+    public enum CrashType
+    {
+        Exception,
+        WebApiClientException
+    }
+}

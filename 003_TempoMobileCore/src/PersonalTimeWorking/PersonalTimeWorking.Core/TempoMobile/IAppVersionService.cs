@@ -1,0 +1,7 @@
+namespace TempoMobile.Core
+{
+    public interface IAppVersionService
+    {
+        string GetVersion();
+    }
+}

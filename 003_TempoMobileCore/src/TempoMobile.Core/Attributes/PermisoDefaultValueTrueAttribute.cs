@@ -1,0 +1,8 @@
+using System;
+
+namespace TempoMobile.Core.Attributes
+{
+    public class PermisoDefaultValueTrueAttribute : Attribute
+    {
+    }
+}

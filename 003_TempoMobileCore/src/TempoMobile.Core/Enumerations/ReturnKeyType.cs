@@ -1,0 +1,11 @@
+namespace TempoMobile.Core.Enumerations
+{
+    public enum ReturnKeyType
+    {
+        Done,
+        Go,
+        Next,
+        Search,
+        Send
+    }
+}

@@ -1,0 +1,8 @@
+namespace TempoMobile.Core.Enumerations
+{
+    public enum eLogicalOperation
+    {
+        And,
+        Or
+    }
+}

@@ -1,0 +1,11 @@
+namespace TempoMobile.Core.Models.Calendar.Month
+{
+    public enum eEventType
+    {
+        FullDay,
+        HourRange,
+        Horario,
+        GrupoHorario
+    }
+
+}

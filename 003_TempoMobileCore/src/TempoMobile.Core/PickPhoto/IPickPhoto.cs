@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Plugin.Media.Abstractions;
+
+namespace TempoMobile.Core.PickPhoto
+{
+    public interface IPickPhoto
+    {
+        Task<MediaFile> GetMediaFile(CameraDevice camera);
+    }
+}

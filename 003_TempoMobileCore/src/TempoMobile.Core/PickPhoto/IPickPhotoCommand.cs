@@ -1,0 +1,9 @@
+using System.Windows.Input;
+
+namespace TempoMobile.Core.PickPhoto
+{
+    public interface IPickPhotoCommand
+    {
+        ICommand GetCommand();
+    }
+}

@@ -1,0 +1,10 @@
+using TempoMobile.Core.Models;
+using TempoMobile.Core.Repositories.Base;
+using TempoMobile.Core.Repositories.Interfaces;
+
+namespace TempoMobile.Repositories.Services
+{
+    public class TareasReposiroty : UsuarioBaseRepository<Tarea>, ITareasRepository
+    {
+    }
+}

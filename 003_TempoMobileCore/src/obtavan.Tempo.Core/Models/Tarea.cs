@@ -1,0 +1,23 @@
+using TempoMobile.WebClient.PCL;
+using TempoMobile.Core.Tools;
+
+namespace TempoMobile.Core.Models
+{
+    public class Tarea : UsuarioBaseModel
+    {
+        public int Id { get; set; }
+        public string Nombre { get; set; }
+
+        public override bool Equals(object obj)
+        {
+            Tarea otherObj = obj as Tarea;
+
+            if (((object)otherObj) == null)
+            {
+                return false;
+            }
+
+            return this.Id == otherObj.Id;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace TempoMobile.WebClient.PCL.Enumerations
+{
+	public enum eTipoVariable
+	{
+		Contador = 0,
+		Acumulado = 1,
+	}
+}

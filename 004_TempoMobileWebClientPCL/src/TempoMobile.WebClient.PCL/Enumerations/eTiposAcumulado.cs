@@ -1,0 +1,8 @@
+namespace TempoMobile.WebClient.PCL.Enumerations
+{
+	public enum eTipoAcumulado
+	{
+		Saldo = 0,
+		Bolsa = 1,
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace TempoMobile.WebClient.PCL.Models
+{
+    public class AnotacionIncidenciaPorHorasEquipoBloc
+    {
+        public string Incidencia { get; set; }
+
+        public DateTime FechaInicio { get; set; }
+
+        public DateTime? FechaFin { get; set; }
+
+        public int HoraInicio { get; set; }
+
+        public int HoraFin { get; set; }
+
+        public int OffsetInicio { get; set; }
+
+        public int OffsetFin { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TempoMobile.WebClient.PCL.Models
+{
+    public class Configuracion
+    {
+        public int Id { get; set; }
+
+        public string Valor { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace TempoMobile.WebClient.PCL.Models
+{
+    using Enumerations;
+
+    public class DatoPersona
+    {
+        public int Id { get; set; }
+
+        public eTipoPersona TipoPersona { get; set; }
+    }
+}

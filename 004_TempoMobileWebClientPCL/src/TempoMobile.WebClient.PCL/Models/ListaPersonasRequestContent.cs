@@ -1,0 +1,10 @@
+namespace TempoMobile.WebClient.PCL.Models
+{
+    public class ListaPersonasRequestContent
+    {
+
+        public string TextFilter { get; set; }
+
+        public PagedCriteria PagedCriteria { get; set; }
+    }
+}

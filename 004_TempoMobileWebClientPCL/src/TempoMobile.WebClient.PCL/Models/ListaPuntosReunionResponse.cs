@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace TempoMobile.WebClient.PCL.Models
+{
+    public class ListaPuntosReunionResponse
+    {
+        public IEnumerable<PuntoReunion> PuntosReunion { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace TempoMobile.WebClient.PCL.Models
+{
+    public class PersonaPresenteContacto
+    {
+        public int Id { get; set; }
+
+        public string Nombre { get; set; }
+
+        public string Apellidos { get; set; }
+
+        public IEnumerable<string> TelefonosMovil { get; set; }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+
+namespace TempoMobile.WebClient.PCL.Models
+{
+    public class Usuario
+    {
+        public int UsuarioId { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public string Email { get; set; }
+        public string Idioma { get; set; }
+        public string NombreCompleto { get; set; }
+        public string Comentario { get; set; }
+        public string Nombre { get; set; }
+        public byte[] Imagen { get; set; }
+
+        public DateTime FechaUltimaSincronizacion { get; set; }
+        public DateTime FechaUltimoLogin { get; set; }
+
+        public int? PaginaInicial { get; set; }
+
+        public const int USERNAME_MAX_LENGTH = 256;
+        public const int EMAIL_MAX_LENGTH = 256;
+        public const int COMENTARIO_ESTADO_MAX_LENGTH = 140;
+
+
+        public string IdToken { get; set; }
+        public string AccessToken { get; set; }
+        public string RefreshToken { get; set; }
+        public DateTime AuthenticationTime { get; set; }
+        public DateTime AccessTokenExpiration { get; set; }
+
+        public Usuario Copy()
+        {
+            return new Usuario
+            {
+                UsuarioId = UsuarioId,
+                Username = Username,
+                Password = Password,
+                Email = Email,
+                Idioma = Idioma,
+                NombreCompleto = NombreCompleto,
+                Imagen = Imagen,
+                FechaUltimaSincronizacion = FechaUltimaSincronizacion,
+                FechaUltimoLogin = FechaUltimoLogin,
+                PaginaInicial = PaginaInicial,
+                Comentario = Comentario,
+                Nombre = Nombre,
+                IdToken = IdToken,
+                AccessToken = AccessToken,
+                RefreshToken = RefreshToken,
+                AuthenticationTime = AuthenticationTime,
+                AccessTokenExpiration = AccessTokenExpiration,
+            };
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace FenveRix.Entities
+{
+    public abstract class Entity : IEntity
+    {
+        protected Entity()
+        {
+        }
+    }
+}
