@@ -256,7 +256,7 @@ namespace TempoMobile.WebClient.PCL.Models
         public DateTime Fecha { get; set; }
         public DateTime? PersistidoEn { get; set; }
 
-        public override int TipoAnotacion => (int)eTipoAnotacion.GrupoHorario;
+        public override int TipoAnotacion => (int)eTipoAnotacion.GrupoHorarios;
 
         public override eAplicacion Aplicacion { get => eAplicacion.eTempo; set => aplicacion = eAplicacion.eTempo; }
 
@@ -272,7 +272,7 @@ namespace TempoMobile.WebClient.PCL.Models
         public DateTime Fecha { get; set; }
         public DateTime? PersistidoEn { get; set; }
 
-        public override int TipoAnotacion => (int)eTipoAnotacion.GrupoHorario;
+        public override int TipoAnotacion => (int)eTipoAnotacion.GrupoHorarios;
 
         public override eAplicacion Aplicacion { get; set; }
 
@@ -334,7 +334,7 @@ namespace TempoMobile.WebClient.PCL.Models
 
         public override eAplicacion Aplicacion { get => eAplicacion.eTempo; set => aplicacion = eAplicacion.eTempo; }
 
-        public override int TipoAnotacion => (int)eTipoAnotacion.IncidenciaDiaria;
+        public override int TipoAnotacion => (int)eTipoAnotacion.Incidencia;
 
         public override IAnotacion ShallowCopy()
         {

@@ -7,37 +7,6 @@ namespace TempoMobile.WebClient.PCL.Models
     {
         int Estado { get; set; }
     }
-    public interface IAnotacion
-    {
-        int Id { get; set; }
-        int? UsuarioId { get; set; }
-        int? PersonaCI { get; set; }
-        DateTime FechaSolicitud { get; set; }
-        DateTime FechaInicio { get; set; }
-        DateTime? FechaFin { get; set; }
-        int Estado { get; set; }
-        int? Justificado { get; set; }
-        string Comentario { get; set; }
-        int? DocumentoCI { get; set; }
-        int ConceptoId { get; set; }
-        string ConceptoNombre { get; set; }
-        string ConceptoColor { get; set; }
-        string ConceptoNemo { get; set; }
-        string Nombre { get; set; }
-        string Apellidos { get; set; }
-        Documento Documento { get; set; }
-        Enumerations.eAplicacion Origen { get; set; }
-        bool TieneValidaciones { get; set; }
-        bool? PermitirEliminar { get; set; }
-        int TipoAnotacion { get; }
-        Enumerations.eAplicacion Aplicacion { get; set; }
-        IAnotacion ShallowCopy();
-    }
-
-    public interface IAnotacionDetalle : IAnotacion
-    {
-    }
-
     public interface IHistoricoAnotacion : IAnotacion
     {
     }
@@ -47,28 +16,6 @@ namespace TempoMobile.WebClient.PCL.Models
         string Nemo { get; set; }
         int ConceptoId { get; set; }
         int ConceptoMaestraId { get; set; }
-    }
-
-    public interface IAnotacionIncidencia
-    {
-        int HoraInicio { get; set; }
-        int HoraFin { get; set; }
-        int OffsetInicio { get; set; }
-        int OffsetFin { get; set; }
-        int? Prioridad { get; set; }
-        int? PrioridadConcepto { get; set; }
-    }
-
-    public interface IRangoFechasConOffset : IRangoFechas
-    {
-        int OffsetInicio { get; set; }
-        int OffsetFin { get; set; }
-    }
-
-    public interface IRangoFechas
-    {
-        int HoraInicio { get; set; }
-        int HoraFin { get; set; }
     }
 
     public abstract class BaseAnotacion : IAnotacion

@@ -1,9 +1,5 @@
 namespace TempoMobile.WebClient.PCL.Models
 {
-    public interface IUsuarioBaseModel
-    {
-    }
-
     public class UsuarioBaseModel : IUsuarioBaseModel
     {
         public int IdInterno { get; set; }
