@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using TempoMobile.WebClient.PCL.Clients;
 using TempoMobile.WebClient.PCL.Models;
-using TempoMobile.WebClient.PCL.Models.Features;
 using TempoMobile.Core.Helpers;
 using TempoMobile.WebClient.PCL.Features;
 using TempoMobile.WebClient.PCL.Features.Config;
@@ -19,7 +18,7 @@ namespace TempoMobile.WebClient.Clients
 
         public async Task<DateTime> GetFechaHoraServidorAsync(int usuarioID)
         {
-            var urlConfig = MarcajesFeatures.GetServidorFecha.GetConfiguration().WithUrlParameters(usuarioID);
+            var urlConfig = MarcajesFeatures.MARCAJES_FECHA_HORA.GetConfiguration().WithUrlParameters(usuarioID);
 
             DateTime model = await GetAsync<DateTime>(urlConfig);
 
@@ -32,7 +31,7 @@ namespace TempoMobile.WebClient.Clients
             if (marcaje.Fecha != null)
                 marcaje.Fecha = new System.DateTime(marcaje.Fecha.Value.Year, marcaje.Fecha.Value.Month, marcaje.Fecha.Value.Day, marcaje.Fecha.Value.Hour, marcaje.Fecha.Value.Minute, marcaje.Fecha.Value.Second, DateTimeKind.Utc);
 
-            var urlConfig = MarcajesFeatures.PostMarcaje.GetConfiguration();
+            var urlConfig = MarcajesFeatures.MARCAJE_POST.GetConfiguration();
 
             await PostAsync<Marcaje>(urlConfig, marcaje);
         }
@@ -41,7 +40,7 @@ namespace TempoMobile.WebClient.Clients
         {
             var fecha_inicio = new System.DateTime(fecha.Year, fecha.Month, fecha.Day, 0, 0, 0, DateTimeKind.Utc).ToString("o");
 
-            var urlConfig = MarcajesFeatures.GetListaMarcajesPaginado.GetConfiguration().WithUrlParameters(usuarioID, fecha_inicio);
+            var urlConfig = MarcajesFeatures.MARCAJES_GET_LIST_PAGED.GetConfiguration().WithUrlParameters(usuarioID, fecha_inicio);
 
             List<Marcaje> model = await GetAsync<List<Marcaje>>(urlConfig);
 
@@ -55,7 +54,7 @@ namespace TempoMobile.WebClient.Clients
 
             var apiVersion = new Version(VersionSettings.ApiAssemblyVersion);
 
-            var urlConfig = MarcajesFeatures.GetListaMarcajes.GetConfiguration(apiVersion)
+            var urlConfig = MarcajesFeatures.MARCAJES_PAGE.GetConfiguration(apiVersion)
                 .WithUrlParameters(usuarioID, fecha_inicio, fecha_fin);
 
             if (urlConfig.ApiVersion <= 2)
@@ -73,7 +72,7 @@ namespace TempoMobile.WebClient.Clients
             var fecha_inicio = new System.DateTime(fechaInicio.Year, fechaInicio.Month, fechaInicio.Day, 0, 0, 0, DateTimeKind.Utc).ToString("o");
             var fecha_fin = new System.DateTime(fechaFin.Year, fechaFin.Month, fechaFin.Day, 0, 0, 0, DateTimeKind.Utc).ToString("o");
 
-            var urlConfig = MarcajesFeatures.GetListaMarcajesDeUnDia.GetConfiguration().WithUrlParameters(usuarioID, fecha_inicio, fecha_fin);
+            var urlConfig = MarcajesFeatures.MARCAJES_GET_UPDATE_DAY_HISTORICO.GetConfiguration().WithUrlParameters(usuarioID, fecha_inicio, fecha_fin);
 
             List<Marcaje> model = await GetAsync<List<Marcaje>>(urlConfig);
 
@@ -82,7 +81,7 @@ namespace TempoMobile.WebClient.Clients
 
         public async Task<Marcaje> GetMarcaje_old(int usuarioId, int? idEtempo, int? idMillenium)
         {
-            var urlConfig = MarcajesFeatures.GetMarcaje_1.GetConfiguration().WithUrlParameters(usuarioId);
+            var urlConfig = MarcajesFeatures.MARCAJE_OLD_GET.GetConfiguration().WithUrlParameters(usuarioId);
 
             if (idEtempo.HasValue)
             {
@@ -100,7 +99,7 @@ namespace TempoMobile.WebClient.Clients
 
         public async Task<Marcaje> GetMarcaje(int usuarioId, int? idEtempo, int? idMillenium, DateTime fecha)
         {
-            var urlConfig = MarcajesFeatures.GetMarcaje_2.GetConfiguration().WithUrlParameters(usuarioId);
+            var urlConfig = MarcajesFeatures.MARCAJE_GET.GetConfiguration().WithUrlParameters(usuarioId);
 
             if (idEtempo.HasValue)
             {
@@ -121,21 +120,21 @@ namespace TempoMobile.WebClient.Clients
 
         public async Task PutMarcaje(Marcaje marcaje)
         {
-            var urlConfig = MarcajesFeatures.PutMarcajeAsync.GetConfiguration();
+            var urlConfig = MarcajesFeatures.MARCAJE_PUT.GetConfiguration();
 
             await PutAsync<Marcaje>(urlConfig, marcaje);
         }
 
         public async Task PostMarcajeConfirmacion(int usuarioID, MarcajeConfirmacion marcajeConfirmacion)
         {
-            var urlConfig = MarcajesFeatures.PostMarcajeConfirmacion.GetConfiguration().WithUrlParameters(usuarioID);
+            var urlConfig = MarcajesFeatures.POST_MARCAJE_CONFIRMACION.GetConfiguration().WithUrlParameters(usuarioID);
 
             await PostAsync<MarcajeConfirmacion>(urlConfig, marcajeConfirmacion);
         }
 
         public async Task DeleteUltimoMarcajePersona(int usuarioID, int personaId, int tipoPersona)
         {
-            var urlConfig = MarcajesFeatures.DeleteUltimoMarcajePersona.GetConfiguration().WithUrlParameters(usuarioID, personaId, tipoPersona);
+            var urlConfig = MarcajesFeatures.DELETE_ULTIMO_MARCAJE.GetConfiguration().WithUrlParameters(usuarioID, personaId, tipoPersona);
 
             await DeleteAsync(urlConfig);
         }

@@ -6,7 +6,6 @@ using TempoMobile.WebClient.PCL.Features;
 using TempoMobile.WebClient.PCL.Features.Config;
 using TempoMobile.WebClient.PCL.Features.Extensions;
 using TempoMobile.WebClient.PCL.Models;
-using TempoMobile.WebClient.PCL.Models.Features;
 
 namespace TempoMobile.WebClient.Clients
 {
@@ -18,7 +17,7 @@ namespace TempoMobile.WebClient.Clients
 
 		public async Task<Usuario> GetPerfil(int pUsuarioID)
 		{
-			var urlConfig = ProfilesFeatures.GetUsuario.GetConfiguration().WithUrlParameters(pUsuarioID);
+			var urlConfig = ProfilesFeatures.PERFILES_GET.GetConfiguration().WithUrlParameters(pUsuarioID);
 
 			Usuario model = await GetAsync<Usuario>(urlConfig);
 
@@ -27,14 +26,14 @@ namespace TempoMobile.WebClient.Clients
 
 		public async Task PutPerfil(Usuario pPerfil)
 		{
-			FeatureConfiguration urlConfig = ProfilesFeatures.PutUsuario.GetConfiguration().WithUrlParameters(pPerfil.UsuarioId);
+			FeatureConfiguration urlConfig = ProfilesFeatures.PERFILES_PUT.GetConfiguration().WithUrlParameters(pPerfil.UsuarioId);
 
 			await PutAsync<Usuario>(urlConfig, pPerfil);
 		}
 
 		public async Task<byte[]> GetImagen(int pUsuarioID)
 		{
-			var urlConfig = ProfilesFeatures.GetImagen.GetConfiguration().WithUrlParameters(pUsuarioID);
+			var urlConfig = ProfilesFeatures.PERFILES_GET_IMAGE.GetConfiguration().WithUrlParameters(pUsuarioID);
 
 			byte[] response = await GetByteArrayAsync(urlConfig, false);
 
@@ -43,7 +42,7 @@ namespace TempoMobile.WebClient.Clients
 
 		public async Task<byte[]> CustomLink()
 		{
-			var urlConfig = ProfilesFeatures.CustomLink.GetConfiguration().WithUrlParameters(0);
+			var urlConfig = ProfilesFeatures.PERFILES_GET_CUSTOMLINK.GetConfiguration().WithUrlParameters(0);
 
 			byte[] response = await GetByteArrayAsync(urlConfig, true);
 
@@ -61,14 +60,14 @@ namespace TempoMobile.WebClient.Clients
 
 		public async Task PostImagen(int pUsuarioID, byte[] pImagen)
 		{
-			var urlConfig = ProfilesFeatures.PostImagen.GetConfiguration().WithUrlParameters(pUsuarioID);
+			var urlConfig = ProfilesFeatures.PERFILES_POST_IMAGE.GetConfiguration().WithUrlParameters(pUsuarioID);
 
 			await this.PostUploadBinary(urlConfig, pImagen);
 		}
 
 		public async Task DeleteImagen(int pUsuarioID)
 		{
-			FeatureConfiguration urlConfig = ProfilesFeatures.DeleteImagen.GetConfiguration().WithUrlParameters(pUsuarioID);
+			FeatureConfiguration urlConfig = ProfilesFeatures.PERFILES_DELETE_IMAGE.GetConfiguration().WithUrlParameters(pUsuarioID);
 
 			await DeleteAsync(urlConfig);
 		}

@@ -16,7 +16,7 @@ namespace TempoMobile.WebClient.Clients
 
         public async Task<bool> LanzarListadoPresentes(int usuarioID)
         {
-            var urlConfig = PersonasPresentesFeatures.GetLanzarListadoPresentes.GetConfiguration().WithUrlParameters(usuarioID);
+            var urlConfig = PersonasPresentesFeatures.LANZAR_LISTADO_PRESENTES_GET.GetConfiguration().WithUrlParameters(usuarioID);
 
             bool model = await GetAsync<bool>(urlConfig);
 
@@ -25,7 +25,7 @@ namespace TempoMobile.WebClient.Clients
 
         public async Task<ListaPuntosReunionResponse> GetPuntosReunion(int usuarioID)
         {
-            var urlConfig = PersonasPresentesFeatures.GetPuntosReunion.GetConfiguration().WithUrlParameters(usuarioID);
+            var urlConfig = PersonasPresentesFeatures.PUNTOS_REUNION_GET.GetConfiguration().WithUrlParameters(usuarioID);
 
             ListaPuntosReunionResponse model = await GetAsync<ListaPuntosReunionResponse>(urlConfig);
 
@@ -41,7 +41,7 @@ namespace TempoMobile.WebClient.Clients
                 TextFilter = textFilter,
             };
 
-            var urlConfig = PersonasPresentesFeatures.PostPersonasPresent.GetConfiguration().WithUrlParameters(usuarioID, puntoReunionID);
+            var urlConfig = PersonasPresentesFeatures.PERSONAS_POR_PUNTO_REUNION_POST.GetConfiguration().WithUrlParameters(usuarioID, puntoReunionID);
 
             var model = await PostAsync<ListaPersonasPresentesRequestContent, ListaPersonasPresentesResponse>(urlConfig, request);
 
@@ -50,7 +50,7 @@ namespace TempoMobile.WebClient.Clients
 
         public async Task<PersonaPresenteDetalle> GetPersona(int usuarioID, int idPersona, int tipoPersona)
         {
-            var urlConfig = PersonasPresentesFeatures.GetPersonaPresente.GetConfiguration().WithUrlParameters(usuarioID, idPersona, tipoPersona);
+            var urlConfig = PersonasPresentesFeatures.PERSONA_PRESENTE_DETALLE_GET.GetConfiguration().WithUrlParameters(usuarioID, idPersona, tipoPersona);
 
             PersonaPresenteDetalle model = await GetAsync<PersonaPresenteDetalle>(urlConfig);
 
@@ -59,7 +59,7 @@ namespace TempoMobile.WebClient.Clients
 
         public async Task<bool> PostPersonasPresentesDeconfirmarTodos(int usuarioID)
         {
-            var urlConfig = PersonasPresentesFeatures.DeconfirmarTodos.GetConfiguration().WithUrlParameters(usuarioID);
+            var urlConfig = PersonasPresentesFeatures.PERSONAS_PRESENTES_DESCONFIRMAR_TODOS.GetConfiguration().WithUrlParameters(usuarioID);
 
             bool response = await this.PostAsync<string>(urlConfig, string.Empty);
             return response;
@@ -67,7 +67,7 @@ namespace TempoMobile.WebClient.Clients
 
         public async Task<bool> TerminalesConfirmacionPermitenDenconfirmarTodos(int usuarioID)
         {
-            var urlConfig = PersonasPresentesFeatures.TerminalConfirmacionPermitenDenConfirmarTodos.GetConfiguration().WithUrlParameters(usuarioID);
+            var urlConfig = PersonasPresentesFeatures.TERMINALES_CONFIRMACION_PERMITEN_DESCONFIRMAR_TODOS.GetConfiguration().WithUrlParameters(usuarioID);
 
             bool response = await this.GetAsync<bool>(urlConfig);
             return response;

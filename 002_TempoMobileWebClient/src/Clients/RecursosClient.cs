@@ -14,7 +14,7 @@ namespace TempoMobile.WebClient.Clients
 
 		public async Task<Recursos> GetRecursosAsync(int pUsuarioID, System.DateTime pFecha)
 		{
-			var urlConfig = GeneralFeatures.Recursos.GetConfiguration()
+			var urlConfig = GeneralFeatures.RECURSOS.GetConfiguration()
 				.WithUrlParameters(pUsuarioID, pFecha.ToString("o"));
 
 			Recursos model = await GetAsync<Recursos>(urlConfig);

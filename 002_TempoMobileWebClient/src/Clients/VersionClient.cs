@@ -7,7 +7,6 @@ using TempoMobile.WebClient.PCL.Features;
 using TempoMobile.WebClient.PCL.Features.Config;
 using TempoMobile.WebClient.PCL.Features.Extensions;
 using TempoMobile.WebClient.PCL.Models;
-using TempoMobile.WebClient.PCL.Models.Features;
 
 namespace TempoMobile.WebClient.Clients
 {
@@ -15,7 +14,7 @@ namespace TempoMobile.WebClient.Clients
 	{
 		public async Task<WebApiVersion> GetVersionAsync()
 		{
-			var configuration = GeneralFeatures.GetVersion.GetConfiguration();
+			var configuration = GeneralFeatures.VERSION.GetConfiguration();
 
 			WebApiVersion response = null;
 			try

@@ -107,7 +107,7 @@ namespace TempoMobile.WebClient
                 ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor
             };
 
-            var client = new RestClient(options, null, s => s.UseNewtonsoftJson(optionsNewtonsoft));
+            var client = new RestClient(options).UseNewtonsoftJson(optionsNewtonsoft);
 
             return client;
         }

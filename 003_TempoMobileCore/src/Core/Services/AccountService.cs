@@ -9,7 +9,7 @@ using TempoMobile.Core.Helpers;
 using TempoMobile.Core.Models;
 using TempoMobile.Core.Repositories.Interfaces;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.WebApiHelpers;
 using TempoMobile.WebClient.PCL;
 

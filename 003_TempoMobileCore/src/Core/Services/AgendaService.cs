@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TempoMobile.Core.Models.Anotaciones;
 using TempoMobile.Core.Models.Calendar.Month;
-using FenveRix.Extensions;
 using TempoMobile.WebClient.PCL.Enumerations;
 
 namespace TempoMobile.Core.Services
@@ -28,8 +27,8 @@ namespace TempoMobile.Core.Services
             get
             {
                 // Metodo que quita los tipos anotacion horario grupo horario y fichajes del diccionario
-                return DictionaryEventsFiltered.ToDictionary(c => c.Key, x => x.Value.Where(anotacion => anotacion.TipoAnotacion != eTipoAnotacion.HorarioGrupoHorario
-                                                          && anotacion.TipoAnotacion != eTipoAnotacion.Fichaje).ToList());
+                return DictionaryEventsFiltered.ToDictionary(c => c.Key, x => x.Value.Where(anotacion => anotacion.TipoAnotacion != eTipoAnotacion.Horario && anotacion.TipoAnotacion != eTipoAnotacion.GrupoHorarios
+                                                          && anotacion.TipoAnotacion != eTipoAnotacion.Movimiento).ToList());
             }
         }
         public Dictionary<int, IEnumerable<DateTime>> Holidays { get; set; }

@@ -1,4 +1,3 @@
-using FenveRix.Factories;
 using FenveRix.Helpers;
 using System;
 using System.Collections.Generic;
@@ -8,7 +7,7 @@ using TempoMobile.Core.Helpers;
 using TempoMobile.Core.Models;
 using TempoMobile.Core.Repositories.Interfaces;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.WebApiHelpers;
 using TempoMobile.WebClient.PCL;
 using TempoMobile.WebClient.PCL.Exceptions;

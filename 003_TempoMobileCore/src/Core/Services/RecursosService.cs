@@ -6,16 +6,14 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TempoMobile.Core.CrashReporting;
-using TempoMobile.Core.Exceptions;
 using TempoMobile.Core.Helpers;
 using TempoMobile.Core.Models;
 using TempoMobile.Core.Repositories.Interfaces;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.WebApiHelpers;
 using TempoMobile.WebClient.PCL;
 using TempoMobile.WebClient.PCL.Enumerations;
-using TempoMobile.WebClient.PCL.Models;
 
 namespace TempoMobile.Core.Services
 {
@@ -51,7 +49,7 @@ namespace TempoMobile.Core.Services
         public async Task<WebClientResult> SolicitarRecursosAsync()
         {
             WebClientResult response = new WebClientResult();
-            WebClientResult<Recursos> clientResponse = null;
+            WebClientResult<WebClient.PCL.Models.Recursos> clientResponse = null;
 
             using (Chronometer chronometer = new Chronometer(false))
             {
@@ -60,7 +58,7 @@ namespace TempoMobile.Core.Services
                     var usuarioConectado = await Identity.Instance.Service.GetUsuarioConectado();
                     chronometer.Lap("usuarioConectado");
 
-                    clientResponse = await _webClientCaller.ExecuteAction<Recursos>(() => _webApiClient.RecursosClient.GetRecursosAsync(usuarioConectado.UsuarioId, usuarioConectado.FechaUltimaSincronizacion));
+                    clientResponse = await _webClientCaller.ExecuteAction<WebClient.PCL.Models.Recursos>(() => _webApiClient.RecursosClient.GetRecursosAsync(usuarioConectado.UsuarioId, usuarioConectado.FechaUltimaSincronizacion));
                     chronometer.Lap("GetRecursosAsync");
 
                     // BUG QUE TIENE EL SERVIDOR Y QUE DEVUELVE SIEMPRE EN LA SINCRO NULL PARA LA HORA A LA QUE LA HEMOS LLAMADO
@@ -70,7 +68,7 @@ namespace TempoMobile.Core.Services
                         {
                             chronometer.Lap("usuarioConectado_bug_mobile_2_to_3");
                             // El fallo del servidor se corrige pasándole DateTime.MinValue como fecha de última sincronización.
-                            clientResponse = await _webClientCaller.ExecuteAction<Recursos>(() => _webApiClient.RecursosClient.GetRecursosAsync(usuarioConectado.UsuarioId, DateTime.MinValue));
+                            clientResponse = await _webClientCaller.ExecuteAction<WebClient.PCL.Models.Recursos>(() => _webApiClient.RecursosClient.GetRecursosAsync(usuarioConectado.UsuarioId, DateTime.MinValue));
                             chronometer.Lap("GetRecursosAsync_bug_mobile_2_to_3");
                         }
                     }

@@ -6,9 +6,8 @@ using TempoMobile.WebClient.PCL.Extensions;
 using System.Collections.Generic;
 using System.Threading;
 using TempoMobile.Core.Attributes;
-using TempoMobile.Core.ObjetosNegocio;
 
-namespace TempoMobile.Core.TMSettings
+namespace TempoMobile.Core; public static partial class TMSettings
 {
     public static class ConfiguracionSettings
     {

@@ -2,7 +2,7 @@ using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using System;
 
-namespace TempoMobile.Core.TMSettings
+namespace TempoMobile.Core; public static partial class TMSettings
 {
     public static class Textos
     {

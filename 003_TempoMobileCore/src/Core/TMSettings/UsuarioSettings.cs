@@ -4,7 +4,7 @@ using System.Text;
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 
-namespace TempoMobile.Core.TMSettings
+namespace TempoMobile.Core; public static partial class TMSettings
 {
     public static class UsuarioSettings
     {

@@ -8,7 +8,7 @@ using TempoMobile.Core.Repositories.Interfaces;
 using TempoMobile.Core.Services.Interfaces;
 using TempoMobile.Core.Helpers;
 using TempoMobile.WebClient.PCL.Exceptions;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 
 namespace TempoMobile.Core.WebApiHelpers
 {

@@ -7,10 +7,9 @@ using FenveRix.Bootstrapping;
 using TempoMobile.Core.Attributes;
 using TempoMobile.Core.Enumerations;
 using TempoMobile.Core.Models;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.WebClient.PCL.Enumerations;
 using TempoMobile.WebClient.PCL.Extensions;
-using TempoMobile.WebClient.PCL.Models;
 
 namespace TempoMobile.Core.Helpers
 {
@@ -127,7 +126,7 @@ namespace TempoMobile.Core.Helpers
         {
             var oldType = ConfiguracionSettings.TIPO_INICIO_SESION;
 
-            ConfiguracionSettings.TIPO_INICIO_SESION = TypeSessionStart.Standard;
+            ConfiguracionSettings.TIPO_INICIO_SESION = (int)ModoAutenticacion.Forms;
 
             ConfiguracionSettings.USERNAME_MIN_SIZE = 1;
             ConfiguracionSettings.PASSWORD_MIN_SIZE = 1;
@@ -139,13 +138,13 @@ namespace TempoMobile.Core.Helpers
             ConfiguracionSettings.OPENID_LOAD_PROFILE = true;
 
 
-            var conf_type_login = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.TIPO_INICIO_SESION);
-            ConfiguracionSettings.TIPO_INICIO_SESION = conf_type_login != null ? Convert.ToInt16(conf_type_login.Valor) : TypeSessionStart.Standard;
+            var conf_type_login = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.TipoInicioSession);
+            ConfiguracionSettings.TIPO_INICIO_SESION = conf_type_login != null ? Convert.ToInt16(conf_type_login.Valor) : (int)ModoAutenticacion.Forms;
 
-            if (ConfiguracionSettings.TIPO_INICIO_SESION == TypeSessionStart.Standard)
+            if (ConfiguracionSettings.TIPO_INICIO_SESION == (int)ModoAutenticacion.Forms)
             {
-                var confMinSizeUser = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.USUARIO_LONGITUD_MINIMA);
-                var confMinSizePaswd = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.CONTRASEÑA_LONGITUD_MINIMA);
+                var confMinSizeUser = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.UsernameMinSize);
+                var confMinSizePaswd = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.PasswordMinSize);
 
                 ConfiguracionSettings.USERNAME_MIN_SIZE = confMinSizeUser != null ? Convert.ToInt32(confMinSizeUser.Valor) : 1;
                 ConfiguracionSettings.PASSWORD_MIN_SIZE = confMinSizePaswd != null ? Convert.ToInt32(confMinSizePaswd.Valor) : 1;
@@ -160,12 +159,12 @@ namespace TempoMobile.Core.Helpers
             }
             else
             {
-                var confIssuerEndPoint = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.OPENID_ISSUER_ENDPOINT_URL);
-                var confClientId = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.OPENID_CLIENT_ID);
-                var confClientSecret = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.OPENID_CLIENT_SECRET);
-                var confClaimUserName = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.OPENID_CLAIM_USERNAME);
-                var confScope = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.OPENID_SCOPE);
-                var confLoadProfile = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.OPENID_LOAD_PROFILE);
+                var confIssuerEndPoint = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.OpenIDIssuerEndpointUrl);
+                var confClientId = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.OpenIDClientId);
+                var confClientSecret = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.OpenIDClientSecret);
+                var confClaimUserName = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.OpenIDClaimsUsername);
+                var confScope = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.OpenIDScope);
+                var confLoadProfile = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.OpenIDLoadProfile);
 
                 ConfiguracionSettings.USERNAME_MIN_SIZE = 1;
                 ConfiguracionSettings.PASSWORD_MIN_SIZE = 1;
@@ -206,15 +205,15 @@ namespace TempoMobile.Core.Helpers
 
             if (assemblyVersion < compareVersion)
             {
-                ConfiguracionSettings.TIPO_INICIO_SESION = TypeSessionStart.Standard;
+                ConfiguracionSettings.TIPO_INICIO_SESION = (int)ModoAutenticacion.Forms;
                 ConfiguracionSettings.USERNAME_MIN_SIZE = 1;
                 ConfiguracionSettings.PASSWORD_MIN_SIZE = 1;
             }
 
-            var confTareasActivado = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.TAREAS_ACTIVADO);
-            var confSentidoPasoObligado = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.SENTIDO_PASO_OBLIGADO);
-            var confEliminacionPeticion = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.ELIMINACION_ASISTENCIAS);
-            var confMostrarPoliticaPrivacidad = configurations.FirstOrDefault(c => c.Id == (int)eOpciones.URL_POLITICAS_PRIVACIDAD);
+            var confTareasActivado = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.AccesoTareas);
+            var confSentidoPasoObligado = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.SentidoPasoObligado);
+            var confEliminacionPeticion = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.EliminacionPeticion);
+            var confMostrarPoliticaPrivacidad = configurations.FirstOrDefault(c => c.Id == (int)eParametroConfiguracion.EnablePrivacyPolicies);
 
             if (confTareasActivado != null && bool.TryParse(confTareasActivado.Valor, out var tareasActivadoParser))
             {

@@ -8,7 +8,7 @@ using TempoMobile.Core.Attributes;
 using TempoMobile.Core.Enumerations;
 using TempoMobile.WebClient.PCL.Extensions;
 
-namespace TempoMobile.Core.TMSettings
+namespace TempoMobile.Core; public static partial class TMSettings
 {
     /// <summary>
     /// This is the Settings static class that can be used in your Core solution or in any

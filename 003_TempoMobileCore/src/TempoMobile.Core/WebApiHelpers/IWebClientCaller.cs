@@ -1,13 +1,8 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using TempoMobile.Core.Logger;
-using TempoMobile.Core.Resources;
-using TempoMobile.Core.Services.Implementation;
-using TempoMobile.Core.WebApiHelpers.Exceptions;
 using TempoMobile.WebClient.PCL.Exceptions;
 using TempoMobile.Core;
-using TempoMobile.WebClient.PCL.Resources;
 using FenveRix;
 
 namespace TempoMobile.Core.WebApiHelpers

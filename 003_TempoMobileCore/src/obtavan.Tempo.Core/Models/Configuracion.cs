@@ -1,6 +1,5 @@
 using FenveRix.Entities;
 using SQLite;
-using TempoMobile.Core.Tools;
 
 namespace TempoMobile.Core.Models
 {

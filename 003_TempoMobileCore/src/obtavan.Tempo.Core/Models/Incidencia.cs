@@ -1,5 +1,4 @@
 using FenveRix.Entities;
-using TempoMobile.Core.Resources;
 
 namespace TempoMobile.Core.Models
 {

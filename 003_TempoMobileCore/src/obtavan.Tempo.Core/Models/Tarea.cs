@@ -1,5 +1,4 @@
 using TempoMobile.WebClient.PCL;
-using TempoMobile.Core.Tools;
 
 namespace TempoMobile.Core.Models
 {

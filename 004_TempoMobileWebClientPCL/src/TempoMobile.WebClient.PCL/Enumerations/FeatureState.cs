@@ -5,5 +5,6 @@ namespace TempoMobile.WebClient.PCL.Enumerations
 		NotAvailable = 0,
 		Available = 1,
 		Break = 2,
+		Enabled = Available,
 	}
 }

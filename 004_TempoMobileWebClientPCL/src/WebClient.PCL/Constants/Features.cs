@@ -51,7 +51,27 @@ namespace TempoMobile.WebClient.PCL.Features
 
         [Url("api/validacion/{0}/masivo")]
         [FeatureVersion(2, "3.0.0.0", FeatureState.Available)]
-        VALIDATE_MASSIVE_POST
+        VALIDATE_MASSIVE_POST,
+
+        [Url("api/anotaciones/{0}?fechaInicio={1}&fechaFin={2}")]
+        [FeatureVersion(2, "3.0.0.0", FeatureState.Available)]
+        MyValidations,
+
+        [Url("api/anotaciones/{0}")]
+        [FeatureVersion(2, "3.0.0.0", FeatureState.Available)]
+        MyPetitionsPage,
+
+        [Url("api/consultas/{0}/validaciones?statesToShow={1}")]
+        [FeatureVersion(2, "3.0.0.0", FeatureState.Available)]
+        Validations,
+
+        [Url("api/consultas/{0}/variables")]
+        [FeatureVersion(2, "3.0.0.0", FeatureState.Available)]
+        MyVariables,
+
+        [Url("api/validacion/{0}/validaciones?statesToShow={1}")]
+        [FeatureVersion(2, "3.0.0.0", FeatureState.Available)]
+        ValidationsPage
     }
 
     public enum BlocFeatures
@@ -91,7 +111,11 @@ namespace TempoMobile.WebClient.PCL.Features
         VERSION,
 
         [Url("api/recursos/{0}?fecha={1}")]
-        RECURSOS
+        RECURSOS,
+
+        [Url("api/version")]
+        [FeatureVersion(2, "2.0.0.0", FeatureState.Break)]
+        versionCheck
 
     }
 
@@ -101,7 +125,14 @@ namespace TempoMobile.WebClient.PCL.Features
         LOGIN,
 
         [Url("account/logout")]
-        LOGOUT
+        LOGOUT,
+
+        [Url("account/login")]
+        checkLP,
+
+        [Url("api/perfiles/{0}/customlink")]
+        [FeatureVersion(2, "2.0.0.0", FeatureState.Available)]
+        customLink
     }
 
     public enum MarcajesFeatures
@@ -176,7 +207,15 @@ namespace TempoMobile.WebClient.PCL.Features
 
         [Url("api/personaspresentes/{0}/tieneAccesoFinEmeregencia")]
         [FeatureVersion(2, "2.1.0.0", FeatureState.Available)]
-        TERMINALES_CONFIRMACION_PERMITEN_DESCONFIRMAR_TODOS
+        TERMINALES_CONFIRMACION_PERMITEN_DESCONFIRMAR_TODOS,
+
+        [Url("api/personaspresentes/{0}")]
+        [FeatureVersion(2, "2.1.0.0", FeatureState.Available)]
+        ListaPersonasPresentes,
+
+        [Url("api/link/")]
+        [FeatureVersion(2, "3.0.7.0", FeatureState.Available)]
+        PoliticasPrivacidad
     }
 
     public enum ProfilesFeatures

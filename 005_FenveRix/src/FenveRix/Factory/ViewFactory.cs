@@ -40,7 +40,7 @@ namespace FenveRix.Factory
         public Page Resolve<TViewModel>(out TViewModel viewModel, Action<TViewModel> setStateAction = null)
              where TViewModel : class, IViewModel
         {
-            using (var chronometer = new Chronometer(isActive: false))
+            using (var chronometer = new Chronometer(enabled: false))
             {
                 viewModel = System.Activator.CreateInstance(typeof(TViewModel)) as TViewModel;
 

@@ -1,7 +1,7 @@
 using Autofac;
 using IdentityModel.OidcClient;
 using IdentityModel.OidcClient.Browser;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using FenveRix.Bootstrapping;
 
 namespace TempoMobile.Shared

@@ -11,7 +11,7 @@ using System.IdentityModel.Tokens.Jwt;
 using FenveRix.Bootstrapping;
 using TempoMobile.Core.Models.OpenID;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.CrashReporting;
 using LoginResult = TempoMobile.Core.Models.OpenID.LoginResult;
 

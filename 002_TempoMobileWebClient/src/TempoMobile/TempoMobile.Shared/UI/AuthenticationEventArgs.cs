@@ -1,9 +1,6 @@
 using System;
-using TempoMobile.Core.Common;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
 using TempoMobile.Core.CrashReporting;
-using FenveRix.SharedUtils;
 using TempoMobile.Core;
 
 namespace TempoMobile.Shared

@@ -15,7 +15,7 @@ namespace TempoMobile.WebClient.Clients
 	{
 		public async Task<IEnumerable<Configuracion>> GetConfiguracionAsync()
 		{
-			var urlConfig = ConfigFeatures.GetConfiguracion.GetConfiguration();
+			var urlConfig = ConfigFeatures.CONFIG_GET.GetConfiguration();
 			var result = await base.GetAsync<IEnumerable<Configuracion>>(urlConfig);
 			return result;
 		}

@@ -1,4 +1,3 @@
-using FenveRix.Maps;
 using System;
 using TempoMobile.WebClient.PCL.Models;
 

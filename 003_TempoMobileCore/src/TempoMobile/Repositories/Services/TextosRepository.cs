@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using FenveRix.Repositories;
-using FenveRix.Data;
 using TempoMobile.Core;
 using TempoMobile.Core.Models;
 using TempoMobile.Core.Repositories.Interfaces;

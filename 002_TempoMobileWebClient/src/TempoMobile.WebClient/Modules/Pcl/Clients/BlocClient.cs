@@ -10,7 +10,7 @@ namespace TempoMobile.WebClient.Clients
     internal class BlocClient : BaseClient, IBlocClient
     {
         public async Task<ListaPersonasResponse> GetBloc(int usuarioID, int estado, string textFilter, PagedCriteria criteria) => await PostAsync<ListaPersonasRequestContent, ListaPersonasResponse>
-            (BlocFeatures.Default.GetConfiguration().WithUrlParameters(usuarioID, estado), new ListaPersonasRequestContent
+            (BlocFeatures.BLOC_GET.GetConfiguration().WithUrlParameters(usuarioID, estado), new ListaPersonasRequestContent
             {
                 PagedCriteria = criteria,
                 TextFilter = textFilter

@@ -10,9 +10,9 @@ namespace TempoMobile.WebClient.Clients
     internal class DocumentosClient : BaseClient, IDocumentosClient
     {
         public async Task<byte[]> GetDocumentoAsync(int usuarioId, Guid documentoId)
-           => await GetByteArrayAsync(GeneralFeatures.GetDocument.GetConfiguration().WithUrlParameters(usuarioId, documentoId), false);
+           => await GetByteArrayAsync(GeneralFeatures.DOCUMENTOS.GetConfiguration().WithUrlParameters(usuarioId, documentoId), false);
 
         public async Task<byte[]> GetDocumentoThumbnailAsync(int usuarioId, Guid documentoId)
-            => await GetByteArrayAsync(GeneralFeatures.GetThumbnailDocument.GetConfiguration().WithUrlParameters(usuarioId, documentoId), false);
+            => await GetByteArrayAsync(GeneralFeatures.DOCUMENTOS_THUMBNAIL.GetConfiguration().WithUrlParameters(usuarioId, documentoId), false);
     }
 }

@@ -12,7 +12,7 @@ namespace TempoMobile.WebClient.Clients
             string pUsername,
             string pPassword) =>
                 await base.LoginAsync<Credenciales, Usuario>(
-                    LoginFeatures.Login.GetConfiguration(),
+                    LoginFeatures.LOGIN.GetConfiguration(),
                         new Credenciales
                         {
                             Username = pUsername,
@@ -20,6 +20,6 @@ namespace TempoMobile.WebClient.Clients
                         });
 
         public async Task LogoutAsync() =>
-           await PostAsync<string, Usuario>(LoginFeatures.Logout.GetConfiguration(), string.Empty);
+           await PostAsync<string, Usuario>(LoginFeatures.LOGOUT.GetConfiguration(), string.Empty);
     }
 }

@@ -7,7 +7,7 @@ using Microsoft.AppCenter.Crashes;
 using FenveRix.Bootstrapping;
 using FenveRix.Extensions;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 
 namespace TempoMobile.Core.CrashReporting
 {

@@ -3,10 +3,8 @@ using System.Linq;
 using System.Windows.Input;
 using TempoMobile.Core.Attributes;
 using TempoMobile.Core.Models.Calendar.Common;
-using TempoMobile.Core.Tools;
 using TempoMobile.WebClient.PCL;
 using TempoMobile.WebClient.PCL.Enumerations;
-using TempoMobile.WebClient.PCL.Helpers;
 using Xamarin.Forms;
 
 namespace TempoMobile.Core.Models.Calendar.Month
@@ -218,7 +216,7 @@ namespace TempoMobile.Core.Models.Calendar.Month
 		{
 			if (Aplicacion == 1)
 			{
-				Pendiente = nuevoEstado == (int)eEstadosAnotacion1.TEMP_Pendiente;
+				Pendiente = nuevoEstado == (int)WebClient.PCL.Models.eEstadoMarcaje.Pendiente;
 			}
 			else
 			{

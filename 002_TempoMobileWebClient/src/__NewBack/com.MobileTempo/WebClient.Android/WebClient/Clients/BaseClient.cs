@@ -7,8 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using TempoMobile.Core.CrashReporting;
-using TempoMobile.Core.Resources.Strings;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.WebClient.Headers;
 using TempoMobile.WebClient.PCL.Exceptions;
 using TempoMobile.WebClient.PCL.Features.Config;
@@ -131,7 +130,7 @@ namespace TempoMobile.WebClient.Clients
             {
                 request.AddHeader(header.Key, header.Value);
             }
-            if (ConfiguracionSettings.TIPO_INICIO_SESION != TMSettings.TIPO_AUTENTICACION.OpenId)
+            if (ConfiguracionSettings.TIPO_INICIO_SESION != (int)Core.Enumerations.ModoAutenticacion.OpenID)
             {
                 var authHeader = WebApiClient.WebApiClientInstance.UsuarioConectado ? WebApiClient.WebApiClientInstance.AuthHeader : null;
                 if (WebApiClient.WebApiClientInstance.UsuarioConectado && !string.IsNullOrEmpty(authHeader))

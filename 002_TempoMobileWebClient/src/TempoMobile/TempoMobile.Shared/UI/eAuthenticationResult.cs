@@ -1,0 +1,7 @@
+namespace TempoMobile.Shared
+{
+    // Resultado de la autenticación (AuthenticationEventArgs.Result); nadie lee aún sus valores.
+    public enum eAuthenticationResult
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace FenveRix.Behaviors
+{
+    public interface IItemCell
+    {
+        string Identificador { get; set; }
+    }
+}

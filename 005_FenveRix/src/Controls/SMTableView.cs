@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace FenveRix.Controls
+{
+    public class SMTableView : TableView
+    {
+    }
+}

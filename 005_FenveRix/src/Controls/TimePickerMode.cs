@@ -1,0 +1,10 @@
+namespace FenveRix.Controls
+{
+    public enum TimePickerMode
+    {
+        Time24,
+        Clock,
+        LinearHorizontal,
+        Date
+    }
+}

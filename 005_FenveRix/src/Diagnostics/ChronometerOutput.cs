@@ -1,0 +1,7 @@
+namespace FenveRix.Diagnostics
+{
+    public enum ChronometerOutput
+    {
+        VSOutput
+    }
+}

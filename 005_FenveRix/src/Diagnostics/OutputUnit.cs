@@ -1,0 +1,9 @@
+namespace FenveRix.Diagnostics
+{
+    public enum OutputUnit
+    {
+        Minutes,
+        Seconds,
+        Miliseconds
+    }
+}

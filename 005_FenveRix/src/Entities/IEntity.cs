@@ -1,0 +1,6 @@
+namespace FenveRix.Entities
+{
+    public interface IEntity
+    {
+    }
+}

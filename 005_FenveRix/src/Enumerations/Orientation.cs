@@ -1,0 +1,8 @@
+namespace FenveRix.Enumerations
+{
+    public enum Orientation
+    {
+        Portrait,
+        Landscape
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace FenveRix.Messaging
+{
+    public interface IMessagingService
+    {
+        Task MakeCall(string tlf);
+
+        Task SendEmailAsync(string email);
+    }
+}

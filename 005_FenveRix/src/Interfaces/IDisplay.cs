@@ -1,0 +1,7 @@
+namespace FenveRix.Interfaces
+{
+    public interface IDisplay
+    {
+        double ValueInDpi(double value);
+    }
+}

@@ -1,0 +1,7 @@
+namespace FenveRix.Interfaces
+{
+    public interface ISelectable
+    {
+        bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace FenveRix.Views
+{
+    public interface IPage
+    {
+        INavigation Navigation { get; }
+    }
+}

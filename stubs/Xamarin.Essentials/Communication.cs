@@ -1,0 +1,34 @@
+// Stand-in for Xamarin.Essentials: e-mail and URI launching. The phone's apps are outside the app: what it hands
+// them is recorded in EssentialsDriver (Emails, LaunchedUris) for the driver to read.
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public class EmailMessage
+    {
+        public string Subject { get; set; }
+
+        public string Body { get; set; }
+
+        public List<string> To { get; set; }
+    }
+
+    public static class Email
+    {
+        public static Task ComposeAsync(EmailMessage message)
+        {
+            EssentialsDriver.Emails.Add(message);
+            return Task.CompletedTask;
+        }
+    }
+
+    public static class Launcher
+    {
+        public static Task OpenAsync(string uri)
+        {
+            EssentialsDriver.LaunchedUris.Add(uri);
+            return Task.CompletedTask;
+        }
+    }
+}
