@@ -122,7 +122,7 @@ namespace TempoMobile.Controls
             var maxValue = 100;
             var value = 0;
 
-            if (view.Model.TipoVariable == eTipoVariable.Promedio)
+            if (view.Model.TipoVariable == eTipoVariable.Acumulado)
             {
                 if (view.Model.ValorFormateado.Contains("-"))
                 {
@@ -136,7 +136,7 @@ namespace TempoMobile.Controls
                 view.RotateAngle = 90f;
                 value = 100;
             }
-            else if (view.Model.TipoAcumulado == eTipoAcumulado.Progresivo)
+            else if (view.Model.TipoAcumulado == eTipoAcumulado.Bolsa)
             {
                 backgroundStrokeColor = Color.Orange;
                 view.StartAngle = 0f;
@@ -146,7 +146,7 @@ namespace TempoMobile.Controls
                 value = view.Model.ValorTotal > 0 ? view.Model.Valor * 100 / view.Model.ValorTotal : 100;
                 strokeColor = view.Model.Valor > 0 ? Color.Green : Color.Orange;
             }
-            else if (view.Model.TipoAcumulado == eTipoAcumulado.Instantaneo)
+            else if (view.Model.TipoAcumulado == eTipoAcumulado.Saldo)
             {
                 view.SweepAngle = 360f;
                 view.RotateAngle = 90f;
@@ -169,7 +169,7 @@ namespace TempoMobile.Controls
         private static void OnTotalValueTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var view = (SMVariableView)bindable;
-            if (view.Model != null && view.Model.TipoAcumulado == eTipoAcumulado.Progresivo)
+            if (view.Model != null && view.Model.TipoAcumulado == eTipoAcumulado.Bolsa)
             {
                 view.labelTotalValue.Text = (string) newValue;
             }

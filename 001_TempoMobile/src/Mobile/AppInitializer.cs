@@ -146,7 +146,7 @@ namespace TempoMobile
             //sea correcta la autenticación, y se vacían cuando se hace logout                      
             bool existeCredencial = (TMSettings.UsuarioSettings.CONECTADO &&
                 (!string.IsNullOrEmpty(TMSettings.UsuarioSettings.PASSWORD) ||
-                (TMSettings.ConfiguracionSettings.TIPO_INICIO_SESION == TipoInicioSesion.LDAP && !string.IsNullOrEmpty(TMSettings.UsuarioSettings.IDTOKEN))));
+                (TMSettings.ConfiguracionSettings.TIPO_INICIO_SESION == (int)TempoMobile.Core.Enumerations.ModoAutenticacion.LDAP && !string.IsNullOrEmpty(TMSettings.UsuarioSettings.IDTOKEN))));
                                     
             TMSettings.UsuarioSettings.AUTENTICADO = (!configuracionService.DispositivoCompartido && existeCredencial && configuracionService.GuardarCredenciales);                                                   
 

@@ -1,17 +1,10 @@
 using System.Windows.Input;
 using Plugin.Media.Abstractions;
-using FenveRix.TinyIoC;
-using TempoMobile.Constants;
 using TempoMobile.Controls;
-using TempoMobile.Converters;
 using TempoMobile.Enumerations;
 using TempoMobile.Views.Base;
-using TempoMobile.Views.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TempoMobile.Config;
-using TempoMobile.MobileBase.ViewModels;
-using TempoMobile.Utils;
 using Frame = Xamarin.Forms.Frame;
 using Image = Xamarin.Forms.Image;
 using Label = Xamarin.Forms.Label;

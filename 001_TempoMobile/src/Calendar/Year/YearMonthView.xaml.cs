@@ -1,5 +1,5 @@
 using TempoMobile.Core.Models.Calendar.Month;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;

@@ -8,8 +8,9 @@ using TempoMobile.Models.Anotaciones;
 using TempoMobile.Models.Marcajes;
 using TempoMobile.WebClient.PCL.Enumerations;
 using TempoMobile.WebClient.PCL.Models;
-using TempoMobile.WebClient.PCL.Models.Incidencias;
 using Xamarin.Forms;
+using Incidencia = TempoMobile.Core.Models.Incidencia;
+using Tarea = TempoMobile.Core.Models.Tarea;
 
 namespace TempoMobile
 {
@@ -47,10 +48,10 @@ namespace TempoMobile
             #region Anotaciones -> Calendario
             CreateMap<IAnotacion, DayEventModel>()
                 .ConstructUsing(x=> new DayEventModel(x.Id,(int)x.Origen,(int)x.Aplicacion,x.Date,x.Estado,x.Justificado, x.PermitirEliminar
-                                                        ,(eTipoAnotacion)x.TipoAnotacion, x.TipoAnotacion == (int)eTipoAnotacion.IncidenciaEjecutada 
-                                                            ? eEventType.Executed : x.TipoAnotacion == (int)eTipoAnotacion.IncidenciaPrevista
-                                                            ? eEventType.Foreseen : x.TipoAnotacion == (int)eTipoAnotacion.IncidenciaCorrigiendoFichaje
-                                                            ? eEventType.CorrectingBilling : eEventType.Request))
+                                                        ,(eTipoAnotacion)x.TipoAnotacion, x.TipoAnotacion == (int)eTipoAnotacion.IncidenciaPorHoras 
+                                                            ? eEventType.HourRange : x.TipoAnotacion == (int)eTipoAnotacion.Horario
+                                                            ? eEventType.Horario : x.TipoAnotacion == (int)eTipoAnotacion.GrupoHorarios
+                                                            ? eEventType.GrupoHorario : eEventType.FullDay))
                     .ForMember<int>(dest => dest.InitialHour, opts => opts.MapFrom(source =>
                         source is IAnotacionIncidencia ? ((IAnotacionIncidencia)source).HoraInicio : 0))
                     .ForMember<int>(dest => dest.FinalHour, opts => opts.MapFrom(source =>
@@ -60,7 +61,7 @@ namespace TempoMobile
                     .ForMember<int>(dest => dest.OffsetFin, opts => opts.MapFrom(source =>
                         source is IAnotacionIncidencia ? ((IAnotacionIncidencia)source).OffsetFin : 0))
                     .ForMember<Priority>(dest => dest.Priority, opts => opts.MapFrom(source =>
-                        source is IAnotacionIncidencia && source.TipoAnotacion == (int)eTipoAnotacion.IncidenciaEjecutada ? new Priority
+                        source is IAnotacionIncidencia && source.TipoAnotacion == (int)eTipoAnotacion.Incidencia ? new Priority
                         {
                             FechaInicio = source.FechaInicio,
                             FechaFin = source.FechaFin,

@@ -15,7 +15,7 @@ namespace TempoMobile.Controls
 			var tipo = ((Models.PersonasPresentes.PersonaPresente)item).TipoPersona;
 			switch (tipo)
 			{
-				case eTipoPersona.Usuario: plantilla = PersonaTemplate; break;
+				case eTipoPersona.Persona: plantilla = PersonaTemplate; break;
 				case eTipoPersona.Visita: plantilla = PersonaVisitaTemplate; break;
 				case eTipoPersona.Externo: plantilla = PersonaExternaTemplate; break;
 				default: throw new ArgumentException($"Tipo de persona: {tipo} desconocido");

@@ -37,7 +37,7 @@ namespace TempoMobile.Controls
 		public override DataTemplate GetDataTemplate()
 		{
 			PersonaPresenteDataTemplateSelector selector = null;
-			if (_typeListView == PersonaPresenteListViewType.AllPresent)
+			if (_typeListView == PersonaPresenteListViewType.Pendiente)
 			{
 				selector = new PersonaPresenteDataTemplateSelector
 				{

@@ -11,7 +11,7 @@ using TempoMobile.WebClient.PCL.Features;
 using TempoMobile.WebClient.PCL.Features.Extensions;
 using TempoMobile.WebClient.PCL.Extensions;
 using Xamarin.Forms;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.Helpers;
 
 namespace TempoMobile.Models {

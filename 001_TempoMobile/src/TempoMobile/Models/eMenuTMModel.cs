@@ -1,6 +1,6 @@
 using TempoMobile.Core.Enumerations;
 using FenveRix.ViewModels;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.WebClient.PCL.Extensions;
 
 namespace TempoMobile.Models

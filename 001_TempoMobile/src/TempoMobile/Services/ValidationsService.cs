@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using FenveRix.Bootstrapping;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.ViewModels;
 using Autofac;
 

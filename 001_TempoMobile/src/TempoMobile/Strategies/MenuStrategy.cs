@@ -4,7 +4,7 @@ using System.Linq;
 using TempoMobile.Core.Enumerations;
 using TempoMobile.Core.Helpers;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Enumerations;
 using TempoMobile.Models;
 using TempoMobile.ViewModels;

@@ -103,7 +103,7 @@ namespace TempoMobile.Calendar
 
         private bool AnyEventIgnoreHorarioGrupoHorario()
         {
-            return Events.Where(e => e.TipoAnotacion != eTipoAnotacion.HorarioGrupo && e.TipoAnotacion != eTipoAnotacion.HorarioIndividual).Any();
+            return Events.Where(e => e.TipoAnotacion != eTipoAnotacion.GrupoHorarios && e.TipoAnotacion != eTipoAnotacion.Horario).Any();
         }
 
         private void Events_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)

@@ -6,10 +6,11 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using TempoMobile.Core;
 using TempoMobile.Core.CrashReporting;
+using TempoMobile.Core.Enumerations;
 using TempoMobile.Core.Helpers;
 using TempoMobile.Core.Models.OpenID;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.WebApiHelpers;
 using TempoMobile.Strategies;
 using TempoMobile.Styles;
@@ -120,11 +121,11 @@ namespace TempoMobile.ViewModels {
                 } );
             } );
 
-            _accountService = Bootstrapping.Bootstrapper.Container.Resolve<IAccountService>();
-            _menuStrategy = Bootstrapping.Bootstrapper.Container.Resolve<IMenuStrategy>();
-            _configuracionService = Bootstrapping.Bootstrapper.Container.Resolve<IConfiguracionService>();
-            tokenStore = Bootstrapping.Bootstrapper.Container.Resolve<ITokenStore>();
-            _agendaService = Bootstrapping.Bootstrapper.Container.Resolve<IAgendaService>();
+            _accountService = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IAccountService>();
+            _menuStrategy = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IMenuStrategy>();
+            _configuracionService = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IConfiguracionService>();
+            tokenStore = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<ITokenStore>();
+            _agendaService = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IAgendaService>();
 
             // Necesitamos forzar la activación de la ubicación en iOS por si el usuario nunca la activó antes
             if(Device.RuntimePlatform == Device.iOS) {
@@ -149,10 +150,10 @@ namespace TempoMobile.ViewModels {
 
             Errors.Clear();
 
-            if(ConfiguracionSettings.TIPO_INICIO_SESION != (int)TipoLogin.OpenId) {
+            if(ConfiguracionSettings.TIPO_INICIO_SESION != (int)ModoAutenticacion.OpenID) {
 
                 if(_appVersionService == null) {
-                    _appVersionService = Bootstrapping.Bootstrapper.Container.Resolve<IAppVersionService>();
+                    _appVersionService = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IAppVersionService>();
                 }
 
                 var currentVersionApp = new Version( _appVersionService.GetVersion() );
@@ -201,7 +202,7 @@ namespace TempoMobile.ViewModels {
                 return;
             }
 
-            if(ConfiguracionSettings.TIPO_INICIO_SESION == (int)TipoLogin.OpenId)
+            if(ConfiguracionSettings.TIPO_INICIO_SESION == (int)ModoAutenticacion.OpenID)
                 Validate();
 
             if(!IsValid) {
@@ -237,7 +238,7 @@ namespace TempoMobile.ViewModels {
                     OkText = Textos.ACEPTAR
                 };
                 ShowAlert( alertConfig );
-            } else if(ConfiguracionSettings.TIPO_INICIO_SESION != (int)TipoLogin.OpenId) {
+            } else if(ConfiguracionSettings.TIPO_INICIO_SESION != (int)ModoAutenticacion.OpenID) {
                 await FormsLoginAsync();
             } else {
                 if(Core.Reachability.Instance.Service.GetIsConnected()) {
@@ -297,7 +298,7 @@ namespace TempoMobile.ViewModels {
 
         private async Task OpenIdLoginAsync() {
 
-            var openIDService = Bootstrapping.Bootstrapper.Container.Resolve<IOpendIDService>();
+            var openIDService = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IOpendIDService>();
 
             if(Device.RuntimePlatform == Device.Android) {
                 Device.StartTimer( TimeSpan.FromSeconds( 10 ), () => {
@@ -397,9 +398,9 @@ namespace TempoMobile.ViewModels {
                     ShowAlert( alertConfig );
                 } else {
 
-                    Core.Helpers.Lifecycle.Instance.RaiseOnUserAuthentication();
+                    Lifecycle.Instance.RaiseOnUserAuthentication();
 
-                    var viewFactory = Bootstrapping.Bootstrapper.Container.Resolve<FenveRix.Factory.IViewFactory>();
+                    var viewFactory = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<FenveRix.Factory.IViewFactory>();
                     Application.Current.MainPage = viewFactory.Resolve<RootPageVM>();
 
                     _agendaService.CleanAppStaticVariablesInLoginLogout();
@@ -457,7 +458,7 @@ namespace TempoMobile.ViewModels {
                 _comprobarVersion = true;
             }
 
-            ShowFormButtons = ConfiguracionSettings.TIPO_INICIO_SESION == (int)TipoLogin.Credenciales || ConfiguracionSettings.TIPO_INICIO_SESION == (int)TipoLogin.CredencialesConOpenId;
+            ShowFormButtons = ConfiguracionSettings.TIPO_INICIO_SESION == (int)ModoAutenticacion.Forms || ConfiguracionSettings.TIPO_INICIO_SESION == (int)ModoAutenticacion.LDAP;
 
             ShowView = true;
 
@@ -474,7 +475,7 @@ namespace TempoMobile.ViewModels {
             UsuarioSettings.AUTENTICADO = false;
             VariablesEntorno.Instance.VolverAtrasPermitido = false;
 
-            Core.Helpers.Lifecycle.Instance.NotifyOnTouchEvent = false;
+            Lifecycle.Instance.NotifyOnTouchEvent = false;
         }
 
         public override async Task OnDisappearingAsync() {
@@ -483,7 +484,7 @@ namespace TempoMobile.ViewModels {
             await base.OnDisappearingAsync();
 
             if(UsuarioSettings.AUTENTICADO) {
-                Core.Helpers.Lifecycle.Instance.NotifyOnTouchEvent = true;
+                Lifecycle.Instance.NotifyOnTouchEvent = true;
             }
         }
 

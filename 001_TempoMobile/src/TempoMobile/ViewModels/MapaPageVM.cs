@@ -2,7 +2,7 @@ using FenveRix.Controls;
 using FenveRix.ViewModels;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using Xamarin.Forms.Maps;
 
 namespace TempoMobile.ViewModels {

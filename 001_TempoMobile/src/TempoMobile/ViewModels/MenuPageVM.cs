@@ -8,7 +8,7 @@ using Autofac;
 using TempoMobile.Core.Attributes;
 using TempoMobile.Core.Enumerations;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.WebApiHelpers;
 using TempoMobile.Models;
 using TempoMobile.Strategies;

@@ -37,10 +37,10 @@ namespace TempoMobile.ViewModels
             {
                 var operation = menuOption.GetAttribute<PermisoAttribute>().LogicalOperation;
                 var permisos = menuOption.GetAttribute<PermisoAttribute>().Permisos;
-                var allow = operation.Equals(eLogicalOperation.AND);
+                var allow = operation.Equals(eLogicalOperation.And);
                 foreach (var permiso in permisos)
                 {
-                    if (operation.Equals(eLogicalOperation.AND))
+                    if (operation.Equals(eLogicalOperation.And))
                     {
                         allow = allow && TMSettings.PermisosSettings.GetPermisoValue(permiso.GetAttribute<KeySettingsAttribute>().Key);
                     }

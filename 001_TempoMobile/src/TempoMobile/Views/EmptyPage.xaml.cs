@@ -1,8 +1,6 @@
 using FenveRix.Extensions;
 using FenveRix.Views;
-using TempoMobile.Resources;
 using TempoMobile.Views.Cells;
-using TempoMobile.Views.Templates;
 using Xamarin.Forms;
 
 namespace TempoMobile.Views

@@ -1,5 +1,4 @@
 using FenveRix.Extensions;
-using FenveRix.Models;
 using FenveRix.Views;
 using TempoMobile.Controls;
 using TempoMobile.Core;

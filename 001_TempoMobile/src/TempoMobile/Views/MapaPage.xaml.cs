@@ -1,7 +1,6 @@
 using System;
 using FenveRix.Controls;
 using FenveRix.Extensions;
-using FenveRix.Services.Interfaces;
 using FenveRix.Views;
 using TempoMobile.Core;
 using TempoMobile.Styles;

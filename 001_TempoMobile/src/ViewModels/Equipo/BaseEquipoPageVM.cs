@@ -10,7 +10,8 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
+using TempoMobile.Core;
 using TempoMobile.Core.WebApiHelpers;
 using TempoMobile.Enumerations;
 using TempoMobile.Models.Equipo;
@@ -20,7 +21,6 @@ using FenveRix.Helpers;
 using Xamarin.Forms;
 using Acr.UserDialogs;
 using System.Net;
-using FenveRix.Navigator.Abstractions;
 
 namespace TempoMobile.ViewModels.EquipoBloc
 {

@@ -2,8 +2,11 @@ using AutoMapper;
 using System;
 using System.Threading.Tasks;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
+using TempoMobile.Core;
 using TempoMobile.Models.Equipo;
+using Persona = TempoMobile.Models.Equipo.Persona;
+using PersonaDetalle = TempoMobile.Models.Equipo.PersonaDetalle;
 using TempoMobile.WebClient.PCL.Models;
 
 namespace TempoMobile.ViewModels.EquipoBloc

@@ -125,5 +125,39 @@ namespace TempoMobile.Core.Enumerations
 
 		 [KeySettings("DESCONFIRMAR_TODOS")]
         DesconfirmarTodos=6010,
+
+        // Nombres del menú (MenuStrategy): mismos ids que los permisos que envía el servidor
+        [KeySettings("NO_REQUERIDO")]
+        None = PermisoNoRequerido,
+        [KeySettings("MARCAJE_SISTEMA")]
+        MarcajesView = MarcajeSistema,
+        [KeySettings("MARCAJE_SISTEMA")]
+        MarcajeView = MarcajeSistema,
+        [KeySettings("REGISTRO_JORNADA")]
+        MarcajesViewHistorialMenu = RegistroDeJornada,
+        [KeySettings("REGISTRO_JORNADA")]
+        MarcajeSoloHistorial = RegistroDeJornada,
+        [KeySettings("AGENDA")]
+        AgendaTM = Agenda,
+        [KeySettings("SOLICITAR_ANOTACION_INCIDENCIA")]
+        ConsultaSolicitudesTM = SolicitarAnotacionIncidencia,
+        [KeySettings("SOLICITAR_ANOTACION_INCIDENCIA_POR_HORAS")]
+        RegistroSolicitudesTM = SolicitarAnotacionIncidenciaPorHoras,
+        [KeySettings("CONSULTA_VALIDACIONES")]
+        ConsultaValidacionesTM = ConsultaValidaciones,
+        [KeySettings("CONSULTA_VARIABLES")]
+        ConsultaVariablesTM = ConsultaVariables,
+        [KeySettings("VALIDAR")]
+        ValidacionTM = Validar,
+        [KeySettings("EQUIPO")]
+        ComponentesTM = Equipo,
+        [KeySettings("BLOC_VER_PRESENTES_AUSENTES")]
+        BlockFull = VerPresenteAusente,
+        [KeySettings("BLOC")]
+        BlockTable = Bloc,
+        [KeySettings("PERSONAS_PRESENTES")]
+        PersonasPresentesTM = PersonasPresentes,
+        [KeySettings("CONFIGURACION")]
+        ConfiguracionMovilTM = Configuracion,
     }
 }

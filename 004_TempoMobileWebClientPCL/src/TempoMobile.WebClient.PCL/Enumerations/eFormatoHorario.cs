@@ -8,6 +8,9 @@ namespace TempoMobile.WebClient.PCL.Enumerations
 		Jornada = 3,
 		NumeroDecimal = 4,
 		Eventos = 5,
+		HorasMinutos2Dig_FormatoDecimal_hhdmm_HoraCompleta = 6,
+		DecimalHorasMinutos_hhmm_HoraCompleta = 7,
+		HorasMinutos2Dig_FormatoDecimalConMilesimas_hhdmmm_HoraCompleta = 8,
 
 	}
 }

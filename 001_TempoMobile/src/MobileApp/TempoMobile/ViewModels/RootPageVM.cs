@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Autofac;
 using FenveRix.Bootstrapping;
-using FenveRix.Exceptions;
 using FenveRix.Factory;
 using FenveRix.ViewModels;
 using TempoMobile.Core;
@@ -11,7 +10,7 @@ using TempoMobile.Core.Enumerations;
 using TempoMobile.Core.Helpers;
 using TempoMobile.Core.NotificationCenter;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.WebApiHelpers;
 using TempoMobile.Models;
 using TempoMobile.Strategies;
@@ -149,7 +148,7 @@ namespace TempoMobile.ViewModels
             {
                 await _accountService.LogoutAsync();
 
-                if (ConfiguracionSettings.TIPO_INICIO_SESION == (int)eInicioSesion.EXTERNAL_IDP)
+                if (ConfiguracionSettings.TIPO_INICIO_SESION == (int)TempoMobile.Core.Enumerations.ModoAutenticacion.OpenID)
                 {
                     var tokenStore = Bootstrapper.Container.Resolve<ITokenStore>();
                     var token = tokenStore.GetToken();
@@ -221,7 +220,7 @@ namespace TempoMobile.ViewModels
         {
             FlyoutPage flyout = Application.Current.MainPage as FlyoutPage;
             Page page = flyout != null ? flyout.Detail : Application.Current.MainPage;
-            Page currentPage = (page as IPageContainer<Page>)?.CurrentPage ?? page;
+            Page currentPage = (page as NavigationPage)?.CurrentPage ?? page;
             if (currentPage?.BindingContext is TMBaseViewModel context)
             {
                 context.ClearEvents();

@@ -5,7 +5,7 @@ using FenveRix.Bootstrapping;
 using Acr.UserDialogs;
 using TempoMobile.Core.Models;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.ViewModels.Base;
 using TempoMobile.Views;
 

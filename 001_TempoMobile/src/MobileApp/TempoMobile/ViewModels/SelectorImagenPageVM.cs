@@ -5,7 +5,7 @@ using FenveRix.Bootstrapping;
 using FenveRix.Helpers;
 using Plugin.Media.Abstractions;
 using TempoMobile.Core.PickPhoto;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.ViewModels.Base;
 using Xamarin.Forms;
 
@@ -134,10 +134,10 @@ namespace TempoMobile.ViewModels
 
             if (result.Equals(camaraButton) || result.Equals(galeriaButton))
             {
-                PickPhotoType type = PickPhotoType.CAMERA;
+                PickPhotoType type = PickPhotoType.Camara;
                 if (result.Equals(galeriaButton))
                 {
-                    type = PickPhotoType.IMAGE_GALLERY;
+                    type = PickPhotoType.Galeria;
                 }
                 var file = await _pickPhotoStrategy.GetMediaFile(type, Plugin.Media.Abstractions.CameraDevice.Rear);
                 if (file != null)

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
+using Autofac;
 using FenveRix.Bootstrapping;
 using FenveRix.Behaviors;
 using Xamarin.Forms;
 using TempoMobile.WebClient.PCL.Models;
 using TempoMobile.WebClient.PCL.Enumerations;
 using TempoMobile.Models.Marcajes;
-using FenveRix.Models;
 
 namespace TempoMobile.ViewModels.Annotationes
 {
@@ -27,7 +27,7 @@ namespace TempoMobile.ViewModels.Annotationes
         public ItemGroupViewModel OpcionesEstadoSolicitud(IAnotacionDetalle anotacion, bool mostrarHistorico, Command historicoCommand, bool mostrarJustificado = true, bool isValidation = false)
         {
             var tipoAnotacion = (eTipoAnotacion)anotacion.TipoAnotacion;
-            var estado = anotacion.Aplicacion == eAplicacion.ETempo ? anotacion.Estado : EstadoAnotacionETempo.Aprobado.Id;
+            var estado = anotacion.Aplicacion == eAplicacion.eTempo ? anotacion.Estado : EstadoAnotacionETempo.Aprobado.Id;
             return _dictionary[tipoAnotacion].OpcionesEstadoSolicitud(estado, anotacion.Justificado, anotacion.Historico, mostrarHistorico, historicoCommand, mostrarJustificado, isValidation);
         }
 
@@ -35,11 +35,11 @@ namespace TempoMobile.ViewModels.Annotationes
         {
             if (marcaje == null) return null;
 
-            int? justificado = marcaje.IdEtempo != null || marcaje.Origen == eAplicacion.ETempo
+            int? justificado = marcaje.IdEtempo != null || marcaje.Origen == eAplicacion.eTempo
                                 ? marcaje.Justificado
-                                : (marcaje.Justificable == (int)eMarcajeJustificado.NoJustificable ? (int?)eMarcajeJustificado.Pendiente : null);
+                                : (marcaje.Justificable == (int)eEstadoJustificado.NoJustificable ? (int?)eEstadoJustificado.Pendiente : null);
 
-            return _dictionary[eTipoAnotacion.Marcaje].OpcionesEstadoSolicitud(marcaje.Estado, justificado, marcaje.Historico, mostrarHistorico, historicoCommand, mostrarJustificado);
+            return _dictionary[eTipoAnotacion.Movimiento].OpcionesEstadoSolicitud(marcaje.Estado, justificado, marcaje.Historico, mostrarHistorico, historicoCommand, mostrarJustificado);
         }
 
         static AnnotationDetailOptionsStrategy()
@@ -53,12 +53,12 @@ namespace TempoMobile.ViewModels.Annotationes
             var anotacionGrupoHorarioDetail = Bootstrapper.Container.Resolve<IAnnotationGrupoHorarioDetailOption>();
             var anotationMarcajesDetail = Bootstrapper.Container.Resolve<IAnnotationMarcajesDetailOption>();
 
-            _dictionary.Add(eTipoAnotacion.IncidenciaDiaria, anotacionIncidenciaDiariaDetail);
-            _dictionary.Add(eTipoAnotacion.IncidenciaHoraria, anotacionIncidenciaPorHorasDetail);
+            _dictionary.Add(eTipoAnotacion.Incidencia, anotacionIncidenciaDiariaDetail);
+            _dictionary.Add(eTipoAnotacion.IncidenciaPorHoras, anotacionIncidenciaPorHorasDetail);
             _dictionary.Add(eTipoAnotacion.Contador, anotacionContadorDetail);
             _dictionary.Add(eTipoAnotacion.Horario, anotacionHorarioDetail);
-            _dictionary.Add(eTipoAnotacion.GrupoHorario, anotacionGrupoHorarioDetail);
-            _dictionary.Add(eTipoAnotacion.Marcaje, anotationMarcajesDetail);
+            _dictionary.Add(eTipoAnotacion.GrupoHorarios, anotacionGrupoHorarioDetail);
+            _dictionary.Add(eTipoAnotacion.Movimiento, anotationMarcajesDetail);
         }
     }
 }

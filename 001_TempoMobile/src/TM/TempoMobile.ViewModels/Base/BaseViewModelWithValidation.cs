@@ -40,6 +40,15 @@ namespace TempoMobile.ViewModels.Base
 
         public BaseViewModelWithValidation(string titulo, bool requestBaseDataToServerOnNavigation) : this(titulo, requestBaseDataToServerOnNavigation, true) { }
 
+        /// <summary>
+        /// multipleSubmit: valida el modelo en cada cambio (con false, sólo al crearlo). Esta base no pide permisos del dispositivo: checkForDevicePermissions lo hace la página.
+        /// </summary>
+        public BaseViewModelWithValidation(bool multipleSubmit, bool checkForDevicePermissions, string titulo = null) : this(titulo, true)
+        {
+            if (!multipleSubmit)
+                base.ValidateModel = null;
+        }
+
         public BaseViewModelWithValidation(string titulo, bool requestBaseDataToServerOnNavigation, bool requestBaseDataToServerOnResume)
             : base(titulo, requestBaseDataToServerOnNavigation, requestBaseDataToServerOnResume)
         {

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
+using Autofac;
 using FenveRix.Bootstrapping;
-using FenveRix.Helpers.Interfaces;
-using FenveRix.Pages;
 using TempoMobile.Core;
 using TempoMobile.Core.Services;
 using TempoMobile.Core.WebApiHelpers;
@@ -60,6 +59,9 @@ namespace TempoMobile.ViewModels.Base
         /// </summary>
         private bool isLoadingData = false;
 
+        private readonly bool _showLoading = true;
+        private readonly bool _subscribeToLifeCycleEvents = true;
+
         public TMBaseViewModel()
             : this(null, true)
         {
@@ -88,6 +90,17 @@ namespace TempoMobile.ViewModels.Base
             : this(titulo, requestBaseDataToServerOnNavigation, true)
         {
 
+        }
+
+        /// <summary>
+        /// showLoading: muestra el aviso de carga mientras se solicitan los datos; updateContentBeforeAppearing: los solicita al aparecer la página;
+        /// subscribeToLifeCycleEvents: atiende la vuelta y la pausa de la aplicación. Esta base no tiene botón "más", comandos ni tachado: hasMasButton, loadCommands y showKnockout a false es lo que hace.
+        /// </summary>
+        public TMBaseViewModel(bool showLoading = true, bool hasMasButton = false, bool updateContentBeforeAppearing = true, bool subscribeToLifeCycleEvents = true, bool loadCommands = false, bool showKnockout = false)
+            : this(null, updateContentBeforeAppearing)
+        {
+            _showLoading = showLoading;
+            _subscribeToLifeCycleEvents = subscribeToLifeCycleEvents;
         }
 
         public TMBaseViewModel(string titulo, bool requestBaseDataToServerOnNavigation, bool requestBaseDataToServerOnResume)
@@ -120,6 +133,8 @@ namespace TempoMobile.ViewModels.Base
         {
             await base.OnAppearingAsync();
 
+            if (_subscribeToLifeCycleEvents)
+            {
             Lifecycle.Instance.OnResume -= HandleOnResume;
             Lifecycle.Instance.OnResume += HandleOnResume;
             
@@ -130,6 +145,7 @@ namespace TempoMobile.ViewModels.Base
             Lifecycle.Instance.OnPause += HandleOnPauseOpenID;
             Lifecycle.Instance.OnStop -= HandleOnPauseOpenID;
             Lifecycle.Instance.OnStop += HandleOnPauseOpenID;
+            }
 
             if (RequestBaseDataToServerOnNavigation)
                 await LoadBaseDataAsync();
@@ -143,7 +159,7 @@ namespace TempoMobile.ViewModels.Base
 
                 if (!SkipNextBaseDataUpdateOnResume)
                 {
-                    using (ShowLoading(TempoMobile.Core.TMSettings.Textos.CARGANDO_DATOS))
+                    using (_showLoading ? ShowLoading(TempoMobile.Core.TMSettings.Textos.CARGANDO_DATOS) : null)
                     {
 
                         if (await SolicitarPerfilAsync())
@@ -166,14 +182,14 @@ namespace TempoMobile.ViewModels.Base
 
         private void HandleOnResumeOpenID(object sender, EventArgs e)
         {
-            if (TempoMobile.Core.TMSettings.ConfiguracionSettings.TIPO_INICIO_SESION == (int)eTipoLoginSession.BribeRix)
+            if (TempoMobile.Core.TMSettings.ConfiguracionSettings.TIPO_INICIO_SESION == (int)TempoMobile.Core.Enumerations.ModoAutenticacion.OpenID)
             {
                 tokenStore.InitToken();
             }
         }
         private void HandleOnPauseOpenID(object sender, EventArgs e)
         {
-            if (TempoMobile.Core.TMSettings.ConfiguracionSettings.TIPO_INICIO_SESION == (int)eTipoLoginSession.BribeRix)
+            if (TempoMobile.Core.TMSettings.ConfiguracionSettings.TIPO_INICIO_SESION == (int)TempoMobile.Core.Enumerations.ModoAutenticacion.OpenID)
             {
                 tokenStore.CancelProcess();
             }

@@ -18,7 +18,7 @@ namespace TempoMobile.Views.Marcajes
                 Icon = "ic_toolbar_restart.png",
                 Text = Device.RuntimePlatform == "UWP" ? string.Empty : null
             };
-            restart.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.MarcajesOpcionesPageViewModel.ResetCommand));
+            restart.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.Marcajes.MarcajesOpcionesPageVM.ResetCommand));
             ToolbarItems.Add(restart);
 
             var mainTable = GetMainView();

@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using FenveRix.Converters;
 using FenveRix.Controls;
 using FenveRix.Extensions;
-using FenveRix.Resources;
 using FenveRix.Views;
 using System;
 using TempoMobile.Views.Cells;
@@ -23,16 +22,16 @@ namespace TempoMobile.Views.Marcajes
                 Parent = this,
                 Priority = 0
             };
-            tbMarcajeManual.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.MarcajesHistorialPageViewModel.NavigateToMarcajeManualCommand));
+            tbMarcajeManual.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.Marcajes.MarcajesHistorialViewModel.NavigateToMarcajeManualCommand));
             ToolbarItems.Add(tbMarcajeManual);
-            tbMarcajeManual.SetBinding(HideableToolbarItem.IsVisibleProperty, nameof(ViewModels.MarcajesHistorialPageViewModel.VisibleMarcajeManual));
+            tbMarcajeManual.SetBinding(HideableToolbarItem.IsVisibleProperty, nameof(ViewModels.Marcajes.MarcajesHistorialViewModel.VisibleMarcajeManual));
 
             _tbFilter = new ToolbarItem()
             {
                 Icon = "ic_toolbar_filter.png",
                 Priority = 1
             };
-            _tbFilter.SetBinding(ToolbarItem.CommandProperty, nameof(ViewModels.MarcajesHistorialPageViewModel.ShowDateFilterCommand));
+            _tbFilter.SetBinding(ToolbarItem.CommandProperty, nameof(ViewModels.Marcajes.MarcajesHistorialViewModel.ShowDateFilterCommand));
             ToolbarItems.Add(_tbFilter);
 
             var emptyFeed = SinMarcajesLayout();
@@ -146,9 +145,9 @@ namespace TempoMobile.Views.Marcajes
             if (Device.RuntimePlatform != "UWP")
                 _listview.GroupHeaderTemplate = new DataTemplate(typeof(GroupedEntryHeaderCell));
 
-            _listview.SetBinding(ItemsView<Cell>.ItemsSourceProperty, nameof(ViewModels.MarcajesHistorialPageViewModel.ListGroupedMarcajes));
-            _listview.SetBinding(PagedListView.LoadMoreCommandProperty, nameof(ViewModels.MarcajesHistorialPageViewModel.LoadMarcajesCommand));
-            _listview.SetBinding(PagedListView.IsUpdatingListProperty, nameof(ViewModels.MarcajesHistorialPageViewModel.UpdatingList));
+            _listview.SetBinding(ItemsView<Cell>.ItemsSourceProperty, nameof(ViewModels.Marcajes.MarcajesHistorialViewModel.ListGroupedMarcajes));
+            _listview.SetBinding(PagedListView.LoadMoreCommandProperty, nameof(ViewModels.Marcajes.MarcajesHistorialViewModel.LoadMarcajesCommand));
+            _listview.SetBinding(PagedListView.IsUpdatingListProperty, nameof(ViewModels.Marcajes.MarcajesHistorialViewModel.UpdatingList));
 
             return _listview;
         }
@@ -180,7 +179,7 @@ namespace TempoMobile.Views.Marcajes
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center
             };
-            info.SetBinding(Label.TextProperty, nameof(ViewModels.MarcajesHistorialPageViewModel.SinMarcajesText));
+            info.SetBinding(Label.TextProperty, nameof(ViewModels.Marcajes.MarcajesHistorialViewModel.SinMarcajesText));
 
             var containerEntradaSalida = new StackLayout
             {

@@ -68,8 +68,8 @@ namespace TempoMobile.Views.Marcajes
                     File = "entrarfichar.png"
                 }
             };
-            ficharEntrada.SetBinding(SMButton.TextProperty, nameof(ViewModels.MarcajeManualPageViewModel.EntradaText));
-            ficharEntrada.SetBinding(SMButton.CommandProperty, nameof(ViewModels.MarcajeManualPageViewModel.InCommand));
+            ficharEntrada.SetBinding(SMButton.TextProperty, nameof(ViewModels.Marcajes.MarcajesManualVM.EntradaText));
+            ficharEntrada.SetBinding(SMButton.CommandProperty, nameof(ViewModels.Marcajes.MarcajesManualVM.InCommand));
 
             var outButtonTheme = GetStyleOutButton();
             var ficharSalida = new SMButton
@@ -84,9 +84,9 @@ namespace TempoMobile.Views.Marcajes
                     File = "salirfichar.png"
                 },
             };
-            ficharSalida.SetBinding(SMButton.TextProperty, nameof(ViewModels.MarcajeManualPageViewModel.SalidaText));
-            ficharSalida.SetBinding(SMButton.CommandProperty, nameof(ViewModels.MarcajeManualPageViewModel.OutCommand));
-            ficharSalida.SetBinding(IsEnabledProperty, nameof(ViewModels.MarcajeManualPageViewModel.EnabledSalida));
+            ficharSalida.SetBinding(SMButton.TextProperty, nameof(ViewModels.Marcajes.MarcajesManualVM.SalidaText));
+            ficharSalida.SetBinding(SMButton.CommandProperty, nameof(ViewModels.Marcajes.MarcajesManualVM.OutCommand));
+            ficharSalida.SetBinding(IsEnabledProperty, nameof(ViewModels.Marcajes.MarcajesManualVM.EnabledSalida));
 
             var grid = GetEntryInfoGridLayout().AddChildren(ficharEntrada, 0, 1, 0, 1).AddChildren(ficharSalida, 1, 2, 0, 1);
             var stackEntry = new StackLayout

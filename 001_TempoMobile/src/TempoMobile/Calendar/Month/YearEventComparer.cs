@@ -8,16 +8,16 @@ namespace TempoMobile.Calendar.Month
     {
         public int Compare(DayEventModel x, DayEventModel y)
         {
-            if (x.Type == eEventType.Annotation && y.Type == eEventType.Marcaje)
+            if (x.Type == eEventType.FullDay && y.Type == eEventType.HourRange)
                 return 1;
 
-            if(x.Type == eEventType.Marcaje && y.Type == eEventType.Annotation)
+            if(x.Type == eEventType.HourRange && y.Type == eEventType.FullDay)
                 return -1;
 
-            if (x.Type == eEventType.Annotation && x.EventConceptCI == y.EventConceptCI)
+            if (x.Type == eEventType.FullDay && x.EventConceptCI == y.EventConceptCI)
                 return 0;
 
-            if (x.Type == eEventType.Annotation && x.EventConceptCI != y.EventConceptCI)
+            if (x.Type == eEventType.FullDay && x.EventConceptCI != y.EventConceptCI)
             {
                 // Comparar por prioridad anotacion
                 if (x.Priority.PrioridadAnotacion != y.Priority.PrioridadAnotacion)
@@ -50,7 +50,7 @@ namespace TempoMobile.Calendar.Month
                 return 0;
             }
 
-            if (x.Type == eEventType.Marcaje)
+            if (x.Type == eEventType.HourRange)
             {
                 // Comparar por horario (hora)
                 int total_minutes_x = x.InitialHour + x.OffsetInicio * 24 * 60;

@@ -14,7 +14,7 @@ namespace TempoMobile.Helpers
         {
             string strDevolver = string.Empty;
 
-            if (formato == eFormatoHorario.HorasMinutos2Dig_HHmm)
+            if (formato == eFormatoHorario.HorasMinuto)
             {
                 //horas / minutos 2 dígitos ==> HORAS:MINUTOS (Ej: 1:30)
 
@@ -25,11 +25,11 @@ namespace TempoMobile.Helpers
                     strDevolver = "-" + strDevolver;
                 }
             }
-            else if (formato == eFormatoHorario.HorasMinutos2Dig_FormatoDecimal_hhdmm)
+            else if (formato == eFormatoHorario.HorasDecimal)
             {
                 //horas / minutos 2 dígitos ==> HORAS.MINUTOS (Ej: 1.50)
 
-                strDevolver = Convert.ToString(valor / 60) + "." + Convert.ToString((Math.Round(Math.Round(Math.Round((double)((Math.Abs(valor) % 60) * 10.0 / 6.0), 2), 1))).PadLeft(2, '0'));
+                strDevolver = Convert.ToString(valor / 60) + "." + Convert.ToString((Math.Round(Math.Round(Math.Round((double)((Math.Abs(valor) % 60) * 10.0 / 6.0), 2), 1)))).PadLeft(2, '0');
 
                 if (valor < 0 && (valor / 60) == 0)
                 {

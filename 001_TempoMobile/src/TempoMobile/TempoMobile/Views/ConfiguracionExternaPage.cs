@@ -1,10 +1,8 @@
 using FenveRix.Controls;
 using FenveRix.Views;
 using TempoMobile.Core;
-using TempoMobile.Resources;
 using TempoMobile.Styles;
 using TempoMobile.Views.Cells;
-using WebApiClient.Models;
 using Xamarin.Forms;
 
 namespace TempoMobile.Views
@@ -66,7 +64,7 @@ namespace TempoMobile.Views
             {
                 var saveToolbarItem = new ToolbarItem();
                 saveToolbarItem.Text = TMSettings.Textos.GUARDAR;
-                saveToolbarItem.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.ConfiguracionViewModel.SaveCommand));
+                saveToolbarItem.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.ConfiguracionExternaPageVM.SaveCommand));
 
                 if (Device.RuntimePlatform == Device.UWP)
                 {
@@ -98,14 +96,14 @@ namespace TempoMobile.Views
                 Keyboard = Keyboard.Url,
                 LabelColor = FenveRix.Extensions.ColorExtensions.TextColor()
             };
-            serverInput.SetBinding(EntryCell.TextProperty, nameof(ViewModels.ConfiguracionViewModel.WebApiServer), BindingMode.TwoWay);
+            serverInput.SetBinding(EntryCell.TextProperty, nameof(ViewModels.ConfiguracionExternaPageVM.WebApiServer), BindingMode.TwoWay);
 
             var activaLogs = new SMLinearTextAndSwitchCell
             {
                 MainLabel = TMSettings.Textos.HABILITAR_ENVIO_LOGS
             };
-            activaLogs.SetBinding(SMLinearTextAndSwitchCell.IsToggledProperty, nameof(ViewModels.ConfiguracionViewModel.EnvioLogsHabilitado), BindingMode.TwoWay);
-            activaLogs.SetBinding(SMLinearTextAndSwitchCell.IsToggledChangedCommandProperty, nameof(ViewModels.ConfiguracionViewModel.HabilitarEnvioLogsChangedCommand));
+            activaLogs.SetBinding(SMLinearTextAndSwitchCell.IsToggledProperty, nameof(ViewModels.ConfiguracionExternaPageVM.EnvioLogsHabilitado), BindingMode.TwoWay);
+            activaLogs.SetBinding(SMLinearTextAndSwitchCell.IsToggledChangedCommandProperty, nameof(ViewModels.ConfiguracionExternaPageVM.HabilitarEnvioLogsChangedCommand));
 
 
             configSection.Add(serverInput);
@@ -122,7 +120,7 @@ namespace TempoMobile.Views
             {
                 Text = TMSettings.Textos.REINICIAR_VALORES
             };
-            resetValuesCell.SetBinding(TextCell.CommandProperty, nameof(ViewModels.ConfiguracionViewModel.ResetValuesCommand), BindingMode.TwoWay);
+            resetValuesCell.SetBinding(TextCell.CommandProperty, nameof(ViewModels.ConfiguracionExternaPageVM.ResetValuesCommand), BindingMode.TwoWay);
             resetValuesCell.TextColor = FenveRix.Extensions.ColorExtensions.TextColorGrayDarker();
             optionsSection.Add(resetValuesCell);
             if (Device.RuntimePlatform == Device.UWP)
@@ -131,7 +129,7 @@ namespace TempoMobile.Views
                 {
                     Text = TMSettings.Textos.GUARDAR
                 };
-                saveTextCell.SetBinding(TextCell.CommandProperty, nameof(ViewModels.ConfiguracionViewModel.SaveCommand), BindingMode.TwoWay);
+                saveTextCell.SetBinding(TextCell.CommandProperty, nameof(ViewModels.ConfiguracionExternaPageVM.SaveCommand), BindingMode.TwoWay);
                 optionsSection.Add(saveTextCell);
             }
            
@@ -147,14 +145,14 @@ namespace TempoMobile.Views
             {
                 MainLabel = TMSettings.Textos.VERSION_APP
             };
-            appVersionCell.SetBinding(SMLinearTextCell.SecondaryLabelProperty, nameof(ViewModels.ConfiguracionViewModel.AppVersion));
+            appVersionCell.SetBinding(SMLinearTextCell.SecondaryLabelProperty, nameof(ViewModels.ConfiguracionExternaPageVM.AppVersion));
             appVersionCell.HideDisclosure();
 
             var serverVersionCell = new SMLinearTextCell
             {
                 MainLabel = TMSettings.Textos.VERSION_SERVIDOR
             };
-            serverVersionCell.SetBinding(SMLinearTextCell.SecondaryLabelProperty, nameof(ViewModels.ConfiguracionViewModel.ServerVersion));
+            serverVersionCell.SetBinding(SMLinearTextCell.SecondaryLabelProperty, nameof(ViewModels.ConfiguracionExternaPageVM.ServerVersion));
             serverVersionCell.HideDisclosure();
 
             optionsSection.Add(appVersionCell);

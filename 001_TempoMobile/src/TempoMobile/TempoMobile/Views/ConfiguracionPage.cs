@@ -2,9 +2,7 @@ using FenveRix.Controls;
 using FenveRix.Extensions;
 using FenveRix.Views;
 using TempoMobile.Core;
-using TempoMobile.Resources;
 using TempoMobile.Views.Cells;
-using WebApiClient.Models;
 using Xamarin.Forms;
 
 namespace TempoMobile.Views
@@ -28,7 +26,7 @@ namespace TempoMobile.Views
             {
                 var saveToolbarItem = new ToolbarItem();
                 saveToolbarItem.Text = TMSettings.Textos.GUARDAR;
-                saveToolbarItem.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.ConfiguracionViewModel.SaveCommand));
+                saveToolbarItem.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.ConfiguracionPageVM.SaveCommand));
                 this.ToolbarItems.Add(saveToolbarItem);
             }
 
@@ -52,16 +50,16 @@ namespace TempoMobile.Views
             {
                 MainLabel = TMSettings.Textos.DISPOSITIVO_COMPARTIDO
             };
-            onSharedDeviceSwitch.SetBinding(SMLinearTextAndSwitchCell.IsToggledProperty, nameof(ViewModels.ConfiguracionViewModel.IsSharedDevice), BindingMode.TwoWay);
-            onSharedDeviceSwitch.SetBinding(SMLinearTextAndSwitchCell.IsToggledChangedCommandProperty, nameof(ViewModels.ConfiguracionViewModel.IsSharedDeviceChangedCommand));
+            onSharedDeviceSwitch.SetBinding(SMLinearTextAndSwitchCell.IsToggledProperty, nameof(ViewModels.ConfiguracionPageVM.IsSharedDevice), BindingMode.TwoWay);
+            onSharedDeviceSwitch.SetBinding(SMLinearTextAndSwitchCell.IsToggledChangedCommandProperty, nameof(ViewModels.ConfiguracionPageVM.IsSharedDeviceChangedCommand));
 
             var timePickerCell = new SMTimePickerCell
             {
                 Text = TMSettings.Textos.TIEMPO_DE_ESPERA,
                 Mode = TimePickerMode.LinearHorizontal
             };
-            timePickerCell.SetBinding(SMTimePickerCell.TimeProperty, nameof(ViewModels.ConfiguracionViewModel.Time), BindingMode.TwoWay);
-            timePickerCell.SetBinding(SMTimePickerCell.TimePickerEnableProperty, nameof(ViewModels.ConfiguracionViewModel.IsSharedDevice), BindingMode.TwoWay);
+            timePickerCell.SetBinding(SMTimePickerCell.TimeProperty, nameof(ViewModels.ConfiguracionPageVM.Time), BindingMode.TwoWay);
+            timePickerCell.SetBinding(SMTimePickerCell.TimePickerEnableProperty, nameof(ViewModels.ConfiguracionPageVM.IsSharedDevice), BindingMode.TwoWay);
 
             configSection.Add(onSharedDeviceSwitch);
             configSection.Add(timePickerCell);
@@ -79,7 +77,7 @@ namespace TempoMobile.Views
                 {
                     Text = TMSettings.Textos.GUARDAR
                 };
-                saveTextCell.SetBinding(TextCell.CommandProperty, nameof(ViewModels.ConfiguracionViewModel.SaveCommand), BindingMode.TwoWay);
+                saveTextCell.SetBinding(TextCell.CommandProperty, nameof(ViewModels.ConfiguracionPageVM.SaveCommand), BindingMode.TwoWay);
 
                 optionsSection.Add(saveTextCell);
 

@@ -9,7 +9,7 @@ namespace TempoMobile.ViewModels.Anotaciones
     using AutoMapper;
     using Core.Models.Calendar.Month;
     using Core.Services.Interfaces;
-    using Core.TMSettings;
+    using static Core.TMSettings;
     using Core.WebApiHelpers;
     using FenveRix;
     using FenveRix.Controls;

@@ -12,7 +12,6 @@ namespace TempoMobile.ViewModels.Anotaciones
     using System.Linq;
     using System.Threading.Tasks;
     using System.Windows.Input;
-    using TempoMobile.Behaviors;
     using TempoMobile.Core;
     using TempoMobile.Core.CrashReporting;
     using TempoMobile.Core.Models;
@@ -23,6 +22,7 @@ namespace TempoMobile.ViewModels.Anotaciones
     using TempoMobile.Views.Cells;
     using TempoMobile.WebClient.PCL.Enumerations;
     using TempoMobile.WebClient.PCL.Models;
+    using Incidencia = TempoMobile.Core.Models.Incidencia;
 
     public class RequestAnnotationPageVM : BaseViewModelWithValidation
     {

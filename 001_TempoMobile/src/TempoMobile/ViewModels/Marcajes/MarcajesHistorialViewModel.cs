@@ -303,7 +303,7 @@ namespace TempoMobile.ViewModels.Marcajes
             {
                 MarcajeModel model = (MarcajeModel)obj;
 
-                if (model.TipoCeldaMarcaje == TipoCeldaMarcaje.Tarde)
+                if (model.TipoCeldaMarcaje == eTipoCeldaMarcaje.Normal)
                 {
                     // si es marcaje editable, lanzamos la edición de dicho marcaje
                     await Navigator.PushAsync<MarcajesEdicionViewModel>(vm => vm.InitParameters(model));

@@ -15,7 +15,7 @@ using TempoMobile.Core.CrashReporting;
 using TempoMobile.Core.Helpers;
 using TempoMobile.Core.Models;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.WebApiHelpers;
 using TempoMobile.Models;
 using TempoMobile.ViewModels.Base;
@@ -23,6 +23,8 @@ using TempoMobile.WebClient.PCL.Models;
 using TempoMobile.Views;
 using TempoMobile.Views.Cells;
 using Xamarin.Forms;
+using Incidencia = TempoMobile.Core.Models.Incidencia;
+using Tarea = TempoMobile.Core.Models.Tarea;
 
 namespace TempoMobile.ViewModels.Marcajes
 {

@@ -26,6 +26,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using static TempoMobile.Core.TMSettings;
 using GeolocationError = Plugin.Geolocator.Abstractions.GeolocationError;
+using Tarea = TempoMobile.Core.Models.Tarea;
 
 namespace TempoMobile.ViewModels.Marcajes
 {
@@ -825,7 +826,7 @@ namespace TempoMobile.ViewModels.Marcajes
             if (obj is MarcajeModel)
             {
                 var model = (MarcajeModel)obj;
-                if (model.TipoCeldaMarcaje == TipoCeldaMarcaje.Marcaje)
+                if (model.TipoCeldaMarcaje == eTipoCeldaMarcaje.Normal)
                 {
                     await Navigator.PushAsync<MarcajesEdicionViewModel>(vm => { vm.InitParameters(model); });
                 }

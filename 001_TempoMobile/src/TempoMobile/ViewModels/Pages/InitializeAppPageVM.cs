@@ -7,7 +7,6 @@ using TempoMobile.Core;
 using TempoMobile.Core.Helpers;
 using TempoMobile.Core.Services.Interfaces;
 using TempoMobile.Core.WebApiHelpers;
-using TempoMobile.Extensions;
 using TempoMobile.WebClient.PCL;
 using TempoMobile.WebClient.PCL.Features;
 using TempoMobile.WebClient.PCL.Features.Helpers;
@@ -27,10 +26,10 @@ namespace TempoMobile.ViewModels
 
         public InitializeAppPageVM()
         {
-            _webApiClient = Bootstrapping.Bootstrapper.Container.Resolve<IWebApiClient>();
-            _configuracionService = Bootstrapping.Bootstrapper.Container.Resolve<IConfiguracionService>();
-            _webClientCaller = Bootstrapping.Bootstrapper.Container.Resolve<IWebClientCaller>();
-            _configService = Bootstrapping.Bootstrapper.Container.Resolve<IConfigService>();
+            _webApiClient = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IWebApiClient>();
+            _configuracionService = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IConfiguracionService>();
+            _webClientCaller = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IWebClientCaller>();
+            _configService = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IConfigService>();
         }
 
         protected override async Task OnStart()
@@ -74,9 +73,9 @@ namespace TempoMobile.ViewModels
 
             if (TMSettings.UsuarioSettings.AUTENTICADO && available && !settedExpirationTime)
             {
-                if (TMSettings.ConfiguracionSettings.TIPO_INICIO_SESION == (short)WebClient.PCL.Models.TipoInicioSesion.ClientId)
+                if (TMSettings.ConfiguracionSettings.TIPO_INICIO_SESION == (short)Core.Enumerations.ModoAutenticacion.OpenID)
                 {
-                    Bootstrapping.Bootstrapper.Container.Resolve<ITokenStore>().InitToken();  // asi nos evitamos que el usuario tenga que volver a ingresar sus credenciales
+                    FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<ITokenStore>().InitToken();  // asi nos evitamos que el usuario tenga que volver a ingresar sus credenciales
                 }
                 ((TempoMobileApp)AppInitializer.Instance.Application).SetMainPage();
             }

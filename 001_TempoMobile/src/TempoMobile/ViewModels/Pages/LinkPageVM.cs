@@ -40,7 +40,7 @@ namespace TempoMobile.ViewModels
             _configuracionService = Bootstrapper.Container.Resolve<IConfiguracionService>();
             _recursosService = Bootstrapper.Container.Resolve<IRecursosService>();
             _webClientCaller = Bootstrapper.Container.Resolve<IWebClientCaller>();
-            _accountService = Bootstrapping.Bootstrapper.Container.Resolve<IAccountService>();
+            _accountService = FenveRix.Bootstrapping.Bootstrapper.Container.Resolve<IAccountService>();
             _imageHelper = Bootstrapper.Container.Resolve<IImageHelper>();
         }
 

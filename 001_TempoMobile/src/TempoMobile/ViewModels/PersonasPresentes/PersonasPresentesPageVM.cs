@@ -26,6 +26,8 @@ using TempoMobile.WebClient.PCL.Models;
 using Xamarin.Forms;
 using ListExtensions = FenveRix.Extensions.ListExtensions;
 using System.Runtime.CompilerServices;
+using PersonaPresente = TempoMobile.Models.PersonasPresentes.PersonaPresente;
+using PuntoReunion = TempoMobile.Models.PersonasPresentes.PuntoReunion;
 
 namespace TempoMobile.ViewModels.PersonasPresentes
 {

@@ -1,12 +1,10 @@
 using Xamarin.Forms;
 
-using FenveRix.Grid;
 using FenveRix.Views;
 using FenveRix.Controls;
 
 using TempoMobile.Controls;
 using TempoMobile.Services;
-using FenveRix.Application;
 
 namespace TempoMobile.Views.Anotaciones
 {

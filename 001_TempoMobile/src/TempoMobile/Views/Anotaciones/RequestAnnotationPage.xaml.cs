@@ -8,7 +8,6 @@ using FenveRix.Views;
 
 using TempoMobile.Controls;
 using TempoMobile.Views.Cells;
-using FenveRix.Application;
 using FenveRix.Behaviors;
 
 namespace TempoMobile.Views.Anotaciones

@@ -29,11 +29,11 @@ namespace TempoMobile.Views.Anotaciones
             this.SetBinding(ExtendedTabbedPage.CurrentPageChangedCommandProperty, "CurrentPageChangedCommand");
 
             //Creacion del las vistas de listas de anotaciones
-            ValidationsListView vluValidaciones = new ValidationsListView("Annotations", "SinAnotaciones", "validacion", nameof(ValidationsViewModel.IsActiveTodas),  nameof(ValidationsViewModel.Total), true, true);
-            ValidationsListView vluPendientes = new ValidationsListView("AnnotationsPendientes", "SinAnotaciones", "validacion", nameof(ValidationsViewModel.IsActivePendientes),  nameof(ValidationsViewModel.Total), true, true);
-            ValidationsListView vluAprobadas = new ValidationsListView("AnnotationsAprobadas", "SinAnotaciones", "validacion", nameof(ValidationsViewModel.IsActiveAprobadas),  nameof(ValidationsViewModel.Total), true, false);
-            ValidationsListView vluDenegadas = new ValidationsListView("AnnotationsDenegadas", "SinAnotaciones", "validacion", nameof(ValidationsViewModel.IsActiveDenegadas),  nameof(ValidationsViewModel.Total), true, false);
-            ValidationsListView vluEliminadas = new ValidationsListView("AnnotationsEliminadas", "SinAnotaciones", "validacion", nameof(ValidationsViewModel.IsActiveEliminadas),  nameof(ValidationsViewModel.Total), true, false);
+            ValidationsListView vluValidaciones = new ValidationsListView("Annotations", "SinAnotaciones", "validacion", nameof(ViewModels.Anotaciones.ValidationsPageVM.IsActiveTodas),  nameof(ViewModels.Anotaciones.ValidationsPageVM.Total), true, true);
+            ValidationsListView vluPendientes = new ValidationsListView("AnnotationsPendientes", "SinAnotaciones", "validacion", nameof(ViewModels.Anotaciones.ValidationsPageVM.IsActivePendientes),  nameof(ViewModels.Anotaciones.ValidationsPageVM.Total), true, true);
+            ValidationsListView vluAprobadas = new ValidationsListView("AnnotationsAprobadas", "SinAnotaciones", "validacion", nameof(ViewModels.Anotaciones.ValidationsPageVM.IsActiveAprobadas),  nameof(ViewModels.Anotaciones.ValidationsPageVM.Total), true, false);
+            ValidationsListView vluDenegadas = new ValidationsListView("AnnotationsDenegadas", "SinAnotaciones", "validacion", nameof(ViewModels.Anotaciones.ValidationsPageVM.IsActiveDenegadas),  nameof(ViewModels.Anotaciones.ValidationsPageVM.Total), true, false);
+            ValidationsListView vluEliminadas = new ValidationsListView("AnnotationsEliminadas", "SinAnotaciones", "validacion", nameof(ViewModels.Anotaciones.ValidationsPageVM.IsActiveEliminadas),  nameof(ViewModels.Anotaciones.ValidationsPageVM.Total), true, false);
 
             ContentPage cngPendientes = new ContentPage() { Icon = "ic_tab_pendientes.png", Content = new Grid() { VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { vluPendientes } } };
             cngPendientes.SetBinding(Page.TitleProperty, "PendientesTabLabel");

@@ -17,14 +17,14 @@ namespace TempoMobile.Views.Base
                     Icon = "ic_toolbar_delete.png",
                     Text = Device.RuntimePlatform == Device.UWP ? string.Empty : null
                 };
-                resetToolbarItem.SetBinding(ToolbarItem.CommandProperty, nameof(ViewModel.ResetCommand));
+                resetToolbarItem.SetBinding(ToolbarItem.CommandProperty, nameof(ViewModels.Base.BaseSearchListVM<object>.ResetCommand));
                 ToolbarItems.Add(resetToolbarItem);
             }
 
             _searchListView = new TMSearchListView<T>(strategy, searchPropertyName);
-            _searchListView.SetBinding(TMSearchListView<T>.SearchPlaceHolderProperty, nameof(ViewModel.SearchPlaceHolder));
-            _searchListView.SetBinding(ItemsView<Cell>.ItemsSourceProperty, nameof(ViewModel.Items));
-            _searchListView.SetBinding(ListView.SelectedItemProperty, nameof(ViewModel.SelectedItem), BindingMode.TwoWay);
+            _searchListView.SetBinding(TMSearchListView<T>.SearchPlaceHolderProperty, nameof(ViewModels.Base.BaseSearchListVM<object>.SearchPlaceHolder));
+            _searchListView.SetBinding(ItemsView<Cell>.ItemsSourceProperty, nameof(ViewModels.Base.BaseSearchListVM<object>.Items));
+            _searchListView.SetBinding(ListView.SelectedItemProperty, nameof(ViewModels.Base.BaseSearchListVM<object>.SelectedItem), BindingMode.TwoWay);
             _searchListView.ItemTemplate = GetDataTemplate();
 
             _searchListView.ItemSelected += (sender, e) =>

@@ -4,11 +4,9 @@ using System.Reflection;
 using TempoMobile.Core;
 using FenveRix.Controls;
 using FenveRix.Extensions;
-using FenveRix.Rendering;
 
 using Xamarin.Essentials;
 
-using TempoMobile.Rendering;
 using FenveRix.Converters;
 
 namespace TempoMobile.Views.Base

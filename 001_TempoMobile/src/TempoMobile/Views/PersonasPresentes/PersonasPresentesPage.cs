@@ -4,7 +4,6 @@ using TempoMobile.Models;
 using TempoMobile.ViewModels.PersonasPresentes;
 using TempoMobile.Styles;
 using TempoMobile.Controls;
-using TempoMobile.Messages.PersonasPresentes;
 using FenveRix.Messaging;
 using FenveRix.Extensions;
 using TempoMobile.Core;

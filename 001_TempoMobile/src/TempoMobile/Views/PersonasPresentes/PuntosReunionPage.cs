@@ -5,7 +5,6 @@ using TempoMobile.ViewModels.PersonasPresentes;
 using TempoMobile.Views.PersonasPresentes.Cells;
 using Xamarin.Forms;
 using FenveRix.Controls;
-using TempoMobile.Messages.PersonasPresentes;
 using FenveRix.Extensions;
 using FenveRix.Views;
 using TempoMobile.Core;

@@ -10,9 +10,9 @@ namespace TempoMobile.Views
         public ChangePasswordPage()
         {
             var saveToolbarItem = new ToolbarItem();
-            saveToolbarItem.SetBinding(MenuItem.TextProperty, nameof(ViewModels.ChangePasswordViewModel.SaveLabel));
+            saveToolbarItem.SetBinding(MenuItem.TextProperty, nameof(ViewModels.ChangePasswordPageVM.SaveLabel));
             saveToolbarItem.Icon = "ic_toolbar_save.png";
-            saveToolbarItem.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.ChangePasswordViewModel.SaveCommand));
+            saveToolbarItem.SetBinding(MenuItem.CommandProperty, nameof(ViewModels.ChangePasswordPageVM.SaveCommand));
 
             this.ToolbarItems.Add(saveToolbarItem);
 
@@ -22,7 +22,7 @@ namespace TempoMobile.Views
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
             };
-            newPasswordLabel.SetBinding(Label.TextProperty, nameof(ViewModels.ChangePasswordViewModel.LabelNewPassword));
+            newPasswordLabel.SetBinding(Label.TextProperty, nameof(ViewModels.ChangePasswordPageVM.LabelNewPassword));
 
             var newPasswordEntry = new SMEntry()
             {
@@ -33,8 +33,8 @@ namespace TempoMobile.Views
                 PlaceholderTextColor = Color.Gray.Lighter(),
                 IsPassword = true
             };
-            newPasswordEntry.SetBinding(Entry.TextProperty, nameof(ViewModels.ChangePasswordViewModel.NewPassword), BindingMode.TwoWay);
-            newPasswordEntry.SetBinding(Entry.PlaceholderProperty, nameof(ViewModels.ChangePasswordViewModel.LabelNewPassword));
+            newPasswordEntry.SetBinding(Entry.TextProperty, nameof(ViewModels.ChangePasswordPageVM.NewPassword), BindingMode.TwoWay);
+            newPasswordEntry.SetBinding(Entry.PlaceholderProperty, nameof(ViewModels.ChangePasswordPageVM.LabelNewPassword));
 
             var confirmNewPasswordLabel = new Label()
             {
@@ -42,7 +42,7 @@ namespace TempoMobile.Views
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
             };
-            confirmNewPasswordLabel.SetBinding(Label.TextProperty, nameof(ViewModels.ChangePasswordViewModel.LabelNewPasswordConfirmation));
+            confirmNewPasswordLabel.SetBinding(Label.TextProperty, nameof(ViewModels.ChangePasswordPageVM.LabelNewPasswordConfirmation));
 
             var confirmNewPasswordEntry = new SMEntry()
             {
@@ -53,8 +53,8 @@ namespace TempoMobile.Views
                 PlaceholderTextColor = Color.Gray.Lighter(),
                 IsPassword = true
             };
-            confirmNewPasswordEntry.SetBinding(Entry.TextProperty, nameof(ViewModels.ChangePasswordViewModel.NewPasswordConfirmation), BindingMode.TwoWay);
-            confirmNewPasswordEntry.SetBinding(Entry.PlaceholderProperty, nameof(ViewModels.ChangePasswordViewModel.LabelNewPasswordConfirmation));
+            confirmNewPasswordEntry.SetBinding(Entry.TextProperty, nameof(ViewModels.ChangePasswordPageVM.NewPasswordConfirmation), BindingMode.TwoWay);
+            confirmNewPasswordEntry.SetBinding(Entry.PlaceholderProperty, nameof(ViewModels.ChangePasswordPageVM.LabelNewPasswordConfirmation));
 
             var content = new StackLayout()
             {

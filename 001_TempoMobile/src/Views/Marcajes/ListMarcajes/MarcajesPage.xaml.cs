@@ -1,14 +1,11 @@
 using System;
 using System.Globalization;
-using FenveRix.Effects;
 using FenveRix.Extensions;
-using FenveRix.Layouts;
 using FenveRix.Views;
 using TempoMobile.Styles;
 using TempoMobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FenveRix.Pages;
 using System.Runtime.CompilerServices;
 using TempoMobile.ViewModels.Marcajes;
 using TempoMobile.Controls;
@@ -32,7 +29,7 @@ namespace TempoMobile.Views.Marcajes
             };
             addToolbarItem.SetBinding(MenuItem.CommandProperty, "NavigateToMarcajeManualCommand");
             ToolbarItems.Add(addToolbarItem);
-            addToolbarItem.SetBinding(HideableToolbarItem.IsVisibleProperty, nameof(MarcajeViewModel.VisibleMarcajeManual));
+            addToolbarItem.SetBinding(HideableToolbarItem.IsVisibleProperty, nameof(MarcajesPageVM.VisibleMarcajeManual));
 
             var historyToolbarItem = new HideableToolbarItem
             {
@@ -42,14 +39,14 @@ namespace TempoMobile.Views.Marcajes
             };
             historyToolbarItem.SetBinding(MenuItem.CommandProperty, "ShowHistoryListEntries");
             ToolbarItems.Add(historyToolbarItem);
-            historyToolbarItem.SetBinding(HideableToolbarItem.IsVisibleProperty, nameof(MarcajeViewModel.ShowHistory));
+            historyToolbarItem.SetBinding(HideableToolbarItem.IsVisibleProperty, nameof(MarcajesPageVM.ShowHistory));
 
 
             var marcajesSectionLayout = HeaderMarcajesDia();
             var listOfMarcajes = SetupList();
-            listOfMarcajes.SetBinding(IsVisibleProperty, new Binding(nameof(MarcajeViewModel.SinMarcajes), BindingMode.OneWay, new NegateConverter()));
+            listOfMarcajes.SetBinding(IsVisibleProperty, new Binding(nameof(MarcajesPageVM.SinMarcajes), BindingMode.OneWay, new NegateConverter()));
             var sinMarcajes = SinMarcajesLayout();
-            sinMarcajes.SetBinding(IsVisibleProperty, nameof(MarcajeViewModel.SinMarcajes));
+            sinMarcajes.SetBinding(IsVisibleProperty, nameof(MarcajesPageVM.SinMarcajes));
 
 
             var overlayLayout = new StackLayout { Spacing = 10 };
@@ -75,8 +72,8 @@ namespace TempoMobile.Views.Marcajes
                     Content = overlayLayout
                 }
             }
-            .SetBinding(RefreshView.CommandProperty, nameof(MarcajeViewModel.RefreshCommand))
-            .SetBinding(RefreshView.IsRefreshingProperty, nameof(MarcajeViewModel.IsRefreshing), BindingMode.OneWay);
+            .SetBinding(RefreshView.CommandProperty, nameof(MarcajesPageVM.RefreshCommand))
+            .SetBinding(RefreshView.IsRefreshingProperty, nameof(MarcajesPageVM.IsRefreshing), BindingMode.OneWay);
         }
 
 
@@ -95,8 +92,8 @@ namespace TempoMobile.Views.Marcajes
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Image = new FileImageSource { File = "entrarfichar.png" }
             }
-            .SetBinding(SMButton.TextProperty, nameof(MarcajeViewModel.EntradaText))
-            .SetBinding(SMButton.CommandProperty, nameof(MarcajeViewModel.InCommand));
+            .SetBinding(SMButton.TextProperty, nameof(MarcajesPageVM.EntradaText))
+            .SetBinding(SMButton.CommandProperty, nameof(MarcajesPageVM.InCommand));
             var outButton = new SMButton
             {
                 Style = GetStyleOutButton(),
@@ -106,9 +103,9 @@ namespace TempoMobile.Views.Marcajes
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Image = new FileImageSource { File = "salirfichar.png" }
             }
-            .SetBinding(SMButton.TextProperty, nameof(MarcajeViewModel.SalidaText))
-            .SetBinding(SMButton.CommandProperty, nameof(MarcajeViewModel.OutCommand))
-            .SetBinding(SMButton.IsEnabledProperty, nameof(MarcajeViewModel.EnabledSalida));
+            .SetBinding(SMButton.TextProperty, nameof(MarcajesPageVM.SalidaText))
+            .SetBinding(SMButton.CommandProperty, nameof(MarcajesPageVM.OutCommand))
+            .SetBinding(SMButton.IsEnabledProperty, nameof(MarcajesPageVM.EnabledSalida));
             var dateAndPosition = GetHourDateAndPositionLayout();
             var pickerLayout = GetTareaLayout();
             var entryOptionsLayout = GetEntryOptionsLayout();
@@ -164,7 +161,7 @@ namespace TempoMobile.Views.Marcajes
                 TextColor = Styles.Colors.GetMainColor(),
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
-            }.SetBinding(Label.TextProperty, nameof(MarcajeViewModel.Hour), BindingMode.TwoWay);
+            }.SetBinding(Label.TextProperty, nameof(MarcajesPageVM.Hour), BindingMode.TwoWay);
 
             var date = new Label
             {
@@ -174,7 +171,7 @@ namespace TempoMobile.Views.Marcajes
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center
-            }.SetBinding(Label.TextProperty, nameof(MarcajeViewModel.Date), BindingMode.TwoWay);
+            }.SetBinding(Label.TextProperty, nameof(MarcajesPageVM.Date), BindingMode.TwoWay);
 
 
             return new StackLayout
@@ -197,7 +194,7 @@ namespace TempoMobile.Views.Marcajes
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center
-            }.SetBinding(Label.TextProperty, nameof(MarcajeViewModel.LocationMessage));
+            }.SetBinding(Label.TextProperty, nameof(MarcajesPageVM.LocationMessage));
             var image = new Image
             {
                 Source = ImageSource.FromResource("location", null),
@@ -221,7 +218,7 @@ namespace TempoMobile.Views.Marcajes
             };
 
             var gesture = new TapGestureRecognizer();
-            gesture.SetBinding(TapGestureRecognizer.CommandProperty, nameof(MarcajeViewModel.NavigateToPositionCommand));
+            gesture.SetBinding(TapGestureRecognizer.CommandProperty, nameof(MarcajesPageVM.NavigateToPositionCommand));
             AddGesture(content, gesture);
             return content;
         }
@@ -237,9 +234,9 @@ namespace TempoMobile.Views.Marcajes
                 BackgroundButtonColor = Colors.GetMainColor(),
                 TextColor = Color.White
             };
-            pickerLayout.SetBinding(SMButton.TextProperty, nameof(MarcajeViewModel.TareaButtonText), BindingMode.TwoWay);
-            pickerLayout.SetBinding(SMButton.CommandProperty, nameof(MarcajeViewModel.NavigateToListTareasCommand));
-            pickerLayout.SetBinding(IsVisibleProperty, nameof(MarcajeViewModel.TareaButtonVisibility));
+            pickerLayout.SetBinding(SMButton.TextProperty, nameof(MarcajesPageVM.TareaButtonText), BindingMode.TwoWay);
+            pickerLayout.SetBinding(SMButton.CommandProperty, nameof(MarcajesPageVM.NavigateToListTareasCommand));
+            pickerLayout.SetBinding(IsVisibleProperty, nameof(MarcajesPageVM.TareaButtonVisibility));
             return pickerLayout;
         }
 
@@ -254,8 +251,8 @@ namespace TempoMobile.Views.Marcajes
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
-            buttonOptions.SetBinding(SMButton.TextProperty, nameof(MarcajeViewModel.OptionsLabel));
-            buttonOptions.SetBinding(SMButton.CommandProperty, nameof(MarcajeViewModel.NavigateToEntriesOptionsCommand));
+            buttonOptions.SetBinding(SMButton.TextProperty, nameof(MarcajesPageVM.OptionsLabel));
+            buttonOptions.SetBinding(SMButton.CommandProperty, nameof(MarcajesPageVM.NavigateToEntriesOptionsCommand));
             return buttonOptions;
         }
 
@@ -263,7 +260,7 @@ namespace TempoMobile.Views.Marcajes
         {
             var dataTrigger = new DataTrigger(typeof(StackLayout))
             {
-                Binding = new Binding(nameof(MarcajeViewModel.EnabledSalida), BindingMode.Default),
+                Binding = new Binding(nameof(MarcajesPageVM.EnabledSalida), BindingMode.Default),
                 Value = false,
                 Setters = { new Setter { Property = SMButton.BackgroundButtonColorProperty, Value = Color.Gray.Lighten(0.1) } }
             };
@@ -279,7 +276,7 @@ namespace TempoMobile.Views.Marcajes
         {
             var dataTrigger = new DataTrigger(typeof(SMButton))
             {
-                Binding = new Binding(nameof(MarcajeViewModel.EntryHasOptions), BindingMode.Default),
+                Binding = new Binding(nameof(MarcajesPageVM.EntryHasOptions), BindingMode.Default),
                 Value = true,
                 Setters = {
                     new Setter { Property = SMButton.BackgroundButtonColorProperty, Value = Colors.GetMainColor() },
@@ -319,7 +316,7 @@ namespace TempoMobile.Views.Marcajes
         private View SetupList()
         {
             var listOfEntriesBehavior = new StackLayoutItemsSourceBehavior();
-            listOfEntriesBehavior.SetBinding(StackLayoutItemsSourceBehavior.ItemsSourceProperty, nameof(MarcajeViewModel.ListParesMarcajes));
+            listOfEntriesBehavior.SetBinding(StackLayoutItemsSourceBehavior.ItemsSourceProperty, nameof(MarcajesPageVM.ListParesMarcajes));
             listOfEntriesBehavior.ItemTemplate = new DataTemplate(typeof(GroupedEntriesViewCellMarcajes));
             return
                 new StackLayout
@@ -377,7 +374,7 @@ namespace TempoMobile.Views.Marcajes
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center
             };
-            textLabel.SetBinding(Label.TextProperty, nameof(MarcajeViewModel.SinMarcajesText));
+            textLabel.SetBinding(Label.TextProperty, nameof(MarcajesPageVM.SinMarcajesText));
 
             var stackLayout = new StackLayout()
             {

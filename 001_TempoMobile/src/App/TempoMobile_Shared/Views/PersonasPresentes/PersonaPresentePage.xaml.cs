@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using FenveRix.Localization;
 
 using TempoMobile.ViewModels.PersonasPresentes;
 using FenveRix.Behaviors;

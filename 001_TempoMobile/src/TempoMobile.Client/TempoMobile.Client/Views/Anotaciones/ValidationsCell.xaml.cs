@@ -2,7 +2,6 @@ using Autofac;
 using FenveRix.Extensions;
 using System.Linq;
 using TempoMobile.Models.Anotaciones;
-using TempoMobile.ViewModels.Validaciones.Response;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -124,7 +124,7 @@ namespace TempoMobile.Views.Cells
 				IsVisible = DisclosureVisibility
 			};
 
-			_disclosure.SetBinding(IsVisibleProperty, nameof(DisclosureVisibility));
+			_disclosure.SetBinding(VisualElement.IsVisibleProperty, nameof(DisclosureVisibility));
 
 			var cellGrid = new Grid
 			{

@@ -303,7 +303,7 @@ namespace TempoMobile.Models.Anotaciones
                 bool canDelete = _canDelete.Value;
                 eTipoAnotacion type = Type;
 
-                CanDelete = canDelete && TMSettings.PermisosSettings.CONSULTA_VALIDACIONES_BORRAR_ANOTACIONES && type != eTipoAnotacion.Fichaje && EstadoAnotacionETempo.EstadosEliminables.Ids().Contains(_estado);
+                CanDelete = canDelete && TMSettings.PermisosSettings.CONSULTA_VALIDACIONES_BORRAR_ANOTACIONES && type != eTipoAnotacion.Movimiento && EstadoAnotacionETempo.EstadosEliminables.Ids().Contains(_estado);
 
                 return;
             }
@@ -349,13 +349,13 @@ namespace TempoMobile.Models.Anotaciones
         {
             System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("ES");
 
-            if (Type == eTipoAnotacion.Fichaje)
+            if (Type == eTipoAnotacion.Movimiento)
             {
                 TimeSpan horarioFichaje = new TimeSpan(InitialDate.Hour, InitialDate.Minute, InitialDate.Second);
 
                 FechaAnnotation = string.Format("{0}, {1}  {2}", InitialDate.Date.ToString("d", culture), GetSentidoPaso(), horarioFichaje.ToString(@"hh\:mm"));
             }
-            else if (Type == eTipoAnotacion.Salida_Horaria)
+            else if (Type == eTipoAnotacion.IncidenciaPorHoras)
             {
                 string fechaAnotacion = (FinalDate == null || FinalDate.Value.Date == InitialDate.Date) ? InitialDate.Date.ToString("d", culture) : string.Format("{0} - {1}", InitialDate.Date.ToString("d", culture), FinalDate.Value.Date.ToString("d", culture));
                 TimeSpan horaInicio = TimeSpan.FromMinutes(InitialHour);
@@ -398,7 +398,7 @@ namespace TempoMobile.Models.Anotaciones
                     sentido = TMSettings.Textos.SALIDA;
                     break;
 
-                case SentidosDePaso.Marcaje:
+                case SentidosDePaso.Automatico:
                     sentido = TMSettings.Textos.MARCAJE;
                     break;
 

@@ -1,6 +1,6 @@
 using TempoMobile.Core;
 using TempoMobile.Core.CrashReporting;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.Models.Calendar.Month;
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Analytics;
@@ -13,7 +13,6 @@ using Xamarin.Forms;
 using Autofac;
 using FenveRix.Bootstrapping;
 using TempoMobile.WebClient.PCL.Enumerations;
-using TempoMobile.WebClient.Implementations;
 using TempoMobile.WebClient.PCL.Models;
 using TempoMobile.Core.Services.Interfaces;
 

@@ -17,6 +17,7 @@ using Plugin.Media.Abstractions;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
 using System.Collections.ObjectModel;
+using PuntoReunion = TempoMobile.Models.PersonasPresentes.PuntoReunion;
 
 namespace TempoMobile.ViewModels.PersonasPresentes
 {

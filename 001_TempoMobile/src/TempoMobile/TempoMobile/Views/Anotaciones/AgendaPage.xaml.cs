@@ -1,6 +1,5 @@
 using FenveRix.Controls;
 using FenveRix.Views;
-using TempoMobile.Calendar.Models;
 using TempoMobile.ViewModels.Anotaciones;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -19,21 +18,21 @@ namespace TempoMobile.Views.Anotaciones
                 Parent = this,
                 Priority = 1,
             };
-            newAnnotation.SetBinding(MenuItem.CommandProperty, nameof(AgendaViewModel.NewAnnotationCommand));
+            newAnnotation.SetBinding(MenuItem.CommandProperty, nameof(AgendaMonthPageVM.NewAnnotationCommand));
 
             ToolbarItems.Add(newAnnotation);
 
-            newAnnotation.SetBinding(HideableToolbarItem.IsVisibleProperty, nameof(AgendaViewModel.HasPermissionRequestAnnotations));
+            newAnnotation.SetBinding(HideableToolbarItem.IsVisibleProperty, nameof(AgendaMonthPageVM.HasPermissionRequestAnnotations));
             
             var monthView = new TempoMobile.Calendar.CalendarMonthView
             {
                 MaxNumberOfDayEventsToDisplay = 3
             };
-            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.ModelProperty, nameof(AgendaViewModel.MonthModel));
-            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.ChangeMonthCommandProperty, nameof(AgendaViewModel.ChangeMonthCommand));
-            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.ChangeYearCommandProperty, nameof(AgendaViewModel.ChangeYearCommand));
-            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.SelectedDayCommandProperty, nameof(AgendaViewModel.SelectedDayCommand));
-            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.SelectedDayProperty, nameof(AgendaViewModel.SelectedDay));
+            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.ModelProperty, nameof(AgendaMonthPageVM.MonthModel));
+            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.ChangeMonthCommandProperty, nameof(AgendaMonthPageVM.ChangeMonthCommand));
+            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.ChangeYearCommandProperty, nameof(AgendaMonthPageVM.ChangeYearCommand));
+            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.SelectedDayCommandProperty, nameof(AgendaMonthPageVM.SelectedDayCommand));
+            monthView.SetBinding(TempoMobile.Calendar.CalendarMonthView.SelectedDayProperty, nameof(AgendaMonthPageVM.SelectedDay));
 
             var scrollView = new ScrollView
             {

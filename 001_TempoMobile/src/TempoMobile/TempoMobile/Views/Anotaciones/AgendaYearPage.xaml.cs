@@ -1,7 +1,5 @@
 using FenveRix.Controls;
-using TempoMobile.Core.TMResources;
-using TempoMobile.Core.TMSettings;
-using TempoMobile.Resx;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.ViewModels.Anotaciones;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -28,7 +26,7 @@ namespace TempoMobile.Views.Anotaciones
                 {
                     newAnnotation.Text = string.Empty;
                 }
-                newAnnotation.SetBinding(MenuItem.CommandProperty, nameof(AgendaYearViewModel.NewAnnotationCommand));
+                newAnnotation.SetBinding(MenuItem.CommandProperty, nameof(AgendaYearPageVM.NewAnnotationCommand));
 
                 ToolbarItems.Add(newAnnotation);
             }

@@ -14,7 +14,7 @@ namespace TempoMobile.Views.Anotaciones
             InitializeComponent();
 
             var noResultview = this.GetNoResultView();
-            noResultview.SetBinding(IsVisibleProperty, nameof(ViewModels.MisVariablesPageViewModel.SinVariables));
+            noResultview.SetBinding(IsVisibleProperty, nameof(ViewModels.Anotaciones.MisVariablesPageVM.SinVariables));
             this.root.Children.Add(noResultview, 0, 1, 0, 1);
         }
 

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using TempoMobile.Messages.PersonasPresentes;
 using FenveRix.Extensions;
 using ImageCircle.Forms.Plugin.Abstractions;
 using FenveRix.Controls;

@@ -1,5 +1,4 @@
 using TempoMobile.Core;
-using TempoMobile.Messages.PersonasPresentes;
 using Xamarin.Forms;
 
 namespace TempoMobile.Views.PersonasPresentes.Cells

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using TempoMobile.Messages.PersonasPresentes;
 using FenveRix.Controls;
 using ImageCircle.Forms.Plugin.Abstractions;
 

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using TempoMobile.Messages.PersonasPresentes;
 using TempoMobile.Core;
 
 namespace TempoMobile.Views.PersonasPresentes.Cells

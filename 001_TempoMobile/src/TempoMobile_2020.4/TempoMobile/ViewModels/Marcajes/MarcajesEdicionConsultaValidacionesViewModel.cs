@@ -2,18 +2,15 @@ using System;
 using Xamarin.Forms;
 using System.Threading.Tasks;
 using TempoMobile.ChangeTracking;
-using TempoMobile.Core.Registry;
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Crashes;
 using FenveRix.Bootstrapping;
 using TempoMobile.Core;
 using TempoMobile.Core.Services;
 using TempoMobile.Core.Enumerations;
-using TempoMobile.Core.ParameterModels;
 using TempoMobile.WebClient.PCL.Enumerations;
 using TempoMobile.WebClient.PCL.Models;
 using Autofac;
-using TempoMobile.Core.Registry.Enumerations;
 using TempoMobile.Core.Services.Interfaces;
 using TempoMobile.Core.WebApiHelpers;
 

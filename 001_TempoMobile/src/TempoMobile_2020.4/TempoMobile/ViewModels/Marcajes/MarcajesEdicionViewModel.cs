@@ -1,8 +1,5 @@
 using TempoMobile.Core.Enumerations;
 using TempoMobile.Core.Helpers;
-using TempoMobile.Core.ParameterModels;
-using TempoMobile.Core.Registry;
-using TempoMobile.Core.Registry.Enumerations;
 using TempoMobile.WebClient.PCL.Enumerations;
 using TempoMobile.WebClient.PCL.Models;
 using Xamarin.Forms;

@@ -14,6 +14,8 @@ namespace TempoMobile.ViewModels.Base
         private string _searchPlaceHolder;
 
         private IList<T> _items = new List<T>();
+        private readonly bool _allowPullToRefresh = true;
+        private readonly bool _lookAfterNullResultSearch;
 
         public delegate void ItemSelectedEventHandler(object sender, T e);
         public event ItemSelectedEventHandler OnSelectedItem;
@@ -51,6 +53,16 @@ namespace TempoMobile.ViewModels.Base
             this.ResetCommand = new Command(ResetSelected);
         }
 
+        /// <summary>
+        /// allowPullToRefresh: vuelve a cargar la lista al volver a la aplicación; lookAfterNullResultSearch: una búsqueda sin lista da una lista vacía.
+        /// </summary>
+        protected BaseSearchListVM(bool allowPullToRefresh, bool lookAfterNullResultSearch, string titulo = null) : this(true)
+        {
+            _allowPullToRefresh = allowPullToRefresh;
+            _lookAfterNullResultSearch = lookAfterNullResultSearch;
+            Title = titulo;
+        }
+
         protected abstract Task<IEnumerable<T>> GetItems();
 
         public ICommand ResetCommand { get; private set; }
@@ -64,6 +76,7 @@ namespace TempoMobile.ViewModels.Base
 
         protected override async Task OnResumeActionsAsync()
         {
+            if (!_allowPullToRefresh) return;
             this.Items.Clear();
             await CargarItems();
         }
@@ -76,7 +89,7 @@ namespace TempoMobile.ViewModels.Base
         private async Task CargarItems()
         {
             var items = await this.GetItems();
-            this.Items = items as IList<T>;
+            this.Items = items as IList<T> ?? (_lookAfterNullResultSearch ? items?.ToList() ?? new List<T>() : null);
 
             if (_initialSelectedItem != null)
             {

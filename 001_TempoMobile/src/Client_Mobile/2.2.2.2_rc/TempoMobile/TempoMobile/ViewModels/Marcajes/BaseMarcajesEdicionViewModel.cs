@@ -8,25 +8,18 @@ using System.Windows.Input;
 using Autofac;
 using AutoMapper;
 using Microsoft.AppCenter.Crashes;
-using FenveRix.Base.WebClient;
 using FenveRix.Behaviors;
 using FenveRix.Bootstrapping;
-using FenveRix.WebClient;
 using TempoMobile.Core;
 using TempoMobile.Core.Helpers;
-using TempoMobile.Core.Messengers.Base;
 using TempoMobile.Core.Models;
-using TempoMobile.Core.Services.Base;
 using TempoMobile.Core.Services.Interfaces;
-using TempoMobile.Core.TMSettings;
+using static TempoMobile.Core.TMSettings;
 using TempoMobile.Core.WebApiHelpers;
 using TempoMobile.Models;
 using TempoMobile.Models.Marcajes;
-using TempoMobile.Models.WebApiRequestModels;
 using TempoMobile.ViewModels.Annotationes;
 using TempoMobile.ViewModels.Base;
-using TempoMobile.ViewModels.Marcajes.Models;
-using TempoMobile.ViewModels.Validaciones;
 using TempoMobile.Views;
 using TempoMobile.Views.Cells;
 using TempoMobile.WebClient.PCL.Enumerations;
@@ -41,7 +34,6 @@ using FenveRix.Helpers;
 using TempoMobile.ChangeTracking;
 using FenveRix.Extensions;
 using Acr.UserDialogs;
-using FenveRix.Messengers;
 
 namespace TempoMobile.ViewModels.Marcajes
 {
@@ -837,7 +829,7 @@ namespace TempoMobile.ViewModels.Marcajes
                 if (IncidenciaSelected != null && IncidenciaSelected.Id > ID_CAMPO_NO_SELECCIONADO)
                 {
                     IEnumerable<Core.Models.Incidencia> incidencias = await RecursosService.ObtenerIncidenciasAsync();
-                    if (!incidencias.Any(incidencia => incidencia.Id.Equals(IncidenciaSelected.Id)) || Marcaje.Justificable == (int)eJustificable.No)
+                    if (!incidencias.Any(incidencia => incidencia.Id.Equals(IncidenciaSelected.Id)) || Marcaje.Justificable == (int)eEstadoJustificado.NoJustificable)
                     {
                         if (ValidatorsHelpers.IsRequiredFromVersion9() && !string.IsNullOrEmpty(IncidenciaName) && IncidenciaName == IncidenciaSelected.Nombre)
                         {
@@ -932,7 +924,7 @@ namespace TempoMobile.ViewModels.Marcajes
             bool result = false;
             if (apiVersion >= apiVersion9)
             {
-                result = _puedeModificarDocumento && (Marcaje.Justificado == (int)eJustificable.Si || (!Marcaje.Justificado.HasValue && EstadoAnotacionETempoExtensions.Ids(EstadoAnotacionETempo.EstadosPendientes).Contains(Marcaje.Estado)));
+                result = _puedeModificarDocumento && (Marcaje.Justificado == (int)eEstadoJustificado.Pendiente || (!Marcaje.Justificado.HasValue && EstadoAnotacionETempoExtensions.Ids(EstadoAnotacionETempo.EstadosPendientes).Contains(Marcaje.Estado)));
             }
             else
             {
@@ -940,7 +932,7 @@ namespace TempoMobile.ViewModels.Marcajes
                 if (apiVersion >= apiVersion3)
                 {
 
-                    result = _puedeModificarDocumento && ((EstadoAnotacionETempoExtensions.Ids(EstadoAnotacionETempo.EstadosPendientes).Contains(Marcaje.Estado) && Marcaje.Justificado != (int)eJustificable.No) || (Marcaje.Estado == EstadoAnotacionETempo.Aprobado.Id && (Marcaje.Justificado.HasValue ? Marcaje.Justificado == (int)eJustificable.Si : true)));
+                    result = _puedeModificarDocumento && ((EstadoAnotacionETempoExtensions.Ids(EstadoAnotacionETempo.EstadosPendientes).Contains(Marcaje.Estado) && Marcaje.Justificado != (int)eEstadoJustificado.NoJustificable) || (Marcaje.Estado == EstadoAnotacionETempo.Aprobado.Id && (Marcaje.Justificado.HasValue ? Marcaje.Justificado == (int)eEstadoJustificado.Pendiente : true)));
                 }
                 else
                 {

@@ -64,7 +64,7 @@ namespace TempoMobile.ViewModels.Annotationes
             };
 
             string titulo;
-            if (anotacion.Origen == eAplicacion.ETempo || anotacion.FechaSolicitud == DateTime.MinValue)
+            if (anotacion.Origen == eAplicacion.eTempo || anotacion.FechaSolicitud == DateTime.MinValue)
                 titulo = TMSettings.Textos.DATOS_DE_LA_ANOTACION;
             else
                 titulo = $"{TMSettings.Textos.SOLICITADO} {anotacion.FechaSolicitud.ToString("d", culture)} {anotacion.FechaSolicitud.ToString("HH:mm")}";
@@ -80,7 +80,7 @@ namespace TempoMobile.ViewModels.Annotationes
             {
 
                 var historicoValidaciones = historico
-                .Where(his => his.TipoValidacion == (int)EnumTipoValidacionETempo.Validacion).ToList();
+                .Where(his => his.TipoValidacion == (int)eTipoValidacion.Aprobacion).ToList();
 
                 var mainText = string.Empty;
                 var secondaryText = string.Empty;
@@ -142,7 +142,7 @@ namespace TempoMobile.ViewModels.Annotationes
 
             if (estado != EstadoAnotacionETempo.Denegado.Id && estado != EstadoAnotacionETempo.Eliminado.Id && estado != EstadoAnotacionETempo.PendienteEliminado.Id && mostrarJustificado && justificado != null)
             {
-                var mainText = justificado.Value == (int)EnumEstadoJustificacionAnotacionETempo.PendienteJustificar ? TMSettings.Textos.PENDIENTE_JUSTIFICAR : TMSettings.Textos.JUSTIFICADA;
+                var mainText = justificado.Value == (int)eEstadoJustificado.Pendiente ? TMSettings.Textos.PENDIENTE_JUSTIFICAR : TMSettings.Textos.JUSTIFICADA;
 
                 var pendVal = new ItemViewModel<SMLinearTextCellModel>(TMSettings.Textos.PENDIENTE_JUSTIFICAR,
                 new SMLinearTextCellModel(PENDIENTE_JUSTIFICAR_IDENTIFICADOR)

@@ -1,0 +1,29 @@
+using FenveRix.ViewModels;
+using TempoMobile.Helpers;
+using TempoMobile.WebClient.PCL.Enumerations;
+using Xamarin.Forms;
+
+namespace TempoMobile.Models.PersonasPresentes
+{
+    public class PersonaPresente : BindableModel, IPersonaPresente
+    {
+        private ImageSource _image;
+
+        public int Id { get; set; }
+        public int? UsuarioId { get; set; }
+        public string Nombre { get; set; }
+        public string Apellidos { get; set; }
+        public string Departamento { get; set; }
+        public eTipoPersona TipoPersona { get; set; }
+        public bool TieneFoto { get; set; }
+        public byte[] Stream { get; set; }
+
+        public ImageSource Image
+        {
+            get { return _image; }
+            set { SetProperty(ref _image, value); }
+        }
+
+        public string CompleteName => PersonasHelper.GetNombreCompleto(Nombre, Apellidos);
+    }
+}
