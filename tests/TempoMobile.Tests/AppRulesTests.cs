@@ -1,5 +1,6 @@
-// App (001): the day's clock-ins in entry/exit rows, the calendar's event order, the menu's permission names.
+// App (001): the day's clock-ins in entry/exit rows, the calendar's event order, counter values as shown, the menu's permission names.
 using System;
+using Autofac;
 using System.Collections.Generic;
 using System.Linq;
 using TempoMobile.Calendar.Month;
@@ -86,6 +87,15 @@ namespace TempoMobile.Tests
         }
 
         [Fact]
+        public void ContadorHelper_ShowsMinutesInTheCountersFormat()
+        {
+            Assert.Equal("1:30", ContadorHelper.MinutosToStringFormateado(90, eFormatoHorario.HorasMinuto));
+            Assert.Equal("-0:30", ContadorHelper.MinutosToStringFormateado(-30, eFormatoHorario.HorasMinuto));
+            Assert.Equal("1.50", ContadorHelper.MinutosToStringFormateado(90, eFormatoHorario.HorasDecimal));
+            Assert.Equal("2.05", ContadorHelper.MinutosToStringFormateado(205, eFormatoHorario.HorasMinutos2Dig_FormatoDecimal_hhdmm_HoraCompleta));
+        }
+
+        [Fact]
         public void MenuPermissionNames_LandOnTheSettingsOfTheIdsTheServerSends()
         {
             static string Clave(ePermisos permiso) => permiso.GetAttribute<KeySettingsAttribute>().Key;
@@ -107,6 +117,75 @@ namespace TempoMobile.Tests
             Assert.Equal(new[] { ePermisos.Equipo }, eMenuTM.EquipoTM.GetAttribute<PermisoAttribute>().Permisos);
             Assert.Equal(new[] { ePermisos.VerPresenteAusente }, eMenuTM.BlocTMTabbedPage.GetAttribute<PermisoAttribute>().Permisos);
             Assert.NotEqual(eMenuTM.MarcajesViewMenu, eMenuTM.MarcajesViewHistorialMenu);
+        }
+    }
+}
+
+namespace TempoMobile.Tests
+{
+    [CollectionDefinition(nameof(AppMenuTests), DisableParallelization = true)]
+    public class AppMenuCollection { }
+
+    // The side menu as MenuStrategy builds it, with the app's modules registered as MainActivity does.
+    [Collection(nameof(AppMenuTests))]
+    public class AppMenuTests
+    {
+        static AppMenuTests()
+        {
+            if (Environment.GetEnvironmentVariable("TEMPO_DATA_DIR") == null)
+                Environment.SetEnvironmentVariable("TEMPO_DATA_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tempo-menu-tests-" + Guid.NewGuid().ToString("N")));
+        }
+
+        static Core.Models.Permiso P(int id, bool valor) => new Core.Models.Permiso { Id = id, Valor = valor ? 1 : 0 };
+
+        static (List<eMenuTM> verticales, List<eMenuTM> horizontales) Menu(string versionServidor, params Core.Models.Permiso[] permisos)
+        {
+            Core.Helpers.VersionSettings.ApiAssemblyVersion = versionServidor;
+            Core.Helpers.SettingsHelpers.VolcadoDePermisosASettings(permisos.ToList());
+            new Strategies.MenuStrategy().BuildMenu(out var verticales, out var horizontales);
+            return (verticales.Select(o => o.MenuTargetType).ToList(), horizontales.Select(o => o.MenuTargetType).ToList());
+        }
+
+        [Fact]
+        public void MenuStrategy_ShowsTheOptionsTheUserMayUseAndTheServerOffers()
+        {
+            var contenedorPrevio = FenveRix.Bootstrapping.Bootstrapper.Container;
+            var aplicacionPrevia = Xamarin.Forms.Application.Current;
+            var builder = new Autofac.ContainerBuilder();
+            builder.RegisterModule<TempoMobileModule>();
+            builder.RegisterModule<TempoMobileCoreModule>();
+            builder.RegisterModule<FenveRix.FenveRixModule>();
+            builder.RegisterModule<FenveRix.Droid.FenveRixModuleDroid>();
+            builder.RegisterModule<TempoMobile.Droid.TempoMobileDroidModule>();
+            var contenedor = typeof(FenveRix.Bootstrapping.Bootstrapper).GetProperty(nameof(FenveRix.Bootstrapping.Bootstrapper.Container));
+            contenedor.SetValue(null, builder.Build());
+            new Xamarin.Forms.Application();
+            try
+            {
+                // the texts table the app creates at start (the menu titles are read from it)
+                using (var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, Core.TMConstants.DATABASE_TEXTS_NAME)))
+                    db.CreateTable<Core.Models.Texto>();
+                Core.TMSettings.ConfiguracionSettings.HABILITAR_POLITICAS_PRIVACIDAD = false;
+                var permisos = new[] { P(201, true), P(6003, true), P(204, true), P(203, false), P(205, false), P(8000, true),
+                                       P(8100, true), P(8101, false), P(6002, true), P(6001, true), P(519, true) };
+
+                // a 9.x server offers every feature and no in-app configuration
+                var (verticales, horizontales) = Menu("9.1.0", permisos);
+                Assert.Equal(new[] { eMenuTM.MarcajesViewMenu, eMenuTM.AgendaTM, eMenuTM.ConsultaValidaciones, eMenuTM.EquipoTM, eMenuTM.BlocTM, eMenuTM.PersonasPresentesTM }, verticales);
+                Assert.Equal(new[] { eMenuTM.PerfilPersonal, eMenuTM.Logout }, horizontales);
+
+                // a 2.x server lacks the agenda and validation features (3.0) but has the muster roll (2.1); without
+                // the clock-in permission the history (registro de jornada) takes its place
+                permisos[0] = P(201, false);
+                (verticales, horizontales) = Menu("2.5.0", permisos);
+                Assert.Equal(new[] { eMenuTM.MarcajesViewHistorialMenu, eMenuTM.EquipoTM, eMenuTM.BlocTM, eMenuTM.PersonasPresentesTM }, verticales);
+                Assert.Equal(new[] { eMenuTM.Configuracion, eMenuTM.PerfilPersonal, eMenuTM.Logout }, horizontales);
+            }
+            finally
+            {
+                contenedor.SetValue(null, contenedorPrevio);
+                Xamarin.Forms.Application.Current = aplicacionPrevia;
+            }
         }
     }
 }

@@ -45,7 +45,7 @@ namespace TempoMobile
 
         protected override void InitializeDatabase()
         {
-            string dataDir = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            string dataDir = Xamarin.Essentials.FileSystem.AppDataDirectory;
 
             //DB para los datos en general
             SQLiteConnection db = new SQLiteConnection(Path.Combine(dataDir, "TempoMobileDB"), true);
@@ -102,8 +102,8 @@ namespace TempoMobile
             viewFactory.Register<MyValidationsDetailPageVM, AnnotationDetailPage>();
             viewFactory.Register<MisVariablesPageVM, MisVariablesPage>();
             viewFactory.Register<ValidationsPageVM, ValidationListPage>();
-            viewFactory.Register<ValidationsDetailPageVM, ValidationDetailPage>();
-            viewFactory.Register<MarcajesEdicionValidacionViewModel, ValidationDetailPage>();
+            viewFactory.Register<ValidationsDetailPageVM, AnnotationDetailPage>();
+            viewFactory.Register<MarcajesEdicionValidacionViewModel, AnnotationDetailPage>();
             viewFactory.Register<EquipoPageVM, EquipoPage>();
             viewFactory.Register<PersonPageVM, PersonPage>();
             viewFactory.Register<BlocTabbedPageVM, BlocTabbedPage>();
@@ -133,6 +133,8 @@ namespace TempoMobile
 
             // Inicializar el AutoMapper
             Mapper.Initialize(cfg => {
+                // AutoMapper 8 prueba también los métodos no públicos de System.Linq.Enumerable, que en .NET 10 tienen restricciones que rompen la configuración: solo los públicos
+                ((System.Collections.Generic.List<System.Reflection.MethodInfo>)((AutoMapper.Configuration.IProfileConfiguration)cfg).SourceExtensionMethods).RemoveAll(m => !m.IsPublic);
                 cfg.AllowNullCollections = true;
                 cfg.AddProfile(new Core.Mappings());
                 cfg.AddProfile(new Mappings());
@@ -161,8 +163,8 @@ namespace TempoMobile
             Page mainPage = viewFactory.Resolve<InitializeAppPageVM>();
 
             var app = new TempoMobileApp();
-            app.InitPage(mainPage);
             Application = app;
+            app.InitPage(mainPage);
         }
 
 

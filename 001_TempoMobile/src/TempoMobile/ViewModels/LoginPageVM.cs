@@ -422,7 +422,7 @@ namespace TempoMobile.ViewModels {
 
         private void HandlePropertyChanged(object sender , System.ComponentModel.PropertyChangedEventArgs e) {
 
-            if(e.PropertyName.Equals( PropertyHelper.GetPropertyName( () => this.IsValid ) )) {
+            if(e.PropertyName.Equals( nameof( IsValid ) )) {
                 LoginButtonBackgroundColor = this.IsValid ? Colores.ButtonEnableColor : Colores.ButtonDisableColor;
             }
         }
@@ -447,6 +447,13 @@ namespace TempoMobile.ViewModels {
             }
         }
         private bool showFormButtons = true;
+
+        public bool ShowView
+        {
+            get { return this.showView; }
+            set { SetProperty( ref this.showView, value ); }
+        }
+        private bool showView;
 
         #region Life Cycle
 

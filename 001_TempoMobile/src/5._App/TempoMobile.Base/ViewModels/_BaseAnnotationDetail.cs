@@ -514,7 +514,7 @@ namespace TempoMobile.ViewModels.Anotaciones
         protected virtual bool CheckCanModifyDocument()
         {
 
-            if (Detalle.Origen != eAplicacion.REDTEMPO && _annotationDetailOptionsStrategy.TienePermisoSeleccionarImagenDisponible((eTipoAnotacion)Detalle.TipoAnotacion))
+            if (Detalle.Origen != eAplicacion.Millenium && _annotationDetailOptionsStrategy.TienePermisoSeleccionarImagenDisponible((eTipoAnotacion)Detalle.TipoAnotacion))
             {
                 if (EstadoAnotacionETempo.EstadosPendientes.Ids().Contains(Detalle.Estado) && (!Detalle.Justificado.HasValue || Detalle.Justificado == 1 || Detalle.Justificado == 0))
                 {
@@ -538,7 +538,7 @@ namespace TempoMobile.ViewModels.Anotaciones
         /// <returns></returns>
         protected virtual bool CheckCanDeleteAnnotation()
         {
-            if (Detalle.Origen != eAplicacion.REDTEMPO && Detalle.PermitirEliminar.HasValue)
+            if (Detalle.Origen != eAplicacion.Millenium && Detalle.PermitirEliminar.HasValue)
             {
                 return Detalle.PermitirEliminar.Value;
             }
@@ -602,9 +602,9 @@ namespace TempoMobile.ViewModels.Anotaciones
             var cellModel = new SMLinearTextCellModel(COMENTARIO_IDENTIFICADOR)
             {
                 MainLabel = TMSettings.Textos.COMENTARIO,
-                SecondaryLabel = Detalle.Origen != eAplicacion.REDTEMPO ? Detalle.Comentario : null,
-                DisclosureVisibility = Detalle.Origen != eAplicacion.REDTEMPO && !string.IsNullOrEmpty(Detalle.Comentario),
-                ClickCommand = Detalle.Origen != eAplicacion.REDTEMPO && !string.IsNullOrEmpty(Detalle.Comentario) ? NavigateToEditorCommand : null
+                SecondaryLabel = Detalle.Origen != eAplicacion.Millenium ? Detalle.Comentario : null,
+                DisclosureVisibility = Detalle.Origen != eAplicacion.Millenium && !string.IsNullOrEmpty(Detalle.Comentario),
+                ClickCommand = Detalle.Origen != eAplicacion.Millenium && !string.IsNullOrEmpty(Detalle.Comentario) ? NavigateToEditorCommand : null
             };
 
             return new ItemViewModel<SMLinearTextCellModel>(TMSettings.Textos.COMENTARIO, cellModel, typeof(SMLinearTextCell));

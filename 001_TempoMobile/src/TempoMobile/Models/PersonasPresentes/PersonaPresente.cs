@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using FenveRix.ViewModels;
 using TempoMobile.Helpers;
 using TempoMobile.WebClient.PCL.Enumerations;
@@ -25,5 +26,11 @@ namespace TempoMobile.Models.PersonasPresentes
         }
 
         public string CompleteName => PersonasHelper.GetNombreCompleto(Nombre, Apellidos);
+
+        /// <summary>
+        /// Acciones de la celda: confirmar la persona o devolverla a pendiente (las atiende la página de personas presentes).
+        /// </summary>
+        public ICommand ConfirmCommand => new Command(() => MessagingCenter.Send(this, "MarkAsConfirmed"));
+        public ICommand PendienteCommand => new Command(() => MessagingCenter.Send(this, "MarkAsPending"));
     }
 }

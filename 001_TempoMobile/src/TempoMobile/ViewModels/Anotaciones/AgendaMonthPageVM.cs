@@ -395,9 +395,9 @@ namespace TempoMobile.ViewModels.Anotaciones
 						{
 							day.Events.ClearAll();
 						}
-						List<DayEventModel> eventsToAddTimes = events.Where(ev => ev.Date.Date == day.Date && ev.Type == eEventType.Horas).ToList();
-						List<DayEventModel> eventsToAddIncidencias = events.Where(ev => ev.Date.Date == day.Date && ev.Type == eEventType.Incidencia).ToList();
-						List<DayEventModel> eventsToAddOthers = events.Where(ev => ev.Date.Date == day.Date && ev.Type != eEventType.Incidencia && ev.Type != eEventType.Horas).ToList();
+						List<DayEventModel> eventsToAddTimes = events.Where(ev => ev.Date.Date == day.Date && ev.Type == eEventType.HourRange).ToList();
+						List<DayEventModel> eventsToAddIncidencias = events.Where(ev => ev.Date.Date == day.Date && ev.Type == eEventType.FullDay).ToList();
+						List<DayEventModel> eventsToAddOthers = events.Where(ev => ev.Date.Date == day.Date && ev.Type != eEventType.FullDay && ev.Type != eEventType.HourRange).ToList();
 
 						eventsToAddTimes.Sort(_eventComparer);
 						eventsToAddIncidencias.Sort(_eventComparer);

@@ -329,7 +329,7 @@ namespace TempoMobile.ViewModels.Anotaciones
                 {
                     DayEventModel info = null;
                     var inApp = yearEvents
-                        .Where(ev => ev.Date.Date == day.Date && ev.Type == eEventType.InApp).ToList();
+                        .Where(ev => ev.Date.Date == day.Date && ev.Type == eEventType.FullDay).ToList();
 
                     if (inApp.Any())
                     {
@@ -339,7 +339,7 @@ namespace TempoMobile.ViewModels.Anotaciones
                     else
                     {
                         var inappRequest = yearEvents
-                            .Where(ev => ev.Date.Date == day.Date && ev.Type == eEventType.InAppRequest).ToList();
+                            .Where(ev => ev.Date.Date == day.Date && ev.Type == eEventType.HourRange).ToList();
                         inappRequest.Sort(_eventComparer);
                         info = inappRequest.FirstOrDefault();
                     }

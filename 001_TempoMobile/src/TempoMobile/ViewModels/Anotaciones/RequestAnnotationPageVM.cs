@@ -23,6 +23,8 @@ namespace TempoMobile.ViewModels.Anotaciones
     using TempoMobile.WebClient.PCL.Enumerations;
     using TempoMobile.WebClient.PCL.Models;
     using Incidencia = TempoMobile.Core.Models.Incidencia;
+    using IncidenciaDiaria = TempoMobile.Core.Models.IncidenciaDiaria;
+    using IncidenciaPorHoras = TempoMobile.Core.Models.IncidenciaPorHoras;
 
     public class RequestAnnotationPageVM : BaseViewModelWithValidation
     {
@@ -410,8 +412,8 @@ namespace TempoMobile.ViewModels.Anotaciones
             AnotacionRequestContent content = new AnotacionRequestContent
             {
                 Ids = new List<int> { TMSettings.UsuarioSettings.ID },
-                OrigenAnotacion = eAplicacion.Movil,
-                TipoAnotacion = DiaCompleto ? (int)eTipoAnotacion.AnotacionDiaria : (int)eTipoAnotacion.PorHoras,
+                OrigenAnotacion = eAplicacion.TempoMobile,
+                TipoAnotacion = DiaCompleto ? (int)eTipoAnotacion.Incidencia : (int)eTipoAnotacion.IncidenciaPorHoras,
                 FechaInicio = FechaInicio.Value,
                 FechaFin = FechaFin,
                 HoraInicio = HoraInicio.HasValue ? HoraInicio.Value.Hours * 60 + HoraInicio.Value.Minutes : 0,

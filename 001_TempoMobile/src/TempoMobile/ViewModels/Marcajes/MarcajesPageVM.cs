@@ -27,6 +27,7 @@ using Xamarin.Forms.Maps;
 using static TempoMobile.Core.TMSettings;
 using GeolocationError = Plugin.Geolocator.Abstractions.GeolocationError;
 using Tarea = TempoMobile.Core.Models.Tarea;
+using Incidencia = TempoMobile.Core.Models.Incidencia;
 
 namespace TempoMobile.ViewModels.Marcajes
 {
@@ -41,6 +42,7 @@ namespace TempoMobile.ViewModels.Marcajes
 
 		private bool _geolocalizacionCorrecta;
         private bool _fechaHoraServidorDisponible;
+        private IProgressDialog dialog;
         private bool _permisoGeolocalizacionSolicitado;
         private string _hora;
         private string _fecha;
@@ -616,7 +618,7 @@ namespace TempoMobile.ViewModels.Marcajes
             if (UsuarioSettings.AUTENTICADO)
             {
                 IsBusy = true;
-                using (ShowLoading(TMSettings.Textos.CARGANDO_DATOS))
+                using (dialog = ShowLoading(TMSettings.Textos.CARGANDO_DATOS))
                 {
                     var marcajesResult = await WebClientCaller.ExecuteAction(() => _marcajesService.ObtenerFechaHoraServidorAsync());
 

@@ -28,6 +28,7 @@ using ListExtensions = FenveRix.Extensions.ListExtensions;
 using System.Runtime.CompilerServices;
 using PersonaPresente = TempoMobile.Models.PersonasPresentes.PersonaPresente;
 using PuntoReunion = TempoMobile.Models.PersonasPresentes.PuntoReunion;
+using PersonaPresenteDetalle = TempoMobile.Models.PersonasPresentes.PersonaPresenteDetalle;
 
 namespace TempoMobile.ViewModels.PersonasPresentes
 {
@@ -353,7 +354,7 @@ namespace TempoMobile.ViewModels.PersonasPresentes
                 _totalConfirmedPeople = _totalConfirmedPeople + 1;
                 UpdateTitle();
                 SinPersonas = PresentPeople == null || !PresentPeople.Any();
-                MessagingCenter.Send(new PuntoReunion { Id = PuntoReunionId }, "MarkAsConfirmed_PuntosReunion");
+                MessagingCenter.Send(new PuntoReunion { Id = PuntoReunionId.ToString() }, "MarkAsConfirmed_PuntosReunion");
             }
             else if (!result.WebApiException.IsUnauthorized)
             {
@@ -388,7 +389,7 @@ namespace TempoMobile.ViewModels.PersonasPresentes
                 _totalConfirmedPeople = _totalConfirmedPeople - 1;
                 UpdateTitle();
                 SinPersonas = ConfirmedPeople == null || !ConfirmedPeople.Any();
-                MessagingCenter.Send(new PuntoReunion { Id = PuntoReunionId }, "MarkAsPending_PuntosReunion");
+                MessagingCenter.Send(new PuntoReunion { Id = PuntoReunionId.ToString() }, "MarkAsPending_PuntosReunion");
             }
             else if (!result.WebApiException.IsUnauthorized)
             {
@@ -460,7 +461,7 @@ namespace TempoMobile.ViewModels.PersonasPresentes
                 switch (tabedpage)
                 {
                     case 0:
-                        var personasDTO = await GetItems(eEstadoConfirmacion.Pendiente);
+                        var personasDTO = await GetItems(eEstadoConfirmacion.NoConfirmado);
                         alllist = personasDTO.Personas;
                         IsActivePresentPeople = true;
                         if (deletePreviousData)
@@ -543,7 +544,7 @@ namespace TempoMobile.ViewModels.PersonasPresentes
             foreach (var person in personas)
             {
                 person.Image = ImageSource.FromResource(person.TipoPersona.GetAttribute<TipoPersonaDefaultImageAttribute>().Source);
-                if (person.TipoPersona == eTipoPersona.Empleado && person.TieneFoto)
+                if (person.TipoPersona == eTipoPersona.Persona && person.TieneFoto)
                 {
                     var result = await _webClientCaller.ExecuteAction(async () => await _equipoService.GetImagenPersona(usuarioConectado, person.Id));
                     if (!result.Success && result.WebApiException != null && result.WebApiException.HttpStatusCode != HttpStatusCode.NotFound && !result.WebApiException.IsUnauthorized)

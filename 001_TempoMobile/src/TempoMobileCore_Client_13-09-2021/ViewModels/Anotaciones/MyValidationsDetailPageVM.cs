@@ -9,7 +9,7 @@ namespace TempoMobile.ViewModels.Anotaciones
 
         public override async Task InitAsync(int id, eTipoAnotacion tipoAnotacion, eAplicacion aplicacion, int displayedYear)
         {
-            await base.InitAsync(id, tipoAnotacion, eAplicacion.MyValidation, displayedYear);
+            await base.InitAsync(id, tipoAnotacion, aplicacion, displayedYear);
         }
     }
 }

@@ -126,8 +126,8 @@ namespace TempoMobile.Views.Marcajes
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         Children = {
                             GetEntryInfoGridLayout()
-                            .AddChildren(inButton, Column: 0, ColumnSpan: 1)
-                            .AddChildren(outButton, Column: 1, ColumnSpan: 2)
+                            .AddChildren(inButton, left: 0, right: 1, top: 0, bottom: 1)
+                            .AddChildren(outButton, left: 1, right: 2, top: 0, bottom: 1)
                         }
                     }
                 },

@@ -311,7 +311,7 @@ namespace TempoMobile.Models.Anotaciones
             CanDelete = false;
         }
 
-        public void SetEstadoPendiente(int nuevoEstado, bool pendienteConJustificado)
+        public void SetEstadoPendiente(int nuevoEstado, bool pendienteConJustificado = true)
         {
             _estado = nuevoEstado;
 

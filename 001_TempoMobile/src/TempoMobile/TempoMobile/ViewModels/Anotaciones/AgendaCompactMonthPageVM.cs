@@ -324,9 +324,9 @@ namespace TempoMobile.ViewModels.Anotaciones
                     if (Events.Any())
                         Events.ClearAll();
 
-                    var vacs = events.Where(ev => ev.Date == SelectedDay.Date && ev.Type == eEventType.Vacaciones).ToList();
-                    var holidays = events.Where(ev => ev.Date == SelectedDay.Date && ev.Type == eEventType.Festivo).ToList();
-                    var annots = events.Where(ev => ev.Date == SelectedDay.Date && ev.Type != eEventType.Festivo && ev.Type != eEventType.Vacaciones).ToList();
+                    var vacs = events.Where(ev => ev.Date == SelectedDay.Date && ev.Type == eEventType.FullDay).ToList();
+                    var holidays = events.Where(ev => ev.Date == SelectedDay.Date && ev.Type == eEventType.HourRange).ToList();
+                    var annots = events.Where(ev => ev.Date == SelectedDay.Date && ev.Type != eEventType.HourRange && ev.Type != eEventType.FullDay).ToList();
 
                     vacs.Sort(_eventComparer);
                     holidays.Sort(_eventComparer);
@@ -345,9 +345,9 @@ namespace TempoMobile.ViewModels.Anotaciones
 
                         if (_agendaService.DictionaryEventsFiltered.ContainsKey(MonthModel.Date.Year))
                         {
-                            var vacs2 = _agendaService.DictionaryEventsFiltered[MonthModel.Date.Year].Where(ev => ev.Date == day.Date && ev.Type == eEventType.Vacaciones).ToList();
-                            var holidays2 = _agendaService.DictionaryEventsFiltered[MonthModel.Date.Year].Where(ev => ev.Date == day.Date && ev.Type == eEventType.Festivo).ToList();
-                            var annots2 = _agendaService.DictionaryEventsFiltered[MonthModel.Date.Year].Where(ev => ev.Date == day.Date && ev.Type != eEventType.Festivo && ev.Type != eEventType.Vacaciones).ToList();
+                            var vacs2 = _agendaService.DictionaryEventsFiltered[MonthModel.Date.Year].Where(ev => ev.Date == day.Date && ev.Type == eEventType.FullDay).ToList();
+                            var holidays2 = _agendaService.DictionaryEventsFiltered[MonthModel.Date.Year].Where(ev => ev.Date == day.Date && ev.Type == eEventType.HourRange).ToList();
+                            var annots2 = _agendaService.DictionaryEventsFiltered[MonthModel.Date.Year].Where(ev => ev.Date == day.Date && ev.Type != eEventType.HourRange && ev.Type != eEventType.FullDay).ToList();
 
                             vacs2.Sort(_eventComparer);
                             holidays2.Sort(_eventComparer);
@@ -489,11 +489,11 @@ namespace TempoMobile.ViewModels.Anotaciones
 
             switch (model.Type)
             {
-                case eEventType.Festivo:
-                    tipoAnotacion = eTipoAnotacion.Festivo;
+                case eEventType.HourRange:
+                    tipoAnotacion = eTipoAnotacion.IncidenciaPorHoras;
                     break;
-                case eEventType.Vacaciones:
-                    tipoAnotacion = eTipoAnotacion.Vacaciones;
+                case eEventType.FullDay:
+                    tipoAnotacion = eTipoAnotacion.Incidencia;
                     break;
                 default:
                     tipoAnotacion = null;
@@ -522,7 +522,7 @@ namespace TempoMobile.ViewModels.Anotaciones
 
         async Task DeleteAsync(DayEventModel @event)
         {
-            if(TMSettings.PermisosSettings.CONSULTA_VALIDACIONES_BORRAR_ANOTACIONES && @event.AplicacionOrigen != (byte)eAplicacion.ExtEmpleado)
+            if(TMSettings.PermisosSettings.CONSULTA_VALIDACIONES_BORRAR_ANOTACIONES && @event.AplicacionOrigen != (byte)eAplicacion.TempoMobile)
             {
                 if (await UserDialogs.Instance.ConfirmAsync(TMSettings.Textos.CONFIRMAR_ELIMINAR, TMSettings.Textos.ELIMINAR, TMSettings.Textos.SI, TMSettings.Textos.NO))
                 {
@@ -532,11 +532,11 @@ namespace TempoMobile.ViewModels.Anotaciones
 
                         switch (@event.Type)
                         {
-                            case eEventType.Festivo:
-                                tipoAnotacion = eTipoAnotacion.Festivo;
+                            case eEventType.HourRange:
+                                tipoAnotacion = eTipoAnotacion.IncidenciaPorHoras;
                                 break;
-                            case eEventType.Vacaciones:
-                                tipoAnotacion = eTipoAnotacion.Vacaciones;
+                            case eEventType.FullDay:
+                                tipoAnotacion = eTipoAnotacion.Incidencia;
                                 break;
                             default:
                                 tipoAnotacion = null;
@@ -615,7 +615,7 @@ namespace TempoMobile.ViewModels.Anotaciones
                                             }
                                         }
 
-                                        eventsToDeleteFromDictionary.ForEach(ev => ev.Update(response.Result.Id, estadoFinal, (int)es.lordatra.serviciotempo.Anotaciones.Mobile.Enumerations.eEstadoTEAnotacionMobile.PendienteValidacion));
+                                        eventsToDeleteFromDictionary.ForEach(ev => ev.Update(response.Result.Id, estadoFinal, (int)eAplicacion.eTempo));
 
                                         foreach (var day in eventsToDeleteFromDictionary)
                                         {

@@ -107,7 +107,7 @@ namespace TempoMobile.ViewModels.Anotaciones
 
                                     }
 
-                                    listaEventos.ForEach(ev => ev.Update(response.Result.Id, estadoFinal, DayEventModel.TipoServicio.Annotation));
+                                    listaEventos.ForEach(ev => ev.Update(response.Result.Id, estadoFinal, (int)eAplicacion.eTempo));
 
                                     foreach (var ev in listaEventos)
                                     {

@@ -662,7 +662,7 @@ namespace TempoMobile.ViewModels.Anotaciones
                         {
                             anot.MassiveModeVisible = Massive == true && anot.PendienteValidar;
                             if (IsValidation)
-                                anot.SetEstadoPendiente(anot._estado, isRemove: false);
+                                anot.SetEstadoPendiente(anot._estado);
                         });
 
                     }
@@ -670,7 +670,7 @@ namespace TempoMobile.ViewModels.Anotaciones
                     {
                         mappedAnnotations.ForEach(anot =>
                         {
-                            anot.SetEstadoPendiente(anot._estado, isRemove: false);
+                            anot.SetEstadoPendiente(anot._estado);
                         });
                     }
 
@@ -789,7 +789,7 @@ namespace TempoMobile.ViewModels.Anotaciones
             if (SelectedItem == null) return;
             _skipRefreshData = true;
 
-            if (anot.Type == eTipoAnotacion.Handmade)
+            if (anot.Type == eTipoAnotacion.Movimiento)
             {
                 await Navigator.PushAsync<MarcajesEdicionConsultaValidacionesViewModel>(vm =>
                 {

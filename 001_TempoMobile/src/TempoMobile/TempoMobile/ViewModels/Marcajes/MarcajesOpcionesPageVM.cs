@@ -359,7 +359,7 @@ namespace TempoMobile.ViewModels.Marcajes
                             UpdateOptionsModel();
                         };
                     },
-                    showModal: true
+                    animated: true
                 );
         }
 
@@ -381,7 +381,7 @@ namespace TempoMobile.ViewModels.Marcajes
                             UpdateOptionsModel();
                         };
                     },
-                    showModal: true
+                    animated: true
                 );
         }
 
@@ -399,7 +399,7 @@ namespace TempoMobile.ViewModels.Marcajes
                             UpdateOptionsModel();
                         };
                     },
-                    showModal: true
+                    animated: true
                 );
         }
 
@@ -423,7 +423,7 @@ namespace TempoMobile.ViewModels.Marcajes
                             ImagenMediaFileThumb = media;
                         };
                     },
-                    showModal: true
+                    animated: true
                 );
         }
 		#endregion

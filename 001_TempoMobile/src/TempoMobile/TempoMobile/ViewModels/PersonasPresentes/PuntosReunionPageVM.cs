@@ -209,7 +209,7 @@ namespace TempoMobile.ViewModels.PersonasPresentes
             {
                 _skipRefreshData = true;
                 SubscribeToMessages();
-                await Navigator.PushAsync<PersonasPresentesPageVM>(vm => vm.InitData(e.Id));
+                await Navigator.PushAsync<PersonasPresentesPageVM>(vm => vm.InitData(int.Parse(e.Id)));
             }
         }
 

@@ -32,7 +32,7 @@ namespace TempoMobile.ViewModels.Marcajes
 
             _puedeModificarIncidencia = false;
             _puedeModificarComentario = false;
-            _puedeModificarDocumento = this._annotationDetailOptionsStrategy.TienePermisoSeleccionarImagenDisponible(eTipoAnotacion.MARCAJE);
+            _puedeModificarDocumento = this._annotationDetailOptionsStrategy.TienePermisoSeleccionarImagenDisponible(eTipoAnotacion.Movimiento);
             _comprobarCambioDeIncidenciaConDocumento = false;
         }
 
@@ -118,7 +118,7 @@ namespace TempoMobile.ViewModels.Marcajes
             return new AnotacionUpdateRequestContent()
             {
                 AnotacionId = Marcaje.IdEtempo.Value,
-                TipoAnotacion = (int)eTipoAnotacion.MARCAJE,
+                TipoAnotacion = (int)eTipoAnotacion.Movimiento,
                 Documento = Documento,
             };
         }

@@ -135,16 +135,16 @@ namespace TempoMobile.ViewModels.Marcajes
             string type = string.Empty;
             switch (this.Marcaje.SentidoPaso)
             {
-                case SentidosDePaso.ENTRADA:
+                case SentidosDePaso.Entrada:
                     type = TMSettings.Textos.ENTRADA;
                     break;
-                case SentidosDePaso.SALIDA:
+                case SentidosDePaso.Salida:
                     type = TMSettings.Textos.SALIDA;
                     break;
-                case SentidosDePaso.AUTOMATICO:
+                case SentidosDePaso.Automatico:
                     type = TMSettings.Textos.AUTOMATICO;
                     break;
-                case SentidosDePaso.COMEDOR:
+                case SentidosDePaso.Comedor:
                     type = TMSettings.Textos.COMEDOR;
                     break;
             };
@@ -186,7 +186,7 @@ namespace TempoMobile.ViewModels.Marcajes
                     this.ResetAction.Invoke();
                 }
 
-                await this.ValidateAsync(eTipoValidacion.APROBAR, comentarioApprove);
+                await this.ValidateAsync(eTipoValidacion.Aprobacion, comentarioApprove);
             }
         }
 
@@ -201,7 +201,7 @@ namespace TempoMobile.ViewModels.Marcajes
                     this.ResetAction.Invoke();
                 }
 
-                await this.ValidateAsync(eTipoValidacion.DENEGAR, comentarioDeny);
+                await this.ValidateAsync(eTipoValidacion.Denegacion, comentarioDeny);
             }
         }
 
@@ -224,7 +224,7 @@ namespace TempoMobile.ViewModels.Marcajes
             return new AnnotationIdentifier
                 {
                 Id = Marcaje.IdEtempo ?? 0,
-                Type = eTipoAnotacion.MARCAJE,
+                Type = eTipoAnotacion.Movimiento,
                 };
         }
 
@@ -237,7 +237,7 @@ namespace TempoMobile.ViewModels.Marcajes
                     Id = Marcaje.IdEtempo ?? 0,
                     Comentario = result.Value,
                     TipoValidacion = tipoValidacion,
-                    TipoAnotacion = eTipoAnotacion.MARCAJE
+                    TipoAnotacion = eTipoAnotacion.Movimiento
                 };
 
                 var validationResult = await WebClientCaller.ExecuteAction(() => _annotationsService.ValidateAsync(TMSettings.UsuarioSettings.ID, validationModel));
@@ -296,7 +296,7 @@ namespace TempoMobile.ViewModels.Marcajes
             if (errors != null && errors.Any())
             {
                 var error = errors.FirstOrDefault(val => val.Id == Marcaje.IdEtempo &&
-                                                                      eTipoAnotacion.MARCAJE == val.TipoAnotacion);
+                                                                      eTipoAnotacion.Movimiento == val.TipoAnotacion);
                 if (error != null)
                 {
                     this.ErrorMessage = errors.FirstOrDefault().Mensaje;

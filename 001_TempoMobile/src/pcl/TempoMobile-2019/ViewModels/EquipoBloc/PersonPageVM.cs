@@ -305,7 +305,7 @@ namespace TempoMobile.ViewModels.EquipoBloc
                             {
                                 MainLabel = Textos.INCIDENCIA_HORARIA,
                                 SecondaryLabel = anotacionHoras.Incidencia,
-                                RangoFechas = $"{anotacionHoras.HoraInicioString} - {anotacionHoras.HoraFinString}",
+                                RangoFechas = $"{TimeSpan.FromMinutes(anotacionHoras.HoraInicio).ToString(@"hh\:mm")} - {TimeSpan.FromMinutes(anotacionHoras.HoraFin).ToString(@"hh\:mm")}",
                             },
                             typeof(Views.Cells.SMIncidenciaCell));
 

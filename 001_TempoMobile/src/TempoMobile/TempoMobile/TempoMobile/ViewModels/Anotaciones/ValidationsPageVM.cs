@@ -183,7 +183,7 @@ namespace TempoMobile.ViewModels.Anotaciones
             }
 
             _skipRefreshData = true;
-            if (anot.Type == eTipoAnotacion.MARCAJE)
+            if (anot.Type == eTipoAnotacion.Movimiento)
             {
                 await this.Navigator.PushAsync<MarcajesEdicionValidacionViewModel>(vm =>
                 {
@@ -206,7 +206,7 @@ namespace TempoMobile.ViewModels.Anotaciones
                         var annotation = new AnnotationIdentifier
                         {
                             Id = anot.Id,
-                            Type = eTipoAnotacion.MARCAJE
+                            Type = eTipoAnotacion.Movimiento
                         };
                         await UpdateUI(new List<AnnotationIdentifier> { annotation }, response, tipoValidacion, false, null, false);
                     };
@@ -312,7 +312,7 @@ namespace TempoMobile.ViewModels.Anotaciones
             if (result.Ok)
             {
                 ResetErrors();
-                await ValidateAsync(list, eTipoValidacion.VALIDAR, massive, result);
+                await ValidateAsync(list, eTipoValidacion.Aprobacion, massive, result);
             }
         }
 
@@ -322,7 +322,7 @@ namespace TempoMobile.ViewModels.Anotaciones
             if (result.Ok)
             {
                 ResetErrors();
-                await ValidateAsync(list, eTipoValidacion.DENEGAR, massive, result);
+                await ValidateAsync(list, eTipoValidacion.Denegacion, massive, result);
             }
         }
 
@@ -558,7 +558,7 @@ namespace TempoMobile.ViewModels.Anotaciones
                         return validationsWithErrors.FirstOrDefault(val => val.Id == anot.Id && val.TipoAnotacion == anot.Type) == null;
                     }
                 }).ToList();
-                var estadoEnum = tipoValidacion == eTipoValidacion.VALIDAR ? EstadoAnotacionETempo.Aprobado : EstadoAnotacionETempo.Denegado;
+                var estadoEnum = tipoValidacion == eTipoValidacion.Aprobacion ? EstadoAnotacionETempo.Aprobado : EstadoAnotacionETempo.Denegado;
 
                 foreach (var anot in result)
                 {

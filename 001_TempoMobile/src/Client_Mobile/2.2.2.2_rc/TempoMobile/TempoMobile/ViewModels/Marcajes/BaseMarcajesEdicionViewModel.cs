@@ -660,7 +660,7 @@ namespace TempoMobile.ViewModels.Marcajes
                     _annotationDetailOptionsStrategy.OpcionesEstadoSolicitud(Marcaje, _visibleListHistorico,
                         ShowListHistoricoCommand, !IsValidation);
 
-                bool esAnotacionEtempo = Marcaje.IdEtempo.HasValue || Marcaje.Origen == eAplicacion.TEMPOADMIN;
+                bool esAnotacionEtempo = Marcaje.IdEtempo.HasValue || Marcaje.Origen == eAplicacion.eTempo;
                 if ((!esAnotacionEtempo || Marcaje.Manual) && Marcaje.FechaSolicitud.HasValue && Marcaje.FechaSolicitud.Value != DateTime.MinValue)
                 {
                     idLabel = TMSettings.Textos.SOLICITADO + " " + Marcaje.FechaSolicitud.Value.ToString("dd/MM/yyyy HH:mm");

@@ -1,0 +1,16 @@
+using FenveRix.Interfaces;
+using Xamarin.Essentials;
+
+namespace FenveRix.Droid
+{
+    /// <summary>
+    /// Valores en dp escalados por la densidad de la pantalla.
+    /// </summary>
+    public class DisplayService : IDisplay
+    {
+        public double ValueInDpi(double value)
+        {
+            return value * DeviceDisplay.MainDisplayInfo.Density;
+        }
+    }
+}
