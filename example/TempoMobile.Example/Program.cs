@@ -21,6 +21,8 @@ namespace TempoMobile.Example
 
             ActivityHost.Launch<MainActivity>(carpetaDatos);
 
+            Console.WriteLine($"Al arrancar: {Application.Current.MainPage.GetType().Name}");
+
             // InitializeAppPage comprueba el servidor y pasa a la página de login o a la principal.
             var reloj = Stopwatch.StartNew();
             while (Application.Current.MainPage is InitializeAppPage && reloj.Elapsed < TimeSpan.FromSeconds(30))

@@ -16,7 +16,7 @@ namespace FenveRix.Droid
                    .As<IReachabilityService>()
                    .SingleInstance();
 
-            builder.RegisterType<DisplayService>()
+            builder.RegisterType<DisplayDroid>()
                    .As<IDisplay>()
                    .SingleInstance();
 

@@ -6,7 +6,7 @@ namespace FenveRix.Droid
     /// <summary>
     /// Valores en dp escalados por la densidad de la pantalla.
     /// </summary>
-    public class DisplayService : IDisplay
+    public class DisplayDroid : IDisplay
     {
         public double ValueInDpi(double value)
         {

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Android.App;
+using FenveRix.Factory;
+using FenveRix.ViewModels;
+using TempoMobile.Droid;
+using TempoMobile.ViewModels.Anotaciones;
+using Xamarin.Forms;
+using Xunit;
+
+namespace TempoMobile.Tests
+{
+    // Every page AppInitializer registers is built through FenveRix's view factory with its view model, after the app's start
+    // (MainActivity through the Android stand-in, once per process: it joins StartTests' collection and reuses a start already made).
+    [Collection(nameof(StartTests))]
+    public class PagesTests
+    {
+        [Fact]
+        public void EveryPageRegisteredByAppInitializer_IsBuiltWithItsViewModel()
+        {
+            if (FenveRix.Bootstrapping.BaseAppInitializer.Instance == null)
+                ActivityHost.Launch<MainActivity>(Path.Combine(Path.GetTempPath(), "tempo-pages-" + Guid.NewGuid().ToString("N")));
+            var registro = new RegistroDeVistas();
+            typeof(AppInitializer).GetMethod("RegisterViews", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(AppInitializer.Instance, new object[] { registro });
+
+            Assert.NotEmpty(registro.Pares);
+            foreach (var (viewModel, pagina) in registro.Pares)
+            {
+                // The year agenda is only opened from the month agenda, which gives it its date first.
+                var page = viewModel == typeof(AgendaYearPageVM)
+                    ? ViewFactory.Instance.Resolve<AgendaYearPageVM>(vm => vm.Init(DateTime.Today))
+                    : ViewFactory.Instance.Resolve(viewModel);
+
+                Assert.IsType(pagina, page);
+                Assert.IsType(viewModel, page.BindingContext);
+                if (page is ContentPage contenido)
+                {
+                    Assert.NotNull(contenido.Content);
+                }
+            }
+        }
+
+        // Records the pairs AppInitializer registers.
+        class RegistroDeVistas : IViewFactory
+        {
+            public List<(Type, Type)> Pares { get; } = new List<(Type, Type)>();
+
+            public void Register<TViewModel, TView>(bool asSingleInstance = false)
+                where TViewModel : class, IViewModel
+                where TView : Page
+                => Pares.Add((typeof(TViewModel), typeof(TView)));
+
+            public Page Resolve<TViewModel>(Action<TViewModel> setStateAction = null) where TViewModel : class, IViewModel
+                => throw new NotSupportedException();
+
+            public Page Resolve<TViewModel>(out TViewModel viewModel, Action<TViewModel> setStateAction = null) where TViewModel : class, IViewModel
+                => throw new NotSupportedException();
+
+            public Page Resolve(Type vmType) => throw new NotSupportedException();
+        }
+    }
+}
