@@ -13,15 +13,13 @@ using Xunit;
 namespace TempoMobile.Tests
 {
     // Every page AppInitializer registers is built through FenveRix's view factory with its view model, after the app's start
-    // (MainActivity through the Android stand-in, once per process: it joins StartTests' collection and reuses a start already made).
+    // (AppFixture's start, shared by StartTests' collection).
     [Collection(nameof(StartTests))]
     public class PagesTests
     {
         [Fact]
         public void EveryPageRegisteredByAppInitializer_IsBuiltWithItsViewModel()
         {
-            if (FenveRix.Bootstrapping.BaseAppInitializer.Instance == null)
-                ActivityHost.Launch<MainActivity>(Path.Combine(Path.GetTempPath(), "tempo-pages-" + Guid.NewGuid().ToString("N")));
             var registro = new RegistroDeVistas();
             typeof(AppInitializer).GetMethod("RegisterViews", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(AppInitializer.Instance, new object[] { registro });

@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Linq;
+using System.Threading;
+using Acr.UserDialogs;
+using Android.App;
+using Autofac;
+using FenveRix.Bootstrapping;
+using TempoMobile.Core.Enumerations;
+using TempoMobile.Core.Services.Interfaces;
+using TempoMobile.Droid;
+using TempoMobile.ViewModels;
+using TempoMobile.Views;
+using Xamarin.Forms;
+using Xunit;
+using Application = Xamarin.Forms.Application;
+
+namespace TempoMobile.Tests
+{
+    /// <summary>
+    /// The one app of the test process (Bootstrapper, AppInitializer.Instance and the container build once): starts the server
+    /// stand-in and runs MainActivity through the Android stand-in in a temporary data folder, with no server configured yet
+    /// (a first run); the page that first start settled on is kept for StartTests. Shared by the collection "StartTests".
+    /// The app runs on a main thread of its own with a SynchronizationContext, as on Android (the looper): the user's taps
+    /// are run there (EnPrincipal), and the app's awaits come back to it.
+    /// </summary>
+    public class AppFixture : IDisposable
+    {
+        private readonly HiloPrincipal _principal = new HiloPrincipal();
+        public TempoServerFixture Servidor { get; } = new TempoServerFixture();
+        public string CarpetaDatos { get; } = Path.Combine(Path.GetTempPath(), "tempo-app-" + Guid.NewGuid().ToString("N"));
+        /// <summary>MainPage once the first start left InitializeAppPage.</summary>
+        public Page PaginaTrasPrimerArranque { get; }
+
+        public AppFixture()
+        {
+            // BaseClientTests (another collection, which may run first) leaves its own client as the one the REST clients use: the app makes its own.
+            TempoMobile.WebClient.WebApiClient.WebApiClientInstance = null;
+            EnPrincipal(() => ActivityHost.Launch<MainActivity>(CarpetaDatos));
+            Esperar(() => !(Application.Current.MainPage is InitializeAppPage));
+            PaginaTrasPrimerArranque = Application.Current.MainPage;
+        }
+
+        /// <summary>Runs what the user does (a tap, a typed value) on the app's main thread and waits for it.</summary>
+        public void EnPrincipal(Action accion) => _principal.Send(_ => accion(), null);
+
+        public static T Resolver<T>() => Bootstrapper.Container.Resolve<T>();
+
+        /// <summary>Polls (up to 10 s) until the app's async work reaches the state; false if it never does.</summary>
+        public static bool Esperar(Func<bool> condicion)
+        {
+            var reloj = Stopwatch.StartNew();
+            while (!condicion())
+            {
+                if (reloj.Elapsed > TimeSpan.FromSeconds(10))
+                {
+                    return false;
+                }
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        /// <summary>The user's current page: the top of the navigation, or of the menu's detail.</summary>
+        public static Page PaginaActual()
+        {
+            var pagina = Application.Current.MainPage;
+            if (pagina is FlyoutPage flyout)
+            {
+                pagina = flyout.Detail;
+            }
+            return pagina is NavigationPage navegacion ? navegacion.CurrentPage : pagina;
+        }
+
+        /// <summary>
+        /// The app's next start. A new process would build the container again and run AppInitializer.ConfigureApplication on
+        /// the settings persisted in the data folder; the container can't be built twice in one process, so this runs that same
+        /// ConfigureApplication (AUTENTICADO from the saved session, a new TempoMobileApp showing InitializeAppPage, which checks
+        /// the server) and waits until InitializeAppPage has moved on. AutoMapper's static configuration is per process: reset first.
+        /// </summary>
+        public void Rearrancar()
+        {
+            UserDialogsDriver.Alerts.Clear();
+            EnPrincipal(() =>
+            {
+                AutoMapper.Mapper.Reset();
+                typeof(AppInitializer).GetMethod("ConfigureApplication", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(AppInitializer.Instance, null);
+            });
+            Esperar(() => !(Application.Current.MainPage is InitializeAppPage));
+        }
+
+        /// <summary>
+        /// Leaves the user on the login page of a fresh start against the server stand-in, with no saved session: a user still
+        /// in the menu taps "Salir" first.
+        /// </summary>
+        public LoginPageVM ArrancarEnLogin()
+        {
+            if (Application.Current.MainPage is RootPage)
+            {
+                Salir();
+            }
+            GuardarServidor(Servidor.BaseUrl);
+            Rearrancar();
+            return (LoginPageVM)Assert.IsType<LoginPage>(PaginaActual()).BindingContext;
+        }
+
+        /// <summary>Types user and password on the login page and taps the login button; true once RootPage shows, false on an alert.</summary>
+        public bool Entrar(LoginPageVM login, string usuario, string password, bool guardarCredenciales = false)
+        {
+            UserDialogsDriver.Alerts.Clear();
+            EnPrincipal(() =>
+            {
+                login.Username = usuario;
+                login.Password = password;
+                login.SaveCredentials = guardarCredenciales;
+                login.LoginCommand.Execute(null);
+            });
+            Func<bool> enMenu = () => Application.Current.MainPage is RootPage && MenuPageVM.MenuPageVMInstance?.MenuOptionSelected != null;
+            Esperar(() => enMenu() || UserDialogsDriver.Alerts.Any());
+            return enMenu();
+        }
+
+        /// <summary>Taps the menu's "Salir"; true once the login page shows.</summary>
+        public bool Salir()
+        {
+            var menu = MenuPageVM.MenuPageVMInstance;
+            EnPrincipal(() => menu.MenuHorizontalOptionSelected = menu.MenuHorizontalOptions.First(m => m.MenuTargetType == eMenuTM.Logout));
+            return Esperar(() => PaginaActual() is LoginPage);
+        }
+
+        /// <summary>Points the saved setting SERVER at the address (as the configuration page stores it).</summary>
+        public static void GuardarServidor(string servidor) => Resolver<IConfiguracionService>().Servidor = servidor;
+
+        public void Dispose()
+        {
+            // Tests of other collections that run later read the settings of the default data folder, not this app's logins:
+            // the user leaves the menu first, so no page of the session keeps reloading its data into the settings.
+            if (Application.Current.MainPage is RootPage)
+            {
+                Salir();
+            }
+            ActivityHost.DataFolder = null;
+            Servidor.Dispose();
+            // What the app threw on its main thread (an async void handler) would have crashed it on a phone.
+            if (_principal.Errores.Count > 0)
+            {
+                throw new AggregateException(_principal.Errores);
+            }
+        }
+
+        // The app's main thread: runs what is posted to it, one at a time, with itself as the SynchronizationContext.
+        class HiloPrincipal : SynchronizationContext
+        {
+            private readonly BlockingCollection<(SendOrPostCallback, object)> _cola = new BlockingCollection<(SendOrPostCallback, object)>();
+            private readonly Thread _hilo;
+            public List<Exception> Errores { get; } = new List<Exception>();
+
+            public HiloPrincipal()
+            {
+                _hilo = new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    foreach (var (accion, estado) in _cola.GetConsumingEnumerable())
+                    {
+                        try
+                        {
+                            accion(estado);
+                        }
+                        catch (Exception e)
+                        {
+                            lock (Errores) Errores.Add(e);
+                        }
+                    }
+                }) { IsBackground = true, Name = "main" };
+                _hilo.Start();
+            }
+
+            public override void Post(SendOrPostCallback d, object state) => _cola.Add((d, state));
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Thread.CurrentThread == _hilo)
+                {
+                    d(state);
+                    return;
+                }
+                Exception error = null;
+                using (var hecho = new ManualResetEventSlim())
+                {
+                    Post(_ =>
+                    {
+                        try { d(state); }
+                        catch (Exception e) { error = e; }
+                        finally { hecho.Set(); }
+                    }, null);
+                    hecho.Wait();
+                }
+                if (error != null)
+                {
+                    ExceptionDispatchInfo.Capture(error).Throw();
+                }
+            }
+        }
+    }
+}
