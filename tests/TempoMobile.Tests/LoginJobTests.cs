@@ -51,6 +51,17 @@ namespace TempoMobile.Tests
         }
 
         [Fact]
+        public void CampoVacio_SeRechazaAntesDeLlamarAlServidor()
+        {
+            var login = _app.ArrancarEnLogin();
+
+            Assert.False(_app.Entrar(login, "ana", ""));
+
+            Assert.Equal(Textos.CAMPO_REQUERIDO, UserDialogsDriver.Alerts.Single().Message);
+            Assert.IsType<LoginPage>(AppFixture.PaginaActual());
+        }
+
+        [Fact]
         public void Salir_VuelveAlLoginYElSiguienteArranqueNoReanudaLaSesion()
         {
             Assert.True(_app.Entrar(_app.ArrancarEnLogin(), "ana", "ana1234", guardarCredenciales: true));

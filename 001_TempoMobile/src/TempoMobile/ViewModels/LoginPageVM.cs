@@ -157,6 +157,10 @@ namespace TempoMobile.ViewModels {
                 }
 
                 var currentVersionApp = new Version( _appVersionService.GetVersion() );
+
+                if(string.IsNullOrEmpty( Username ) || string.IsNullOrEmpty( Password )) {
+                    Errors.Add( Textos.CAMPO_REQUERIDO );
+                }
             } else {
 
                 // VAlidamos URL de servidor
