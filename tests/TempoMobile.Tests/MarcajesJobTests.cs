@@ -1,0 +1,126 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using Plugin.Geolocator;
+using TempoMobile.ViewModels;
+using TempoMobile.ViewModels.Marcajes;
+using TempoMobile.Views.Marcajes;
+using Xamarin.Essentials;
+using Xunit;
+using static TempoMobile.Core.TMSettings;
+using Position = Plugin.Geolocator.Abstractions.Position;
+
+namespace TempoMobile.Tests
+{
+    // Issue 15: clock in and out on MarcajesPage (geolocated, mandatory task), with the options of MarcajesOpcionesPage.
+    [Collection(nameof(StartTests))]
+    public class MarcajesJobTests
+    {
+        private readonly AppFixture _app;
+
+        public MarcajesJobTests(AppFixture app) => _app = app;
+
+        // The user allows the location, the phone has a fix, and the login opens MarcajesPage (every user has MARCAJE_GEOLOCALIZACION).
+        private MarcajesPageVM EntrarEnMarcajes(string usuario)
+        {
+            EssentialsDriver.Answer<Permissions.LocationWhenInUse>(PermissionStatus.Granted);
+            GeolocatorDriver.SetPosition(new Position { Latitude = 40.4168, Longitude = -3.7038, Accuracy = 15 });
+            Assert.True(_app.Entrar(_app.ArrancarEnLogin(), usuario, usuario + "1234"));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is MarcajesPage));
+            var marcajes = (MarcajesPageVM)AppFixture.PaginaActual().BindingContext;
+            Assert.True(AppFixture.Esperar(() => marcajes.PositionAccuracy == 15));
+            return marcajes;
+        }
+
+        // Opens a picker from the page, taps the item named so, and goes back.
+        private void Elegir<T>(Action abrir, Func<T, bool> cual) where T : class
+        {
+            _app.EnPrincipal(abrir);
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Base.BaseSearchListVM<T> vm && vm.Items.Any()));
+            var selector = (ViewModels.Base.BaseSearchListVM<T>)AppFixture.PaginaActual().BindingContext;
+            _app.EnPrincipal(() => selector.SelectedItem = selector.Items.First(cual));
+            Volver();
+        }
+
+        private void Volver()
+        {
+            var pagina = AppFixture.PaginaActual();
+            _app.EnPrincipal(() => pagina.Navigation.PopAsync());
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() != pagina));
+        }
+
+        private void Marcar(System.Windows.Input.ICommand comando)
+        {
+            UserDialogsDriver.Alerts.Clear();
+            _app.EnPrincipal(() => comando.Execute(null));
+        }
+
+        private async Task<JsonArray> MarcajesDeHoy(string usuario)
+        {
+            var hoy = DateTime.Today.ToString("yyyy-MM-dd");
+            return (await _app.Servidor.LeerAsync($"api/marcajes/0?fechaInicio={hoy}&fechaFin={hoy}", usuario, usuario + "1234")).AsArray();
+        }
+
+        [Fact]
+        public async Task EntradaYSalida_SeGuardanConSuPosicionYSeListanComoUnPar()
+        {
+            var marcajes = EntrarEnMarcajes("ana");
+
+            Elegir<Core.Models.Tarea>(() => marcajes.NavigateToListTareasCommand.Execute(null), t => t.Nombre == "Soporte");
+            Marcar(marcajes.InCommand);
+            Assert.True(AppFixture.Esperar(() => marcajes.ListParesMarcajes?.Count() == 1 && !marcajes.IsBusy));
+            Marcar(marcajes.OutCommand);
+            Assert.True(AppFixture.Esperar(() => marcajes.ListParesMarcajes.Single().Salida?.EsHueco == false && !marcajes.IsBusy));
+
+            Assert.Empty(UserDialogsDriver.Alerts);
+            var guardados = await MarcajesDeHoy("ana");
+            Assert.Equal(new[] { 2, 3 }, guardados.Select(m => (int)m["sentidoId"]));
+            Assert.All(guardados, m => Assert.Equal(40.4168, (double)m["coordenadas"]["latitud"]));
+            Assert.Equal(3, (int)guardados[0]["tareaId"]);
+            var par = marcajes.ListParesMarcajes.Single();
+            Assert.Equal((int?)guardados[0]["idEtempo"], par.Entrada.IdEtempo);
+            Assert.Equal((int?)guardados[1]["idEtempo"], par.Salida.IdEtempo);
+        }
+
+        [Fact]
+        public async Task EntradaConOpciones_GuardaSuIncidenciaYSuComentario()
+        {
+            // jorge no tiene la tarea obligada: elige incidencia y comentario en las opciones del marcaje.
+            var marcajes = EntrarEnMarcajes("jorge");
+            _app.EnPrincipal(() => marcajes.NavigateToEntriesOptionsCommand.Execute(null));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesOpcionesPageVM));
+            var opciones = (MarcajesOpcionesPageVM)AppFixture.PaginaActual().BindingContext;
+            Elegir<Core.Models.Incidencia>(() => opciones.NavigateToListIncidencesCommand.Execute(null), i => i.Nombre == "Formación");
+            _app.EnPrincipal(() => opciones.NavigateToEditorCommand.Execute(null));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is EditorPageVM));
+            _app.EnPrincipal(() => ((EditorPageVM)AppFixture.PaginaActual().BindingContext).Text = "Curso de seguridad");
+            Volver();
+            Volver();
+            Assert.True(marcajes.EntryHasOptions);
+
+            Marcar(marcajes.InCommand);
+
+            Assert.True(AppFixture.Esperar(() => marcajes.ListParesMarcajes?.Count() == 2 && !marcajes.IsBusy));
+            Assert.Empty(UserDialogsDriver.Alerts);
+            var entrada = (await MarcajesDeHoy("jorge")).Last();
+            Assert.Equal(3, (int)entrada["incidenciaId"]);
+            Assert.Equal("Curso de seguridad", (string)entrada["comentario"]);
+            Assert.False(marcajes.EntryHasOptions);
+        }
+
+        [Fact]
+        public async Task EntradaSinTareaObligatoria_SeRechazaSinLlegarAlServidor()
+        {
+            var marcajes = EntrarEnMarcajes("luis");
+            var antes = (await MarcajesDeHoy("luis")).Count;
+
+            Marcar(marcajes.InCommand);
+
+            Assert.True(AppFixture.Esperar(() => UserDialogsDriver.Alerts.Any()));
+            Assert.Equal(Textos.MARCAJE_TAREA_OBLIGADA, UserDialogsDriver.Alerts.Single().Message);
+            Assert.Equal(antes, (await MarcajesDeHoy("luis")).Count);
+        }
+    }
+}
