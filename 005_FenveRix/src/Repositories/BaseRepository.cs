@@ -20,7 +20,7 @@ namespace FenveRix.Repositories
         protected readonly object locker = new object();
         protected readonly string databasePath;
 
-        readonly SQLiteConnection _connection;
+        readonly SQLiteConnectionWithLock _connection;
         readonly SQLiteAsyncConnection _asyncConnection;
 
         #endregion
@@ -30,8 +30,9 @@ namespace FenveRix.Repositories
         protected BaseRepository(string databaseName)
         {
             databasePath = Path.Combine(FileSystem.AppDataDirectory, databaseName);
-            _connection = new SQLiteConnection(databasePath, true);
+            // Una sola conexión por fichero (la del pool de sqlite-net) y su bloqueo, para las llamadas síncronas y asíncronas.
             _asyncConnection = new SQLiteAsyncConnection(databasePath, true);
+            _connection = _asyncConnection.GetConnection();
         }
 
         #endregion
@@ -40,7 +41,7 @@ namespace FenveRix.Repositories
 
         public T Find(object key)
         {
-            lock (locker)
+            using (_connection.Lock())
             {
                 return _connection.Find<T>(key);
             }
@@ -48,7 +49,7 @@ namespace FenveRix.Repositories
 
         public void Insert(T entity)
         {
-            lock (locker)
+            using (_connection.Lock())
             {
                 _connection.Insert(entity);
             }
@@ -56,7 +57,7 @@ namespace FenveRix.Repositories
 
         public void Update(T entity)
         {
-            lock (locker)
+            using (_connection.Lock())
             {
                 _connection.Update(entity);
             }
@@ -64,7 +65,7 @@ namespace FenveRix.Repositories
 
         protected List<T> GetAll()
         {
-            lock (locker)
+            using (_connection.Lock())
             {
                 return _connection.Table<T>().ToList();
             }
@@ -72,7 +73,7 @@ namespace FenveRix.Repositories
 
         protected IEnumerable<T> Select(Expression<Func<T, bool>> predicate)
         {
-            lock (locker)
+            using (_connection.Lock())
             {
                 return _connection.Table<T>().Where(predicate).ToList();
             }
@@ -80,7 +81,7 @@ namespace FenveRix.Repositories
 
         protected T FirstOrDefault(Expression<Func<T, bool>> predicate)
         {
-            lock (locker)
+            using (_connection.Lock())
             {
                 return _connection.Table<T>().Where(predicate).FirstOrDefault();
             }
@@ -88,7 +89,7 @@ namespace FenveRix.Repositories
 
         protected IEnumerable<T> OrderByDescending<TValue>(Expression<Func<T, TValue>> orderBy)
         {
-            lock (locker)
+            using (_connection.Lock())
             {
                 return _connection.Table<T>().OrderByDescending(orderBy).ToList();
             }
@@ -96,7 +97,7 @@ namespace FenveRix.Repositories
 
         protected void BulkInsert(IEnumerable<T> entities)
         {
-            lock (locker)
+            using (_connection.Lock())
             {
                 _connection.InsertAll(entities);
             }
