@@ -80,7 +80,7 @@ object MarcajeJson(Marcaje m) => new
 };
 
 // Anotaciones en PascalCase: los convertidores de la app leen "TipoAnotacion" y "Aplicacion" tal cual.
-object AnotacionJson(Anotacion a, bool detalle)
+object AnotacionJson(Anotacion a, bool detalle, DateTime? dia = null)
 {
     var solicitante = E.Usuario(a.UsuarioId);
     var concepto = a.TipoAnotacion == Estado.Movimiento ? E.Incidencias.FirstOrDefault(i => i.Id == a.ConceptoId) : E.Concepto(a.TipoAnotacion, a.ConceptoId);
@@ -91,7 +91,7 @@ object AnotacionJson(Anotacion a, bool detalle)
         ConceptoNombre = concepto?.Nombre, ConceptoColor = concepto?.Color, ConceptoNemo = concepto?.Nemo,
         solicitante?.Nombre, solicitante?.Apellidos, Documento = DocumentoJson(a.DocumentoId), a.Origen,
         TieneValidaciones = a.Historico.Count > 0, PermitirEliminar = Estado.EstadosPendientes.Contains(a.Estado) || a.Estado == Estado.Aprobado,
-        a.TipoAnotacion, Aplicacion = 2, Fecha = a.FechaInicio, a.HoraInicio, a.HoraFin, CreadorId = a.UsuarioId,
+        a.TipoAnotacion, Aplicacion = 2, Fecha = a.FechaInicio, Date = dia ?? a.FechaInicio, a.HoraInicio, a.HoraFin, CreadorId = a.UsuarioId,
         PersistidoEn = a.Estado == Estado.Aprobado ? a.Historico.LastOrDefault()?.Fecha ?? a.FechaSolicitud : (DateTime?)null,
         ValidadorAsignadoId = solicitante?.ValidadorId, SentidoPaso = marcaje?.SentidoId,
         Historico = detalle ? a.Historico : null
@@ -393,7 +393,9 @@ api.MapGet("/api/anotaciones/{u}", (HttpContext c, string fechaInicio, string fe
     DateTime desde = Local(fechaInicio), hasta = Local(fechaFin);
     var anotaciones = E.Anotaciones.Where(a => a.UsuarioId == u.Id && a.TipoAnotacion != Estado.Movimiento && a.Estado != Estado.Eliminado
         && a.FechaInicio.Date <= hasta && (a.FechaFin ?? a.FechaInicio).Date >= desde.Date);
-    return Results.Json(new { Annotations = anotaciones.Select(a => AnotacionJson(a, false)), ResultadosDia = ResultadosDia(u, desde, hasta) }, pascal);
+    // La agenda pinta cada anotación en su "Date": una entrada por día que cubre dentro del rango.
+    var dias = Enumerable.Range(0, (hasta.Date - desde.Date).Days + 1).Select(i => desde.Date.AddDays(i)).ToList();
+    return Results.Json(new { Annotations = anotaciones.SelectMany(a => dias.Where(d => Cubre(a, d)).Select(d => AnotacionJson(a, false, d))), ResultadosDia = ResultadosDia(u, desde, hasta) }, pascal);
 });
 
 api.MapPost("/api/anotaciones/{u}", (HttpContext c, SolicitudAnotacion s) =>
