@@ -163,12 +163,20 @@ namespace Acr.UserDialogs
 
         public void Show()
         {
+            if (!IsShowing)
+            {
+                System.Threading.Interlocked.Increment(ref UserDialogsDriver._loadingsShowing);
+            }
             IsShowing = true;
             UserDialogsDriver.Loadings.Add(_title);
         }
 
         public void Hide()
         {
+            if (IsShowing)
+            {
+                System.Threading.Interlocked.Decrement(ref UserDialogsDriver._loadingsShowing);
+            }
             IsShowing = false;
         }
 

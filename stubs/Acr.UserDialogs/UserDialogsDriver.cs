@@ -13,6 +13,10 @@ namespace Acr.UserDialogs
         /// <summary>Titles of the loading indicators shown, in order.</summary>
         public static List<string> Loadings { get; } = new List<string>();
 
+        /// <summary>How many loading indicators show now: their mask keeps the user from tapping the page below.</summary>
+        public static int LoadingsShowing => _loadingsShowing;
+        internal static int _loadingsShowing;
+
         /// <summary>The answers to the next confirms (true: OK).</summary>
         public static Queue<bool> Confirms { get; } = new Queue<bool>();
 

@@ -4,6 +4,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Plugin.Geolocator;
+using Plugin.Media;
 using TempoMobile.ViewModels;
 using TempoMobile.ViewModels.Marcajes;
 using TempoMobile.Views.Marcajes;
@@ -34,27 +35,34 @@ namespace TempoMobile.Tests
             return marcajes;
         }
 
+        // The user taps once the loading mask (the page's refresh of the server's data) has gone: it keeps taps off the page below.
+        private void Tocar(Action accion)
+        {
+            Assert.True(AppFixture.Esperar(() => UserDialogsDriver.LoadingsShowing == 0));
+            _app.EnPrincipal(accion);
+        }
+
         // Opens a picker from the page, taps the item named so, and goes back.
         private void Elegir<T>(Action abrir, Func<T, bool> cual) where T : class
         {
-            _app.EnPrincipal(abrir);
+            Tocar(abrir);
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Base.BaseSearchListVM<T> vm && vm.Items.Any()));
             var selector = (ViewModels.Base.BaseSearchListVM<T>)AppFixture.PaginaActual().BindingContext;
-            _app.EnPrincipal(() => selector.SelectedItem = selector.Items.First(cual));
+            Tocar(() => selector.SelectedItem = selector.Items.First(cual));
             Volver();
         }
 
         private void Volver()
         {
             var pagina = AppFixture.PaginaActual();
-            _app.EnPrincipal(() => pagina.Navigation.PopAsync());
+            Tocar(() => pagina.Navigation.PopAsync());
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() != pagina));
         }
 
         private void Marcar(System.Windows.Input.ICommand comando)
         {
             UserDialogsDriver.Alerts.Clear();
-            _app.EnPrincipal(() => comando.Execute(null));
+            Tocar(() => comando.Execute(null));
         }
 
         private async Task<JsonArray> MarcajesDeHoy(string usuario)
@@ -85,17 +93,28 @@ namespace TempoMobile.Tests
         }
 
         [Fact]
-        public async Task EntradaConOpciones_GuardaSuIncidenciaYSuComentario()
+        public async Task EntradaConOpciones_GuardaSuIncidenciaTareaComentarioYFoto()
         {
-            // jorge no tiene la tarea obligada: elige incidencia y comentario en las opciones del marcaje.
+            // jorge no tiene la tarea obligada: elige incidencia, tarea, comentario y foto (de la galería) en las opciones del marcaje.
             var marcajes = EntrarEnMarcajes("jorge");
-            _app.EnPrincipal(() => marcajes.NavigateToEntriesOptionsCommand.Execute(null));
+            Tocar(() => marcajes.NavigateToEntriesOptionsCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesOpcionesPageVM));
             var opciones = (MarcajesOpcionesPageVM)AppFixture.PaginaActual().BindingContext;
             Elegir<Core.Models.Incidencia>(() => opciones.NavigateToListIncidencesCommand.Execute(null), i => i.Nombre == "Formación");
-            _app.EnPrincipal(() => opciones.NavigateToEditorCommand.Execute(null));
+            Elegir<Core.Models.Tarea>(() => opciones.NavigateToListTareasCommand.Execute(null), t => t.Nombre == "Reuniones");
+            Tocar(() => opciones.NavigateToEditorCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is EditorPageVM));
-            _app.EnPrincipal(() => ((EditorPageVM)AppFixture.PaginaActual().BindingContext).Text = "Curso de seguridad");
+            Tocar(() => ((EditorPageVM)AppFixture.PaginaActual().BindingContext).Text = "Curso de seguridad");
+            Volver();
+            Tocar(() => opciones.AttachPhotoCommand.Execute(null));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is SelectorImagenPageVM));
+            var foto = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"obra-{Guid.NewGuid():N}.png");
+            System.IO.File.WriteAllBytes(foto, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
+            UserDialogsDriver.ActionSheets.Enqueue(Textos.GALERIA);
+            MediaDriver.HandPhoto(foto);
+            var selector = (SelectorImagenPageVM)AppFixture.PaginaActual().BindingContext;
+            Tocar(() => selector.AttachPhotoCommand.Execute(null));
+            Assert.True(AppFixture.Esperar(() => selector.ImageIsVisible));
             Volver();
             Volver();
             Assert.True(marcajes.EntryHasOptions);
@@ -106,7 +125,9 @@ namespace TempoMobile.Tests
             Assert.Empty(UserDialogsDriver.Alerts);
             var entrada = (await MarcajesDeHoy("jorge")).Last();
             Assert.Equal(3, (int)entrada["incidenciaId"]);
+            Assert.Equal(2, (int)entrada["tareaId"]);
             Assert.Equal("Curso de seguridad", (string)entrada["comentario"]);
+            Assert.Equal(System.IO.Path.GetFileName(foto), (string)entrada["documento"]["nombreDocumento"]);
             Assert.False(marcajes.EntryHasOptions);
         }
 
