@@ -24,7 +24,7 @@ namespace TempoMobile.Tests
         public MarcajesJobTests(AppFixture app) => _app = app;
 
         // The user allows the location, the phone has a fix, and the login opens MarcajesPage (every user has MARCAJE_GEOLOCALIZACION).
-        private MarcajesPageVM EntrarEnMarcajes(string usuario)
+        internal MarcajesPageVM EntrarEnMarcajes(string usuario)
         {
             EssentialsDriver.Answer<Permissions.LocationWhenInUse>(PermissionStatus.Granted);
             GeolocatorDriver.SetPosition(new Position { Latitude = 40.4168, Longitude = -3.7038, Accuracy = 15 });
@@ -36,14 +36,14 @@ namespace TempoMobile.Tests
         }
 
         // The user taps once the loading mask (the page's refresh of the server's data) has gone: it keeps taps off the page below.
-        private void Tocar(Action accion)
+        internal void Tocar(Action accion)
         {
             Assert.True(AppFixture.Esperar(() => UserDialogsDriver.LoadingsShowing == 0));
             _app.EnPrincipal(accion);
         }
 
         // Opens a picker from the page, taps the item named so, and goes back.
-        private void Elegir<T>(Action abrir, Func<T, bool> cual) where T : class
+        internal void Elegir<T>(Action abrir, Func<T, bool> cual) where T : class
         {
             Tocar(abrir);
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Base.BaseSearchListVM<T> vm && vm.Items.Any()));
@@ -52,14 +52,14 @@ namespace TempoMobile.Tests
             Volver();
         }
 
-        private void Volver()
+        internal void Volver()
         {
             var pagina = AppFixture.PaginaActual();
             Tocar(() => pagina.Navigation.PopAsync());
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() != pagina));
         }
 
-        private void Marcar(System.Windows.Input.ICommand comando)
+        internal void Marcar(System.Windows.Input.ICommand comando)
         {
             UserDialogsDriver.Alerts.Clear();
             Tocar(() => comando.Execute(null));
