@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using TempoMobile.Controls;
+using TempoMobile.Core.Enumerations;
+using TempoMobile.Models.Anotaciones;
+using TempoMobile.ViewModels;
+using TempoMobile.ViewModels.Anotaciones;
+using Xamarin.Forms;
+using Xunit;
+
+namespace TempoMobile.Tests
+{
+    // Issues 20 and 21: jorge's requests under the tabs of My validations (delete a pending one), ana's variables, and luis
+    // approving and denying them on the validation list (one, two at once, a cancelled comment) with the menu's badge.
+    [Collection(nameof(StartTests))]
+    public class ValidacionesJobTests
+    {
+        private const int Incidencia = 7;
+        private readonly AppFixture _app;
+
+        public ValidacionesJobTests(AppFixture app) => _app = app;
+
+        // jorge pide un día de asuntos propios por la API del servidor (cada prueba en su propio día).
+        private async Task<int> Solicitar(DateTime dia)
+        {
+            var respuesta = await _app.Servidor.EnviarAsync(HttpMethod.Post, "api/anotaciones/4", "jorge", "jorge1234",
+                new { OrigenAnotacion = 3, TipoAnotacion = Incidencia, ConceptoId = 11, FechaInicio = dia, Comentario = "Prueba validaciones" });
+            return (int)JsonNode.Parse(await respuesta.Content.ReadAsStringAsync())["Annotations"][0]["Anotacion"]["Id"];
+        }
+
+        private async Task<JsonNode> EnServidor(int id) =>
+            (await _app.Servidor.LeerAsync($"api/anotaciones/4?anotacionId={id}&tipoAnotacion={Incidencia}", "jorge", "jorge1234"))["Annotation"];
+
+        // Entra como el usuario y abre la opción del menú; devuelve el view model de la página que abre.
+        private T Abrir<T>(string usuario, eMenuTM opcion) where T : class
+        {
+            Assert.True(_app.Entrar(_app.ArrancarEnLogin(), usuario, usuario + "1234"));
+            // Espera a que la página de inicio acabe de cargar (sus recursos y los marcajes del día) antes de ir al menú.
+            Assert.True(AppFixture.Esperar(() => !(AppFixture.PaginaActual().BindingContext is ViewModels.Marcajes.MarcajesPageVM m) || m.SinMarcajes || m.ListParesMarcajes != null));
+            var menu = MenuPageVM.MenuPageVMInstance;
+            _app.EnPrincipal(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == opcion));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T));
+            return (T)AppFixture.PaginaActual().BindingContext;
+        }
+
+        private static ValidationCellModel Esperar(Func<IEnumerable<ValidationCellModel>> lista, int id)
+        {
+            ValidationCellModel celda = null;
+            Assert.True(AppFixture.Esperar(() => (celda = lista().ToList().FirstOrDefault(c => c.Id == id && c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Incidencia)) != null));
+            return celda;
+        }
+
+        private void Pestaña<T>(BaseValidationsPageVM<T> vm, int pestaña) where T : class, WebClient.PCL.Models.IValidationsResponse
+        {
+            _app.EnPrincipal(() => vm.CurrentPageChangedCommand.Execute(pestaña));
+            Assert.True(AppFixture.Esperar(() => !vm.UpdatingList));
+        }
+
+        [Fact]
+        public async Task MisValidaciones_MuestranCadaSolicitudEnSuPestañaYPasaAAprobadaCuandoElValidadorLaAprueba()
+        {
+            var id = await Solicitar(new DateTime(2027, 3, 1));
+            var vm = Abrir<MyValidationsPageVM>("jorge", eMenuTM.ConsultaValidaciones);
+            Assert.True(Esperar(() => vm.AnnotationsPendientes, id).PendienteValidar);
+
+            var aprobada = await _app.Servidor.EnviarAsync(HttpMethod.Post, "api/validacion/2/validar", "luis", "luis1234", new { Id = id, TipoAnotacion = Incidencia, TipoValidacion = 1, Comentario = "Vale" });
+            Assert.True(aprobada.IsSuccessStatusCode);
+            Pestaña(vm, 2);
+            Esperar(() => vm.AnnotationsAprobadas, id);
+            Pestaña(vm, 1);
+            Assert.DoesNotContain(vm.AnnotationsPendientes, c => c.Id == id && c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Incidencia);
+            _app.Salir();
+        }
+
+        [Fact]
+        public async Task MisValidaciones_UnaPendienteSeBorraYQuedaEliminadaEnElServidor()
+        {
+            var id = await Solicitar(new DateTime(2027, 3, 8));
+            var vm = Abrir<MyValidationsPageVM>("jorge", eMenuTM.ConsultaValidaciones);
+            var celda = Esperar(() => vm.AnnotationsPendientes, id);
+            Assert.True(celda.CanDelete);
+
+            UserDialogsDriver.Confirms.Enqueue(true);
+            _app.EnPrincipal(() => celda.DeleteCommand.Execute(null));
+
+            Assert.True(AppFixture.Esperar(() => !vm.AnnotationsPendientes.Contains(celda)));
+            Assert.Equal(4, (int)(await EnServidor(id))["Estado"]);
+            _app.Salir();
+        }
+
+        [Fact]
+        public void MisVariables_MuestranLasDelServidorConSusValoresFormateados()
+        {
+            Abrir<MisVariablesPageVM>("ana", eMenuTM.ConsultaVariablesPersona);
+            var grid = AppFixture.PaginaActual().FindByName<FenveRix.Controls.BindableGrid>("grid");
+            Assert.True(AppFixture.Esperar(() => grid.Children.Count == 2));
+            Func<SMVariableView, string, string> texto = (vista, etiqueta) => vista.FindByName<Label>(etiqueta).Text;
+            var vistas = grid.Children.OfType<SMVariableView>().ToList();
+            Assert.Equal(new[] { "Saldo horario", "Vacaciones" }, vistas.Select(v => texto(v, "titleLabel")));
+            Assert.Equal(new[] { "02:30", "12" }, vistas.Select(v => texto(v, "labelValue")));
+            Assert.Equal("23", texto(vistas[1], "labelTotalValue"));
+            _app.Salir();
+        }
+
+        [Fact]
+        public async Task Validacion_ConElComentarioCanceladoNoSeEnvia_YAprobadaSaleDePendientesYBajaElContador()
+        {
+            var id = await Solicitar(new DateTime(2027, 3, 15));
+            var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
+            var celda = Esperar(() => vm.AnnotationsPendientes, id);
+            var badge = MenuPageVM.MenuPageVMInstance.MenuVerticalOptions.Single(m => m.MenuTargetType == eMenuTM.Validacion);
+            var pendientes = (int)(await _app.Servidor.LeerAsync("api/validacion/2/validacionespendientes", "luis", "luis1234"))["pendingValidations"];
+            Assert.True(AppFixture.Esperar(() => badge.ValueCounter == pendientes));
+
+            UserDialogsDriver.Prompts.Enqueue(new PromptResult(false, null));
+            _app.EnPrincipal(() => celda.OnDenialCommand.Execute(null));
+            Assert.Empty(UserDialogsDriver.Prompts);
+            Assert.Equal(1, (int)(await EnServidor(id))["Estado"]);
+            Assert.Contains(celda, vm.AnnotationsPendientes);
+
+            UserDialogsDriver.Prompts.Enqueue(new PromptResult(true, "De acuerdo"));
+            _app.EnPrincipal(() => celda.OnApprovalCommand.Execute(null));
+            Assert.True(AppFixture.Esperar(() => !vm.AnnotationsPendientes.Contains(celda)));
+            var anotacion = await EnServidor(id);
+            Assert.Equal(2, (int)anotacion["Estado"]);
+            Assert.Equal("De acuerdo", (string)anotacion["Historico"][0]["Comentario"]);
+            Assert.True(AppFixture.Esperar(() => badge.ValueCounter == pendientes - 1));
+            _app.Salir();
+        }
+
+        [Fact]
+        public async Task Validacion_DosSeleccionadasSeDeneganALaVezConUnComentario()
+        {
+            var ids = new[] { await Solicitar(new DateTime(2027, 3, 22)), await Solicitar(new DateTime(2027, 3, 29)) };
+            var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
+            var celdas = ids.Select(id => Esperar(() => vm.AnnotationsPendientes, id)).ToList();
+
+            _app.EnPrincipal(() => vm.ChangeMasivoCommand.Execute(null));
+            Assert.All(celdas, c => Assert.True(c.MassiveModeVisible));
+            celdas.ForEach(c => _app.EnPrincipal(() => c.AnotToMassiveValidationCommand.Execute(null)));
+            UserDialogsDriver.Prompts.Enqueue(new PromptResult(true, "Sin cobertura"));
+            _app.EnPrincipal(() => vm.DenialCommand.Execute(null));
+
+            Assert.True(AppFixture.Esperar(() => !vm.AnnotationsPendientes.Intersect(celdas).Any()));
+            foreach (var id in ids)
+            {
+                var anotacion = await EnServidor(id);
+                Assert.Equal(3, (int)anotacion["Estado"]);
+                Assert.Equal("Sin cobertura", (string)anotacion["Historico"][0]["Comentario"]);
+            }
+            _app.Salir();
+        }
+    }
+}
