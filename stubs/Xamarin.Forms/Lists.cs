@@ -215,7 +215,12 @@ namespace Xamarin.Forms
 			cell.Parent = this;
 			_cells.Insert(index < 0 ? _cells.Count : index, cell);
 			cell.SendAppearing();
-			ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(item));
+			// The row shows on the next layout pass, once the code that added the items has run (a paged list asks for more then).
+			var principal = System.Threading.SynchronizationContext.Current;
+			if (principal != null)
+				principal.Post(_ => ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(item)), null);
+			else
+				ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(item));
 		}
 	}
 
