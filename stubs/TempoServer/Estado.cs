@@ -132,6 +132,11 @@ namespace TempoServer
         public DateTime? FechaSolicitud { get; set; }
         public string Terminal { get; set; }
         public List<Historico> Historico { get; set; } = new();
+        /// <summary>Si se puede justificar (eEstadoJustificado) y cómo va su justificación; qué no puede cambiar el usuario.</summary>
+        public int Justificable { get; set; }
+        public int? Justificado { get; set; }
+        public bool DeshabilitarIncidencia { get; set; }
+        public bool DeshabilitarTarea { get; set; }
     }
 
     public class Anotacion

@@ -75,8 +75,8 @@ object MarcajeJson(Marcaje m) => new
     idEtempo = m.IdEtempo, idMillenium = m.IdMillenium, uid = m.UID, sentidoId = m.SentidoId, fecha = m.Fecha, coordenadas = m.Coordenadas,
     incidenciaId = m.IncidenciaId, incidenciaNombre = E.Incidencias.FirstOrDefault(i => i.Id == m.IncidenciaId)?.Nombre,
     tareaId = m.TareaId, tareaNombre = E.Tareas.FirstOrDefault(t => t.Id == m.TareaId)?.Nombre, comentario = m.Comentario,
-    documento = DocumentoJson(m.DocumentoId), estado = m.Estado, justificable = 0, colorEstadoMarcaje = ColorEstado(m.Estado),
-    manual = m.Manual, fechaSolicitud = m.FechaSolicitud, historico = m.Historico, origen = 3
+    documento = DocumentoJson(m.DocumentoId), estado = m.Estado, justificable = m.Justificable, justificado = m.Justificado, colorEstadoMarcaje = ColorEstado(m.Estado),
+    manual = m.Manual, fechaSolicitud = m.FechaSolicitud, historico = m.Historico, origen = 3, deshabilitarIncidencia = m.DeshabilitarIncidencia, deshabilitarTarea = m.DeshabilitarTarea
 };
 
 // Anotaciones en PascalCase: los convertidores de la app leen "TipoAnotacion" y "Aplicacion" tal cual.
