@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using FenveRix.Behaviors;
 using Plugin.Geolocator;
 using TempoMobile.Models;
 using TempoMobile.Models.Marcajes;
