@@ -1,6 +1,7 @@
 // Stand-in for the OpenID provider beside the Tempo server (under /oidc): discovery, keys, authorize (signs in the user
 // named in the data file, PKCE), token (code and refresh_token grants), userinfo and end session. Tokens are RS256 JWTs.
-// Also checks the authorization of the Tempo API calls: Basic user:password, or the Bearer access token issued here.
+// Also checks the authorization of the Tempo API calls: Basic user:password, or the Bearer pair issued here (access
+// token in Authorization, id token in X-Tempo-Authorization).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -89,7 +90,12 @@ namespace TempoServer
             {
                 var claims = Leer(cabecera.Substring(7).Trim(), out bool caducado);
                 c.Response.Headers.WWWAuthenticate = $"Bearer token_error={(caducado ? 1 : 0)}";
-                if (claims != null && !caducado && int.TryParse(claims.Value.GetProperty("sub").GetString(), out int id))
+                string idToken = c.Request.Headers["X-Tempo-Authorization"];
+                var sub = claims?.GetProperty("sub").GetString();
+                // Las llamadas a Tempo llevan además el id token del mismo usuario; userinfo, solo el access token.
+                bool par = c.Request.Path.StartsWithSegments("/oidc")
+                    || (idToken?.StartsWith("Bearer ") == true && Leer(idToken.Substring(7).Trim(), out _)?.GetProperty("sub").GetString() == sub);
+                if (claims != null && !caducado && par && int.TryParse(sub, out int id))
                 {
                     c.Response.Headers.Remove("WWW-Authenticate");
                     return _estado.Usuario(id);
