@@ -91,7 +91,7 @@ object AnotacionJson(Anotacion a, bool detalle)
         ConceptoNombre = concepto?.Nombre, ConceptoColor = concepto?.Color, ConceptoNemo = concepto?.Nemo,
         solicitante?.Nombre, solicitante?.Apellidos, Documento = DocumentoJson(a.DocumentoId), a.Origen,
         TieneValidaciones = a.Historico.Count > 0, PermitirEliminar = Estado.EstadosPendientes.Contains(a.Estado) || a.Estado == Estado.Aprobado,
-        a.TipoAnotacion, Aplicacion = 2, Fecha = a.FechaInicio, a.HoraInicio, a.HoraFin, CreadorId = a.UsuarioId,
+        a.TipoAnotacion, Aplicacion = 2, Date = a.FechaInicio, a.HoraInicio, a.HoraFin, CreadorId = a.UsuarioId,
         PersistidoEn = a.Estado == Estado.Aprobado ? a.Historico.LastOrDefault()?.Fecha ?? a.FechaSolicitud : (DateTime?)null,
         ValidadorAsignadoId = solicitante?.ValidadorId, SentidoPaso = marcaje?.SentidoId,
         Historico = detalle ? a.Historico : null

@@ -32,6 +32,9 @@ namespace Xamarin.Forms
 					old?.SendDisappearing();
 				RemoveLogicalChild(old);
 				AddLogicalChild(value);
+				// The Android window lays the page out on the phone's screen (1080 x 1920 px at density 3).
+				value?.SetValue(VisualElement.WidthProperty, 360d);
+				value?.SetValue(VisualElement.HeightProperty, 640d);
 				if (_modalPages.Count == 0)
 					value?.SendAppearing();
 				OnPropertyChanged();

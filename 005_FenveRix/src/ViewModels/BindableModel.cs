@@ -19,11 +19,12 @@ namespace FenveRix.ViewModels
         }
 
         /// <summary>
-        /// Asigna el valor y notifica el cambio; con forzarNotificacion notifica aunque el valor no cambie.
+        /// Asigna el valor y notifica el cambio; un valor igual no notifica. validar: lo pide quien valida su modelo en cada cambio
+        /// (RequestAnnotationPageVM), lo que ya hace TMBaseViewModel al notificar; notificar un valor igual lo haría sin fin.
         /// </summary>
-        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null, bool forzarNotificacion = false)
+        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null, bool validar = false)
         {
-            if (!forzarNotificacion && EqualityComparer<T>.Default.Equals(field, value))
+            if (EqualityComparer<T>.Default.Equals(field, value))
                 return false;
 
             field = value;
@@ -31,9 +32,9 @@ namespace FenveRix.ViewModels
             return true;
         }
 
-        protected bool SetProperty<T>(ref T field, T value, Expression<Func<T>> property, bool forzarNotificacion = false)
+        protected bool SetProperty<T>(ref T field, T value, Expression<Func<T>> property, bool validar = false)
         {
-            return SetProperty(ref field, value, ((MemberExpression)property.Body).Member.Name, forzarNotificacion);
+            return SetProperty(ref field, value, ((MemberExpression)property.Body).Member.Name, validar);
         }
     }
 }
