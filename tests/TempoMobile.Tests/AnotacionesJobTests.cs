@@ -136,7 +136,8 @@ namespace TempoMobile.Tests
 
             Assert.Empty(UserDialogsDriver.Alerts);
             var guardadas = await AnotacionesDeAna(Dia(3), Dia(5));
-            var dia = guardadas.Single(a => (int)a["TipoAnotacion"] == 7);
+            // The server lists a multi-day annotation once per day it covers.
+            var dia = guardadas.Where(a => (int)a["TipoAnotacion"] == 7).DistinctBy(a => (int)a["Id"]).Single();
             Assert.Equal((11, 1, "Mudanza", Dia(4)), ((int)dia["ConceptoId"], (int)dia["Estado"], (string)dia["Comentario"], (DateTime)dia["FechaFin"]));
             var horas = guardadas.Single(a => (int)a["TipoAnotacion"] == 11);
             Assert.Equal((21, 1, 540, 690), ((int)horas["ConceptoId"], (int)horas["Estado"], (int)horas["HoraInicio"], (int)horas["HoraFin"]));
