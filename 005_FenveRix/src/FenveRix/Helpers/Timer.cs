@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace FenveRix.Helpers
@@ -26,7 +27,9 @@ namespace FenveRix.Helpers
         {
             if (IsRunning) return;
             IsRunning = true;
-            _timer = new System.Threading.Timer(async _ => await _callback(), null, _dueImmediately ? TimeSpan.Zero : _interval, _interval);
+            // Como Device.StartTimer: la tarea corre en el hilo principal (el contexto de quien arranca el timer).
+            var contexto = SynchronizationContext.Current ?? new SynchronizationContext();
+            _timer = new System.Threading.Timer(_ => contexto.Post(async __ => await _callback(), null), null, _dueImmediately ? TimeSpan.Zero : _interval, _interval);
         }
 
         public void Stop()
