@@ -1,0 +1,120 @@
+using System.Linq;
+using FenveRix.Behaviors;
+using TempoMobile.Core.Enumerations;
+using TempoMobile.Models;
+using TempoMobile.ViewModels;
+using TempoMobile.ViewModels.EquipoBloc;
+using TempoMobile.ViewModels.Marcajes;
+using Xamarin.Essentials;
+using Xunit;
+using Persona = TempoMobile.Models.Equipo.Persona;
+
+namespace TempoMobile.Tests
+{
+    // Issue 22: the team (EquipoPage), the bloc (BlocTabbedPage) and a person's detail (PersonPage).
+    // Seed: luis's team is ana, marta, jorge, Sara Ortega (present: her last clock-in is an entry) and 40 "Equipo NN" (never clocked in).
+    [Collection(nameof(StartTests))]
+    public class EquipoJobTests
+    {
+        private readonly AppFixture _app;
+
+        public EquipoJobTests(AppFixture app) => _app = app;
+
+        // Logs in and, once the start page (Marcajes) has loaded (its loading dialog keeps the menu shut), taps the menu item.
+        internal static void EntrarYAbrir(AppFixture app, string usuario, eMenuTM opcion)
+        {
+            Assert.True(app.Entrar(app.ArrancarEnLogin(), usuario, usuario + "1234"));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesPageVM m && (m.SinMarcajes || m.ListParesMarcajes != null)));
+            var menu = MenuPageVM.MenuPageVMInstance;
+            app.EnPrincipal(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == opcion));
+        }
+
+        // The page's first tab (all) is loaded.
+        private T Abrir<T>(string usuario, eMenuTM opcion) where T : BaseEquipoPageVM<Persona>
+        {
+            EntrarYAbrir(_app, usuario, opcion);
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T vm && vm.IsActiveAllPersons && !vm.UpdatingList));
+            return (T)AppFixture.PaginaActual().BindingContext;
+        }
+
+        private void Pestana(BaseEquipoPageVM<Persona> vm, int pestana)
+        {
+            _app.EnPrincipal(() => vm.CurrentPageChangedCommand.Execute(pestana));
+            Assert.True(AppFixture.Esperar(() => (pestana == 1 ? vm.IsActivePresentPersons : vm.IsActiveAbsentPersons) && !vm.UpdatingList));
+        }
+
+        private static string[] Apellidos(System.Collections.Generic.IEnumerable<Persona> personas) => personas.Select(p => p.Apellidos).ToArray();
+
+        [Fact]
+        public void Equipo_CadaPersonaEnLaPestanaDeSuPresenciaConSuFoto()
+        {
+            var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
+
+            Pestana(equipo, 1);
+            Assert.Contains("Ortega Vega", Apellidos(equipo.PresentPersons));
+            Assert.DoesNotContain(equipo.PresentPersons, p => p.Apellidos.StartsWith("Equipo"));
+            var sara = equipo.PresentPersons.Single(p => p.Apellidos == "Ortega Vega");
+            Assert.True(AppFixture.Esperar(() => sara.Stream?.Length > 0));
+
+            Pestana(equipo, 2);
+            Assert.Contains("Equipo 01", Apellidos(equipo.AbsentPersons));
+            Assert.DoesNotContain("Ortega Vega", Apellidos(equipo.AbsentPersons));
+        }
+
+        [Fact]
+        public void Equipo_CargaLaSiguientePaginaYLaBusquedaLoEstrecha()
+        {
+            var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
+            Assert.Equal(40, equipo.AllPersons.Count);
+            Assert.DoesNotContain("Sánchez Gil", Apellidos(equipo.AllPersons));
+
+            _app.EnPrincipal(() => equipo.LoadMorePersonasCommand.Execute(null));
+            Assert.True(AppFixture.Esperar(() => equipo.AllPersons.Count > 40 && !equipo.UpdatingList));
+            Assert.Contains("Sánchez Gil", Apellidos(equipo.AllPersons));
+            Assert.Equal(equipo.AllPersons.Count, equipo.AllPersons.Select(p => p.Id).Distinct().Count());
+
+            _app.EnPrincipal(() =>
+            {
+                equipo.SearchText = "Ortega";
+                equipo.ServerSearchCommand.Execute("Ortega");
+            });
+            Assert.True(AppFixture.Esperar(() => equipo.AllPersons.Count == 1 && !equipo.UpdatingList));
+            Assert.Equal("Sara", equipo.AllPersons.Single().Nombre);
+        }
+
+        [Fact]
+        public void Persona_MuestraSuUltimoMarcajeYLlamaYEscribeConSusDatos()
+        {
+            var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
+            Pestana(equipo, 1);
+            _app.EnPrincipal(() => equipo.SelectedItem = equipo.PresentPersons.Single(p => p.Apellidos == "Ortega Vega"));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonPageVM vm && vm.Options != null));
+            var persona = (PersonPageVM)AppFixture.PaginaActual().BindingContext;
+
+            Assert.Equal("10/12/2026 07:05 " + Core.TMSettings.Textos.ENTRADA, persona.UltimoMarcajeString);
+            var celdas = persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMLinearTextCellModel>().ToList();
+            EssentialsDriver.Reset();
+            _app.EnPrincipal(() =>
+            {
+                persona.MakeCallCommand.Execute(celdas.Single(c => c.SecondaryLabel == "600000100"));
+                persona.SendEmailCommand.Execute(celdas.Single(c => c.SecondaryLabel == "sara@tempo.example"));
+            });
+            Assert.True(AppFixture.Esperar(() => EssentialsDriver.Emails.Any()));
+            Assert.Equal(new[] { "tel:600000100" }, EssentialsDriver.LaunchedUris);
+            Assert.Equal(new[] { "sara@tempo.example" }, EssentialsDriver.Emails.Single().To);
+        }
+
+        [Fact]
+        public void Bloc_MuestraAPersonasDeFueraDelEquipoPorPresencia()
+        {
+            // marta no es responsable de nadie: el bloc le muestra a toda la plantilla.
+            var bloc = Abrir<BlocTabbedPageVM>("marta", eMenuTM.BlocTMTabbedPage);
+
+            Pestana(bloc, 1);
+            Assert.Contains("Ortega Vega", Apellidos(bloc.PresentPersons));
+            Pestana(bloc, 2);
+            Assert.Contains("Equipo 01", Apellidos(bloc.AbsentPersons));
+            Assert.DoesNotContain("Ortega Vega", Apellidos(bloc.AbsentPersons));
+        }
+    }
+}
