@@ -12,7 +12,8 @@ using Persona = TempoMobile.Models.Equipo.Persona;
 namespace TempoMobile.Tests
 {
     // Issue 22: the team (EquipoPage), the bloc (BlocTabbedPage) and a person's detail (PersonPage).
-    // Seed: luis's team is ana, marta, jorge, Sara Ortega (present: her last clock-in is an entry) and 40 "Equipo NN" (never clocked in).
+    // Seed: luis's team is ana, marta, jorge, Sara Ortega (present: her last clock-in is an entry) and 37 "Equipo NN" (never clocked in):
+    // 41 people, one more than a page.
     [Collection(nameof(StartTests))]
     public class EquipoJobTests
     {
@@ -93,7 +94,8 @@ namespace TempoMobile.Tests
 
             Assert.Equal("10/12/2026 07:05 " + Core.TMSettings.Textos.ENTRADA, persona.UltimoMarcajeString);
             var celdas = persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMLinearTextCellModel>().ToList();
-            EssentialsDriver.Reset();
+            EssentialsDriver.LaunchedUris.Clear();
+            EssentialsDriver.Emails.Clear();
             _app.EnPrincipal(() =>
             {
                 persona.MakeCallCommand.Execute(celdas.Single(c => c.SecondaryLabel == "600000100"));

@@ -112,7 +112,7 @@ namespace TempoMobile.Tests
 
             var contacto = persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMPersonaContactoCellModel>().Single();
             Assert.Equal(("Sara Ortega Vega", "600000100"), (contacto.NombreCompleto, contacto.Telefono));
-            EssentialsDriver.Reset();
+            EssentialsDriver.LaunchedUris.Clear();
             _app.EnPrincipal(() => persona.MakeCallCommand.Execute(contacto));
             Assert.True(AppFixture.Esperar(() => EssentialsDriver.LaunchedUris.Contains("tel:600000100")));
             Volver();
