@@ -90,6 +90,8 @@ namespace TempoMobile.Tests
 
             Assert.True(AppFixture.Esperar(() => !vm.AnnotationsPendientes.Contains(celda)));
             Assert.Equal(4, (int)(await EnServidor(id))["Estado"]);
+            Pestaña(vm, 4);
+            Esperar(() => vm.AnnotationsEliminadas, id);
             _app.Salir();
         }
 
