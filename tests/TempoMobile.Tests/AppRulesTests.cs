@@ -123,13 +123,13 @@ namespace TempoMobile.Tests
 
 namespace TempoMobile.Tests
 {
-    [CollectionDefinition(nameof(AppMenuTests), DisableParallelization = true)]
-    public class AppMenuCollection { }
-
-    // The side menu as MenuStrategy builds it, with the app's modules registered as MainActivity does.
-    [Collection(nameof(AppMenuTests))]
+    // The side menu as MenuStrategy builds it, with the app's modules registered as MainActivity does; in the started app's
+    // collection, with that app settled at the login page first (a logged user's refresh would rewrite the permissions).
+    [Collection(nameof(StartTests))]
     public class AppMenuTests
     {
+        public AppMenuTests(AppFixture app) => app.ArrancarEnLogin();
+
         static AppMenuTests()
         {
             if (Environment.GetEnvironmentVariable("TEMPO_DATA_DIR") == null)

@@ -66,10 +66,7 @@ namespace TempoMobile.Tests
         public void Equipo_CargaLaSiguientePaginaYLaBusquedaLoEstrecha()
         {
             var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
-            Assert.Equal(40, equipo.AllPersons.Count);
-            Assert.DoesNotContain("Sánchez Gil", Apellidos(equipo.AllPersons));
-
-            _app.EnPrincipal(() => equipo.LoadMorePersonasCommand.Execute(null));
+            // The stand-in's list shows every row of the first page (40): its last row appearing loads the next one, as scrolling to the end does.
             Assert.True(AppFixture.Esperar(() => equipo.AllPersons.Count > 40 && !equipo.UpdatingList));
             Assert.Contains("Sánchez Gil", Apellidos(equipo.AllPersons));
             Assert.Equal(equipo.AllPersons.Count, equipo.AllPersons.Select(p => p.Id).Distinct().Count());

@@ -77,6 +77,8 @@ namespace TempoMobile.Tests
         public async Task Un401EnUnaLlamadaPosterior_CierraLaSesionConSuAviso()
         {
             Assert.True(_app.Entrar(_app.ArrancarEnLogin(), "jorge", "jorge1234"));
+            // the start page has loaded (its own calls would otherwise meet the 401 too)
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Marcajes.MarcajesPageVM m && (m.SinMarcajes || m.ListParesMarcajes != null)));
             // La contraseña de jorge cambia en el servidor (otro dispositivo): las llamadas de la app reciben 401.
             Assert.True((await _app.Servidor.EnviarAsync(HttpMethod.Put, "api/perfiles/4", "jorge", "jorge1234", new { password = "nueva1234" })).IsSuccessStatusCode);
             try
