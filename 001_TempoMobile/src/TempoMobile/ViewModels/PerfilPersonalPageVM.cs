@@ -154,6 +154,7 @@ namespace TempoMobile.ViewModels
             }
 
             UndoVisibility = false;
+            await UpdateUI(reloadImage: true);
             ShowAlert(TMSettings.Textos.DATOS_GUARDADOS_TEXT, TMSettings.Textos.PERFIL_PERSONAL, TMSettings.Textos.ACEPTAR);
         }
 
