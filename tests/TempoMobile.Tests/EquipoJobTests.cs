@@ -5,6 +5,8 @@ using TempoMobile.Models;
 using TempoMobile.ViewModels;
 using TempoMobile.ViewModels.EquipoBloc;
 using TempoMobile.ViewModels.Marcajes;
+using TempoMobile.Views.Common;
+using Xamarin.Forms;
 using Xamarin.Essentials;
 using Xunit;
 using Persona = TempoMobile.Models.Equipo.Persona;
@@ -12,8 +14,8 @@ using Persona = TempoMobile.Models.Equipo.Persona;
 namespace TempoMobile.Tests
 {
     // Issue 22: the team (EquipoPage), the bloc (BlocTabbedPage) and a person's detail (PersonPage).
-    // Seed: luis's team is ana, marta, jorge, Sara Ortega (present: her last clock-in is an entry) and 37 "Equipo NN" (never clocked in):
-    // 41 people, one more than a page.
+    // Seed: luis's team is ana, marta, jorge, Sara Ortega and Nuria Herrera (present: their last clock-in is an entry; Nuria's is geolocated,
+    // and she has a status comment) and 37 "Equipo NN" (never clocked in): 42 people, two more than a page.
     [Collection(nameof(StartTests))]
     public class EquipoJobTests
     {
@@ -101,6 +103,30 @@ namespace TempoMobile.Tests
             Assert.True(AppFixture.Esperar(() => EssentialsDriver.Emails.Any()));
             Assert.Equal(new[] { "tel:600000100" }, EssentialsDriver.LaunchedUris);
             Assert.Equal(new[] { "sara@tempo.example" }, EssentialsDriver.Emails.Single().To);
+        }
+
+        [Fact]
+        public void Persona_AbreSuUltimoMarcajeEnElMapaYSuComentario()
+        {
+            var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
+            Pestana(equipo, 1);
+            _app.EnPrincipal(() => equipo.SelectedItem = equipo.PresentPersons.Single(p => p.Apellidos == "Herrera Campos"));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonPageVM vm && vm.Options != null));
+            var persona = (PersonPageVM)AppFixture.PaginaActual().BindingContext;
+            var personaPage = AppFixture.PaginaActual();
+
+            var ultimo = persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMUltimoMarcajeCellPersonaModel>().Single();
+            _app.EnPrincipal(() => ultimo.ClickCommand.Execute(null));
+            var mapa = MarcajesJobTests.MapaMostrado();
+            Assert.Equal((41.9794, 2.8214, Core.TMSettings.Textos.ULTIMO_MARCAJE), mapa.Pins.Select(p => (p.Position.Latitude, p.Position.Longitude, p.Label)).Single());
+            Assert.True(AppFixture.Esperar(() => mapa.VisibleRegion.Center.Latitude == 41.9794 && mapa.VisibleRegion.Center.Longitude == 2.8214));
+            _app.EnPrincipal(() => AppFixture.PaginaActual().Navigation.PopAsync());
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() == personaPage));
+
+            _app.EnPrincipal(() => persona.ClickComentarioCommand.Execute(null));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is ComentarioPage));
+            var texto = ((StackLayout)((ComentarioPage)AppFixture.PaginaActual()).Content).Children.OfType<Label>().Single().Text;
+            Assert.Equal("En la obra de Girona hasta el viernes", texto);
         }
 
         [Fact]

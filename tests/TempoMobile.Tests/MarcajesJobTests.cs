@@ -3,10 +3,12 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using FenveRix.Controls;
 using Plugin.Geolocator;
 using Plugin.Media;
 using TempoMobile.ViewModels;
 using TempoMobile.ViewModels.Marcajes;
+using TempoMobile.Views;
 using TempoMobile.Views.Marcajes;
 using Xamarin.Essentials;
 using Xunit;
@@ -63,6 +65,13 @@ namespace TempoMobile.Tests
         {
             UserDialogsDriver.Alerts.Clear();
             Tocar(() => comando.Execute(null));
+        }
+
+        // The map MapaPage shows once it has laid it out (a moment after appearing, as on Android).
+        internal static ExtendedMap MapaMostrado()
+        {
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is MapaPage p && ((Xamarin.Forms.Grid)p.Content).Children.Any()));
+            return (ExtendedMap)((Xamarin.Forms.Grid)((MapaPage)AppFixture.PaginaActual()).Content).Children.Single();
         }
 
         private async Task<JsonArray> MarcajesDeHoy(string usuario)
@@ -129,6 +138,19 @@ namespace TempoMobile.Tests
             Assert.Equal("Curso de seguridad", (string)entrada["comentario"]);
             Assert.Equal(System.IO.Path.GetFileName(foto), (string)entrada["documento"]["nombreDocumento"]);
             Assert.False(marcajes.EntryHasOptions);
+        }
+
+        [Fact]
+        public void Posicion_SeAbreEnElMapaDondeElTelefonoLaSitua()
+        {
+            var marcajes = EntrarEnMarcajes("ana");
+
+            Tocar(() => marcajes.NavigateToPositionCommand.Execute(null));
+
+            var mapa = MapaMostrado();
+            Assert.True(mapa.IsShowingUser);
+            Assert.Equal((40.4168, -3.7038), (mapa.VisibleRegion.Center.Latitude, mapa.VisibleRegion.Center.Longitude));
+            Volver();
         }
 
         [Fact]
