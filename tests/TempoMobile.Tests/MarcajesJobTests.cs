@@ -127,10 +127,11 @@ namespace TempoMobile.Tests
             Volver();
             Volver();
             Assert.True(marcajes.EntryHasOptions);
+            var pares = marcajes.ListParesMarcajes?.Count() ?? 0;
 
             Marcar(marcajes.InCommand);
 
-            Assert.True(AppFixture.Esperar(() => marcajes.ListParesMarcajes?.Count() == 2 && !marcajes.IsBusy));
+            Assert.True(AppFixture.Esperar(() => marcajes.ListParesMarcajes?.Count() == pares + 1 && !marcajes.IsBusy));
             Assert.Empty(UserDialogsDriver.Alerts);
             var entrada = (await MarcajesDeHoy("jorge")).Last();
             Assert.Equal(3, (int)entrada["incidenciaId"]);
