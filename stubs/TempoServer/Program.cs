@@ -88,6 +88,7 @@ object AnotacionJson(Anotacion a, bool detalle, DateTime? dia = null)
     return new
     {
         a.Id, UsuarioId = (int?)a.UsuarioId, a.FechaSolicitud, a.FechaInicio, a.FechaFin, a.Estado, a.Comentario, a.ConceptoId,
+        PersonaCI = (int?)a.UsuarioId, // the requester as a person of the team (the validation detail shows their photo: api/equipo/{u}/imagen/{id})
         ConceptoNombre = concepto?.Nombre, ConceptoColor = concepto?.Color, ConceptoNemo = concepto?.Nemo,
         solicitante?.Nombre, solicitante?.Apellidos, Documento = DocumentoJson(a.DocumentoId), a.Origen,
         TieneValidaciones = a.Historico.Count > 0, PermitirEliminar = Estado.EstadosPendientes.Contains(a.Estado) || a.Estado == Estado.Aprobado,

@@ -61,6 +61,50 @@ namespace TempoMobile.Tests
             Assert.True(AppFixture.Esperar(() => !vm.UpdatingList));
         }
 
+        // El usuario toca la fila de la celda en la lista de la pestaña que la muestra.
+        private void Tocar(ValidationCellModel celda)
+        {
+            var lista = ((TabbedPage)AppFixture.PaginaActual()).Children.Select(p => ((Grid)((ContentPage)p).Content).Children[0]).OfType<BaseValidationsListView>()
+                .SelectMany(v => v.Children).OfType<ListView>().Single(l => l.ItemsSource.Cast<object>().Contains(celda));
+            _app.EnPrincipal(() => lista.SelectedItem = celda);
+        }
+
+        [Fact]
+        public async Task MisValidaciones_TocarSuFilaAbreElDetalleDeLaSolicitud()
+        {
+            var id = await Solicitar(new DateTime(2027, 4, 5));
+            var vm = Abrir<MyValidationsPageVM>("jorge", eMenuTM.ConsultaValidaciones);
+            Tocar(Esperar(() => vm.AnnotationsPendientes, id));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Anotaciones.AnnotationDetailPage p && p.BindingContext is MyValidationsDetailPageVM d && d.Detalle != null));
+            var detalle = (MyValidationsDetailPageVM)AppFixture.PaginaActual().BindingContext;
+            Assert.Equal((id, "Prueba validaciones", "Asuntos propios"), (detalle.Detalle.Id, detalle.Detalle.Comentario, detalle.Detalle.ConceptoNombre));
+            _app.Salir();
+        }
+
+        [Fact]
+        public async Task Validacion_TocarUnaPendienteAbreSuDetalleConLaFotoYSeApruebaDesdeAhi()
+        {
+            var id = await Solicitar(new DateTime(2027, 4, 12));
+            var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
+            Tocar(Esperar(() => vm.AnnotationsPendientes, id));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Anotaciones.AnnotationDetailPage p && p.BindingContext is ValidationsDetailPageVM d && d.Detalle?.Id == id));
+            var detalle = (ValidationsDetailPageVM)AppFixture.PaginaActual().BindingContext;
+            Assert.True(detalle.ShowValidationOptions);
+            var foto = await (await _app.Servidor.EnviarAsync(HttpMethod.Get, "api/equipo/2/imagen/4", "luis", "luis1234")).Content.ReadAsByteArrayAsync();
+            var datos = new System.IO.MemoryStream();
+            Assert.True(AppFixture.Esperar(() => detalle.Image is StreamImageSource));
+            ((StreamImageSource)detalle.Image).Stream(default).Result.CopyTo(datos);
+            Assert.Equal(foto, datos.ToArray());
+
+            UserDialogsDriver.Prompts.Enqueue(new PromptResult(true, "Aprobada en el detalle"));
+            _app.EnPrincipal(() => detalle.ApprovalCommand.Execute(null));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext == vm));
+            var anotacion = await EnServidor(id);
+            Assert.Equal(2, (int)anotacion["Estado"]);
+            Assert.Equal("Aprobada en el detalle", (string)anotacion["Historico"][0]["Comentario"]);
+            _app.Salir();
+        }
+
         [Fact]
         public async Task MisValidaciones_MuestranCadaSolicitudEnSuPestañaYPasaAAprobadaCuandoElValidadorLaAprueba()
         {

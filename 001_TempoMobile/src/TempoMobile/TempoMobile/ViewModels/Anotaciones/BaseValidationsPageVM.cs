@@ -786,7 +786,7 @@ namespace TempoMobile.ViewModels.Anotaciones
             /// <param name="anot">The anot.</param>
         protected virtual async Task NavigateToSelectedAnnotation(TempoMobile.Models.Anotaciones.ValidationCellModel anot)
         {
-            if (SelectedItem == null) return;
+            if (anot == null) return;
             _skipRefreshData = true;
 
             if (anot.Type == eTipoAnotacion.Movimiento)

@@ -177,7 +177,7 @@ namespace TempoMobile.ViewModels.Anotaciones
 
         protected async override Task NavigateToSelectedAnnotation(ValidationCellModel anot)
         {
-            if(this.SelectedItem == null)
+            if(anot == null)
             {
                 return;
             }
