@@ -48,10 +48,10 @@ namespace TempoMobile.Tests
             return (T)AppFixture.PaginaActual().BindingContext;
         }
 
-        private static ValidationCellModel Esperar(Func<IEnumerable<ValidationCellModel>> lista, int id)
+        private static ValidationCellModel Esperar(Func<IEnumerable<ValidationCellModel>> lista, int id, WebClient.PCL.Enumerations.eTipoAnotacion tipo = WebClient.PCL.Enumerations.eTipoAnotacion.Incidencia)
         {
             ValidationCellModel celda = null;
-            Assert.True(AppFixture.Esperar(() => (celda = lista().ToList().FirstOrDefault(c => c.Id == id && c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Incidencia)) != null));
+            Assert.True(AppFixture.Esperar(() => (celda = lista().ToList().FirstOrDefault(c => c.Id == id && c.Type == tipo)) != null));
             return celda;
         }
 
@@ -102,6 +102,25 @@ namespace TempoMobile.Tests
             var anotacion = await EnServidor(id);
             Assert.Equal(2, (int)anotacion["Estado"]);
             Assert.Equal("Aprobada en el detalle", (string)anotacion["Historico"][0]["Comentario"]);
+            _app.Salir();
+        }
+
+        [Fact]
+        public async Task UnMarcajeSolicitadoSeAbreTocandoSuFilaYElValidadorLoAbreConUnaPulsacionLarga()
+        {
+            var fecha = new DateTime(2027, 4, 19, 9, 0, 0);
+            Assert.True((await _app.Servidor.EnviarAsync(HttpMethod.Post, "api/marcajes", "jorge", "jorge1234", new { UID = 4, SentidoId = 2, Fecha = fecha, Comentario = "Olvidé marcar" })).IsSuccessStatusCode);
+            var mias = Abrir<MyValidationsPageVM>("jorge", eMenuTM.ConsultaValidaciones);
+            ValidationCellModel celda = null;
+            Assert.True(AppFixture.Esperar(() => (celda = mias.AnnotationsPendientes.ToList().FirstOrDefault(c => c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Movimiento && c.InitialDate == fecha)) != null));
+            Tocar(celda);
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Marcajes.MarcajesEdicionConsultaValidacionesViewModel m && m.Comentario == "Olvidé marcar"));
+            _app.Salir();
+
+            var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
+            var pendiente = Esperar(() => vm.AnnotationsPendientes, celda.Id, celda.Type);
+            _app.EnPrincipal(() => pendiente.SelectedItemCommand.Execute(null));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Marcajes.MarcajesEdicionValidacionViewModel m && m.Comentario == "Olvidé marcar" && m.ShowValidationOptions));
             _app.Salir();
         }
 
