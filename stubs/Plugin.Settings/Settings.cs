@@ -78,7 +78,10 @@ namespace Plugin.Settings
                 {
                     values[key] = value;
                 }
-                File.WriteAllText(PathOf(fileName), JsonSerializer.Serialize(values));
+                // Written aside and moved over the file, as the platform's store commits: a reader never finds it half written.
+                var temp = PathOf(fileName) + "." + Guid.NewGuid().ToString("N") + ".tmp";
+                File.WriteAllText(temp, JsonSerializer.Serialize(values));
+                File.Move(temp, PathOf(fileName), true);
                 return true;
             }
         }

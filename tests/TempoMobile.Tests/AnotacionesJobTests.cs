@@ -124,11 +124,8 @@ namespace TempoMobile.Tests
 
             var porHoras = NuevaSolicitud(agenda);
             var diaCompleto = Celda<SMSwitchCellModel>(porHoras, RequestAnnotationPageVM.DIA_COMPLETO);
-            _app.EnPrincipal(() =>
-            {
-                diaCompleto.IsToggled = false;
-                diaCompleto.IsToggledChangedCommand.Execute(false);
-            });
+            // The user flips the switch: the cell showing it runs IsToggledChangedCommand (once: a second run rebuilds the table again).
+            _app.EnPrincipal(() => diaCompleto.IsToggled = false);
             Rellenar(porHoras, Dia(5), Dia(5), new TimeSpan(9, 0, 0), new TimeSpan(11, 30, 0));
             ElegirIncidencia<Core.Models.IncidenciaPorHoras>(porHoras, "Formación");
             _app.EnPrincipal(() => porHoras.SendRequestCommand.Execute(null));

@@ -116,6 +116,8 @@ namespace TempoMobile.Tests
             Tocar(() => selector.AttachPhotoCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => selector.ImageIsVisible));
             Volver();
+            // Back on the options, the page reloads its list (and then tells MarcajesPage the options): the user sees the photo in it.
+            Assert.True(AppFixture.Esperar(() => opciones.Options.Groups.Single().Any(i => i.Item is Models.SMLinearTextCellAndImageModel m && m.ImageSource != null)));
             Volver();
             Assert.True(marcajes.EntryHasOptions);
 
