@@ -128,6 +128,8 @@ namespace TempoMobile.Tests
         /// <summary>Taps the menu's "Salir"; true once the login page shows.</summary>
         public bool Salir()
         {
+            // The loading mask covers the menu too: the user taps once the page's calls have ended (none is left to outlive the session).
+            Esperar(() => UserDialogsDriver.LoadingsShowing == 0);
             var menu = MenuPageVM.MenuPageVMInstance;
             EnPrincipal(() => menu.MenuHorizontalOptionSelected = menu.MenuHorizontalOptions.First(m => m.MenuTargetType == eMenuTM.Logout));
             return Esperar(() => PaginaActual() is LoginPage);
