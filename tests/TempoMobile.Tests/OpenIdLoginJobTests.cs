@@ -53,7 +53,8 @@ namespace TempoMobile.Tests
                     Assert.True(string.IsNullOrEmpty(UsuarioSettings.PASSWORD));
                     Assert.Empty(UserDialogsDriver.Alerts);
 
-                    // Salir cierra también la sesión del proveedor: su refresh token deja de valer.
+                    // Salir cierra también la sesión del proveedor: su refresh token deja de valer (se toca sin la máscara de carga).
+                    Assert.True(AppFixture.Esperar(() => UserDialogsDriver.LoadingsShowing == 0));
                     var refresco = UsuarioSettings.REFRESHTOKEN;
                     abiertas = ActivityHost.StartedIntents.Count;
                     var menu = MenuPageVM.MenuPageVMInstance;
