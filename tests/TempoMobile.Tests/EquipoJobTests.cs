@@ -118,6 +118,7 @@ namespace TempoMobile.Tests
             var ultimo = persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMUltimoMarcajeCellPersonaModel>().Single();
             _app.EnPrincipal(() => ultimo.ClickCommand.Execute(null));
             var mapa = MarcajesJobTests.MapaMostrado();
+            Assert.True(AppFixture.Esperar(() => mapa.Pins.Any()));
             Assert.Equal((41.9794, 2.8214, Core.TMSettings.Textos.ULTIMO_MARCAJE), mapa.Pins.Select(p => (p.Position.Latitude, p.Position.Longitude, p.Label)).Single());
             Assert.True(AppFixture.Esperar(() => mapa.VisibleRegion.Center.Latitude == 41.9794 && mapa.VisibleRegion.Center.Longitude == 2.8214));
             _app.EnPrincipal(() => AppFixture.PaginaActual().Navigation.PopAsync());

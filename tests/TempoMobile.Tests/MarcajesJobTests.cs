@@ -152,7 +152,7 @@ namespace TempoMobile.Tests
 
             var mapa = MapaMostrado();
             Assert.True(mapa.IsShowingUser);
-            Assert.Equal((40.4168, -3.7038), (mapa.VisibleRegion.Center.Latitude, mapa.VisibleRegion.Center.Longitude));
+            Assert.True(AppFixture.Esperar(() => mapa.VisibleRegion?.Center.Latitude == 40.4168 && mapa.VisibleRegion.Center.Longitude == -3.7038));
             Volver();
         }
 
