@@ -82,8 +82,7 @@ namespace TempoMobile.Tests
         {
             var agenda = AbrirAgendaEnDiciembre();
 
-            // Un día con eventos abre el mes compacto con la lista de ese día (sus filas se reparten el alto de la pantalla: 1920 px a densidad 3).
-            _app.EnPrincipal(() => Application.Current.MainPage.SetValue(VisualElement.HeightProperty, 640d));
+            // Un día con eventos abre el mes compacto con la lista de ese día (sus filas se reparten el alto de la pantalla).
             Abrir(() => agenda.SelectedDayCommand.Execute(agenda.MonthModel.Days.Single(d => d.Date == new DateTime(2026, 12, 29))));
             var compacto = (AgendaCompactMonthPageVM)Assert.IsType<AgendaCompactMonthPage>(AppFixture.PaginaActual()).BindingContext;
             Assert.True(AppFixture.Esperar(() => compacto.Events.Count == 2));
@@ -96,7 +95,7 @@ namespace TempoMobile.Tests
             Assert.True(AppFixture.Esperar(() => anyo.Events.Any(e => e.Date == new DateTime(2026, 12, 30))));
             Assert.Equal(new[] { "Vacaciones", "Vacaciones", "Vacaciones" }, new[] { 28, 29, 30 }.Select(d => anyo.Events.Single(e => e.Date == new DateTime(2026, 12, d)).Text));
             Assert.DoesNotContain(anyo.Events, e => e.Date == new DateTime(2026, 12, 31));
-            Assert.Contains(new DateTime(2026, 12, 8), anyo.Holidays);
+            Assert.True(AppFixture.Esperar(() => anyo.Holidays?.Contains(new DateTime(2026, 12, 8)) == true));
 
             // Un día del año vuelve al mes compacto en ese día; atrás, al mes (el mes compacto no queda en la pila).
             Abrir(() => anyo.ShowMonthCommand.Execute(new DateTime(2026, 12, 28)));

@@ -55,7 +55,7 @@ namespace TempoMobile.Tests
         public static bool Esperar(Func<bool> condicion)
         {
             var reloj = Stopwatch.StartNew();
-            while (!condicion())
+            while (!Cumple(condicion))
             {
                 if (reloj.Elapsed > TimeSpan.FromSeconds(10))
                 {
@@ -64,6 +64,19 @@ namespace TempoMobile.Tests
                 Thread.Sleep(50);
             }
             return true;
+        }
+
+        // The app's main thread may be changing a list while the poll reads it: that look counts as "not yet".
+        private static bool Cumple(Func<bool> condicion)
+        {
+            try
+            {
+                return condicion();
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
+            }
         }
 
         /// <summary>The user's current page: the top of the navigation, or of the menu's detail.</summary>
