@@ -1,5 +1,5 @@
-// Does Android's part: starts MainActivity (the app's start) in a data folder of its own, waits until the start
-// settles and prints the page on screen.
+// Does Android's part: starts MainActivity (the app's start, on the Android stand-in's main thread) in a data folder of
+// its own, waits until the start settles and prints the page on screen.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -23,15 +23,21 @@ namespace TempoMobile.Example
 
             Console.WriteLine($"Al arrancar: {Application.Current.MainPage.GetType().Name}");
 
-            // InitializeAppPage comprueba el servidor y pasa a la página de login o a la principal.
+            // InitializeAppPage comprueba el servidor y pasa a la página de login o a la principal (el menú abre su página de inicio).
             var reloj = Stopwatch.StartNew();
-            while (Application.Current.MainPage is InitializeAppPage && reloj.Elapsed < TimeSpan.FromSeconds(30))
+            while ((Application.Current.MainPage is InitializeAppPage || Application.Current.MainPage is FlyoutPage { Detail: null })
+                && ActivityHost.UnhandledExceptions.Count == 0 && reloj.Elapsed < TimeSpan.FromSeconds(30))
             {
                 Thread.Sleep(100);
             }
 
-            Imprimir(Application.Current.MainPage);
-            return 0;
+            ActivityHost.RunOnMainThread(() => Imprimir(Application.Current.MainPage));
+            // Lo que la app lanzó en el hilo principal sin capturarlo la habría cerrado en un teléfono.
+            foreach (var error in ActivityHost.UnhandledExceptions)
+            {
+                Console.Error.WriteLine(error);
+            }
+            return ActivityHost.UnhandledExceptions.Count == 0 ? 0 : 1;
         }
 
         static void Imprimir(Page pagina)

@@ -1,10 +1,13 @@
 // Stand-in for Xamarin.Android (Mono.Android): Android.App (Activity and its attributes), and the host that runs
-// an activity's lifecycle as Android does (ActivityHost: the driver's way to start the app).
+// an activity's lifecycle as Android does, on Android's main thread (ActivityHost: the driver's way to start the app).
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -85,10 +88,18 @@ namespace Android.App
     /// Android's part: runs activities through their lifecycle. Launch creates one (OnCreate, OnStart, OnResume) in
     /// the app's data folder; Context.StartActivity lands here (an intent naming an activity class starts it, or
     /// hands it to the running one of a single-task/top activity; every intent is recorded in StartedIntents).
+    /// All of it runs on Android's main thread (the looper), whose SynchronizationContext the app's awaits come back to.
     /// </summary>
     public static class ActivityHost
     {
         private static readonly List<Activity> _running = new List<Activity>();
+        private static readonly MainLooper _mainThread = new MainLooper();
+
+        /// <summary>What the app threw on the main thread and nobody caught (on a phone, the app would have closed).</summary>
+        public static List<Exception> UnhandledExceptions => _mainThread.Errors;
+
+        /// <summary>Runs the driver's action (a tap, a typed value) on Android's main thread and waits for it.</summary>
+        public static void RunOnMainThread(Action action) => _mainThread.Send(_ => action(), null);
 
         /// <summary>The app's data folder (Xamarin.Essentials.FileSystem.AppDataDirectory); set by Launch.</summary>
         public static string DataFolder { get; set; }
@@ -103,32 +114,34 @@ namespace Android.App
         {
             Directory.CreateDirectory(dataFolder);
             DataFolder = dataFolder;
-            return (TActivity)Launch(typeof(TActivity), intent);
+            TActivity activity = null;
+            RunOnMainThread(() => activity = (TActivity)Launch(typeof(TActivity), intent));
+            return activity;
         }
 
         /// <summary>Delivers an intent to a running activity: OnPause, OnNewIntent, OnResume.</summary>
-        public static void NewIntent(Activity activity, Intent intent)
+        public static void NewIntent(Activity activity, Intent intent) => RunOnMainThread(() =>
         {
             activity.Pause();
             activity.NewIntent(intent);
             activity.Resume();
-        }
+        });
 
         /// <summary>The user leaves the app: OnPause, OnStop.</summary>
-        public static void Background(Activity activity)
+        public static void Background(Activity activity) => RunOnMainThread(() =>
         {
             activity.Pause();
             activity.Stop();
-        }
+        });
 
         /// <summary>The user comes back to the app: OnStart, OnResume.</summary>
-        public static void Foreground(Activity activity)
+        public static void Foreground(Activity activity) => RunOnMainThread(() =>
         {
             activity.Start();
             activity.Resume();
-        }
+        });
 
-        internal static void Start(Intent intent)
+        internal static void Start(Intent intent) => RunOnMainThread(() =>
         {
             StartedIntents.Add(intent);
             if (intent.ActivityType == null)
@@ -145,9 +158,9 @@ namespace Android.App
             {
                 Launch(intent.ActivityType, intent);
             }
-        }
+        });
 
-        internal static void Finish(Activity activity)
+        internal static void Finish(Activity activity) => RunOnMainThread(() =>
         {
             if (!_running.Remove(activity))
             {
@@ -156,7 +169,7 @@ namespace Android.App
             activity.Pause();
             activity.Stop();
             activity.Destroy();
-        }
+        });
 
         private static Activity Launch(Type type, Intent intent)
         {
@@ -167,6 +180,61 @@ namespace Android.App
             activity.Start();
             activity.Resume();
             return activity;
+        }
+
+        // Android's main thread: runs what is posted to it, one at a time, with itself as the SynchronizationContext.
+        private class MainLooper : SynchronizationContext
+        {
+            private readonly BlockingCollection<(SendOrPostCallback, object)> _queue = new BlockingCollection<(SendOrPostCallback, object)>();
+            private readonly Thread _thread;
+
+            public List<Exception> Errors { get; } = new List<Exception>();
+
+            public MainLooper()
+            {
+                _thread = new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    foreach (var (callback, state) in _queue.GetConsumingEnumerable())
+                    {
+                        try
+                        {
+                            callback(state);
+                        }
+                        catch (Exception e)
+                        {
+                            lock (Errors) Errors.Add(e);
+                        }
+                    }
+                }) { IsBackground = true, Name = "main" };
+                _thread.Start();
+            }
+
+            public override void Post(SendOrPostCallback d, object state) => _queue.Add((d, state));
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Thread.CurrentThread == _thread)
+                {
+                    d(state);
+                    return;
+                }
+                Exception error = null;
+                using (var done = new ManualResetEventSlim())
+                {
+                    Post(_ =>
+                    {
+                        try { d(state); }
+                        catch (Exception e) { error = e; }
+                        finally { done.Set(); }
+                    }, null);
+                    done.Wait();
+                }
+                if (error != null)
+                {
+                    ExceptionDispatchInfo.Capture(error).Throw();
+                }
+            }
         }
     }
 }

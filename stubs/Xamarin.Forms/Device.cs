@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Forms: Device (runs as Android; main-thread calls run inline; timers on a background timer).
+// Stand-in for Xamarin.Forms: Device (runs as Android; main-thread calls are posted to the thread Forms.Init ran on, as
+// on Android's looper, or run inline before that; timers on a background timer).
 using System;
 using System.Threading;
 
@@ -32,7 +33,16 @@ namespace Xamarin.Forms
 			}
 		}
 
-		public static void BeginInvokeOnMainThread(Action action) => action();
+		// The main thread's context, taken by Forms.Init.
+		internal static SynchronizationContext MainThread;
+
+		public static void BeginInvokeOnMainThread(Action action)
+		{
+			if (MainThread == null)
+				action();
+			else
+				MainThread.Post(_ => action(), null);
+		}
 
 		static readonly System.Collections.Generic.HashSet<Timer> s_timers = new System.Collections.Generic.HashSet<Timer>();
 

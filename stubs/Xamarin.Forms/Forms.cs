@@ -1,10 +1,11 @@
-// Stand-in for Xamarin.Forms: Forms.Init (no platform to set up) and the platform-configuration interfaces behind Page.On<T>().
+// Stand-in for Xamarin.Forms: Forms.Init (no platform to set up: the calling thread becomes Device's main thread) and the platform-configuration interfaces behind Page.On<T>().
 namespace Xamarin.Forms
 {
 	public static class Forms
 	{
 		public static void Init(object activity, object bundle)
 		{
+			Device.MainThread = System.Threading.SynchronizationContext.Current;
 		}
 	}
 

@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using System.Linq;
 using System.Threading;
 using Acr.UserDialogs;
@@ -26,12 +23,10 @@ namespace TempoMobile.Tests
     /// The one app of the test process (Bootstrapper, AppInitializer.Instance and the container build once): starts the server
     /// stand-in and runs MainActivity through the Android stand-in in a temporary data folder, with no server configured yet
     /// (a first run); the page that first start settled on is kept for StartTests. Shared by the collection "StartTests".
-    /// The app runs on a main thread of its own with a SynchronizationContext, as on Android (the looper): the user's taps
-    /// are run there (EnPrincipal), and the app's awaits come back to it.
+    /// The app runs on Android's main thread (the Android stand-in's): the user's taps are run there (EnPrincipal).
     /// </summary>
     public class AppFixture : IDisposable
     {
-        private readonly HiloPrincipal _principal = new HiloPrincipal();
         public TempoServerFixture Servidor { get; } = new TempoServerFixture();
         public string CarpetaDatos { get; } = Path.Combine(Path.GetTempPath(), "tempo-app-" + Guid.NewGuid().ToString("N"));
         /// <summary>MainPage once the first start left InitializeAppPage.</summary>
@@ -41,13 +36,13 @@ namespace TempoMobile.Tests
         {
             // BaseClientTests (another collection, which may run first) leaves its own client as the one the REST clients use: the app makes its own.
             TempoMobile.WebClient.WebApiClient.WebApiClientInstance = null;
-            EnPrincipal(() => ActivityHost.Launch<MainActivity>(CarpetaDatos));
+            ActivityHost.Launch<MainActivity>(CarpetaDatos);
             Esperar(() => !(Application.Current.MainPage is InitializeAppPage));
             PaginaTrasPrimerArranque = Application.Current.MainPage;
         }
 
         /// <summary>Runs what the user does (a tap, a typed value) on the app's main thread and waits for it.</summary>
-        public void EnPrincipal(Action accion) => _principal.Send(_ => accion(), null);
+        public void EnPrincipal(Action accion) => ActivityHost.RunOnMainThread(accion);
 
         public static T Resolver<T>() => Bootstrapper.Container.Resolve<T>();
 
@@ -162,63 +157,9 @@ namespace TempoMobile.Tests
             ActivityHost.DataFolder = null;
             Servidor.Dispose();
             // What the app threw on its main thread (an async void handler) would have crashed it on a phone.
-            if (_principal.Errores.Count > 0)
+            if (ActivityHost.UnhandledExceptions.Count > 0)
             {
-                throw new AggregateException(_principal.Errores);
-            }
-        }
-
-        // The app's main thread: runs what is posted to it, one at a time, with itself as the SynchronizationContext.
-        class HiloPrincipal : SynchronizationContext
-        {
-            private readonly BlockingCollection<(SendOrPostCallback, object)> _cola = new BlockingCollection<(SendOrPostCallback, object)>();
-            private readonly Thread _hilo;
-            public List<Exception> Errores { get; } = new List<Exception>();
-
-            public HiloPrincipal()
-            {
-                _hilo = new Thread(() =>
-                {
-                    SetSynchronizationContext(this);
-                    foreach (var (accion, estado) in _cola.GetConsumingEnumerable())
-                    {
-                        try
-                        {
-                            accion(estado);
-                        }
-                        catch (Exception e)
-                        {
-                            lock (Errores) Errores.Add(e);
-                        }
-                    }
-                }) { IsBackground = true, Name = "main" };
-                _hilo.Start();
-            }
-
-            public override void Post(SendOrPostCallback d, object state) => _cola.Add((d, state));
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (Thread.CurrentThread == _hilo)
-                {
-                    d(state);
-                    return;
-                }
-                Exception error = null;
-                using (var hecho = new ManualResetEventSlim())
-                {
-                    Post(_ =>
-                    {
-                        try { d(state); }
-                        catch (Exception e) { error = e; }
-                        finally { hecho.Set(); }
-                    }, null);
-                    hecho.Wait();
-                }
-                if (error != null)
-                {
-                    ExceptionDispatchInfo.Capture(error).Throw();
-                }
+                throw new AggregateException(ActivityHost.UnhandledExceptions);
             }
         }
     }
