@@ -76,7 +76,8 @@ object MarcajeJson(Marcaje m) => new
     incidenciaId = m.IncidenciaId, incidenciaNombre = E.Incidencias.FirstOrDefault(i => i.Id == m.IncidenciaId)?.Nombre,
     tareaId = m.TareaId, tareaNombre = E.Tareas.FirstOrDefault(t => t.Id == m.TareaId)?.Nombre, comentario = m.Comentario,
     documento = DocumentoJson(m.DocumentoId), estado = m.Estado, justificable = m.Justificable, justificado = m.Justificado, colorEstadoMarcaje = ColorEstado(m.Estado),
-    manual = m.Manual, fechaSolicitud = m.FechaSolicitud, historico = m.Historico, origen = 3, deshabilitarIncidencia = m.DeshabilitarIncidencia, deshabilitarTarea = m.DeshabilitarTarea
+    manual = m.Manual, fechaSolicitud = m.FechaSolicitud, historico = m.Historico, origen = 3, deshabilitarIncidencia = m.DeshabilitarIncidencia, deshabilitarTarea = m.DeshabilitarTarea,
+    personaCI = (int?)m.UID // the clock-in's owner as a person of the team (its validation detail shows their photo)
 };
 
 // Anotaciones en PascalCase: los convertidores de la app leen "TipoAnotacion" y "Aplicacion" tal cual.
