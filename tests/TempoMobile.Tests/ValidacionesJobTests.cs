@@ -87,7 +87,7 @@ namespace TempoMobile.Tests
             var id = await Solicitar(new DateTime(2027, 4, 12));
             var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
             Tocar(Esperar(() => vm.AnnotationsPendientes, id));
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Anotaciones.AnnotationDetailPage p && p.BindingContext is ValidationsDetailPageVM d && d.Detalle?.Id == id));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Anotaciones.ValidationDetailPage p && p.BindingContext is ValidationsDetailPageVM d && d.Detalle?.Id == id));
             var detalle = (ValidationsDetailPageVM)AppFixture.PaginaActual().BindingContext;
             Assert.True(detalle.ShowValidationOptions);
             var foto = await (await _app.Servidor.EnviarAsync(HttpMethod.Get, "api/equipo/2/imagen/4", "luis", "luis1234")).Content.ReadAsByteArrayAsync();

@@ -102,8 +102,8 @@ namespace TempoMobile
             viewFactory.Register<MyValidationsDetailPageVM, AnnotationDetailPage>();
             viewFactory.Register<MisVariablesPageVM, MisVariablesPage>();
             viewFactory.Register<ValidationsPageVM, ValidationListPage>();
-            viewFactory.Register<ValidationsDetailPageVM, AnnotationDetailPage>();
-            viewFactory.Register<MarcajesEdicionValidacionViewModel, AnnotationDetailPage>();
+            viewFactory.Register<ValidationsDetailPageVM, ValidationDetailPage>();
+            viewFactory.Register<MarcajesEdicionValidacionViewModel, ValidationDetailPage>();
             viewFactory.Register<EquipoPageVM, EquipoPage>();
             viewFactory.Register<PersonPageVM, PersonPage>();
             viewFactory.Register<BlocTabbedPageVM, BlocTabbedPage>();
