@@ -124,6 +124,49 @@ namespace TempoMobile.Tests
             _app.Salir();
         }
 
+        // Lo que la página muestra: sus vistas visibles, dentro de las visibles.
+        private static IEnumerable<View> Visibles(View vista) => !vista.IsVisible ? Enumerable.Empty<View>()
+            : new[] { vista }.Concat(vista is Layout<View> layout ? layout.Children.SelectMany(Visibles) : Enumerable.Empty<View>());
+
+        // Los bytes que muestra una imagen (ninguno si su recurso no existe).
+        private static byte[] Bytes(ImageSource imagen)
+        {
+            var datos = new System.IO.MemoryStream();
+            ((StreamImageSource)imagen).Stream(default).Result?.CopyTo(datos);
+            return datos.ToArray();
+        }
+
+        // Issue 30: el marcaje solicitado, abierto desde su fila, muestra su hora, sentido, fecha y solicitante, y su botón Aprobar lo aprueba.
+        [Fact]
+        public async Task Validacion_UnMarcajeSolicitadoMuestraQuiénYQuéPideYSeApruebaConSuBotón()
+        {
+            var fecha = new DateTime(2027, 4, 26, 8, 45, 0);
+            Assert.True((await _app.Servidor.EnviarAsync(HttpMethod.Post, "api/marcajes", "jorge", "jorge1234", new { UID = 4, SentidoId = 2, Fecha = fecha, Comentario = "Se me olvidó fichar al llegar" })).IsSuccessStatusCode);
+            var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
+            ValidationCellModel celda = null;
+            Assert.True(AppFixture.Esperar(() => (celda = vm.AnnotationsPendientes.ToList().FirstOrDefault(c => c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Movimiento && c.InitialDate == fecha)) != null));
+            Tocar(celda);
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Anotaciones.ValidationDetailPage p && p.BindingContext is ViewModels.Marcajes.MarcajesEdicionValidacionViewModel m && !m.IsBusy && m.Marcaje != null));
+            var vistas = Visibles(((ContentPage)AppFixture.PaginaActual()).Content).ToList();
+            var textos = vistas.OfType<Label>().Select(l => l.Text).ToList();
+            Assert.Contains("08:45", textos);
+            Assert.Contains("Entrada 08:45 lunes 26/4/2027", textos);
+            Assert.Contains("Jorge Pérez Díaz", textos);
+            var foto = await (await _app.Servidor.EnviarAsync(HttpMethod.Get, "api/equipo/2/imagen/4", "luis", "luis1234")).Content.ReadAsByteArrayAsync();
+            var circulo = vistas.OfType<ImageCircle.Forms.Plugin.Abstractions.CircleImage>().Single();
+            Assert.True(AppFixture.Esperar(() => Bytes(circulo.Source).SequenceEqual(foto)));
+
+            var aprobar = vistas.OfType<Button>().Single(b => b.Text == Core.TMSettings.Textos.APROBAR);
+            Assert.True(AppFixture.Esperar(() => UserDialogsDriver.LoadingsShowing == 0));
+            UserDialogsDriver.Prompts.Enqueue(new PromptResult(true, "Visto"));
+            _app.EnPrincipal(() => aprobar.SendClicked());
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext == vm && !vm.AnnotationsPendientes.Contains(celda)));
+            var marcaje = await _app.Servidor.LeerAsync($"api/marcajes/2?idEtempo={celda.Id}", "luis", "luis1234");
+            Assert.Equal(2, (int)marcaje["estado"]);
+            Assert.Equal("Visto", (string)marcaje["historico"][0]["comentario"]);
+            _app.Salir();
+        }
+
         [Fact]
         public async Task MisValidaciones_MuestranCadaSolicitudEnSuPestañaYPasaAAprobadaCuandoElValidadorLaAprueba()
         {
