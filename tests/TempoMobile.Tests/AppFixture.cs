@@ -79,10 +79,14 @@ namespace TempoMobile.Tests
             }
         }
 
-        /// <summary>The user's current page: the top of the navigation, or of the menu's detail.</summary>
+        /// <summary>The user's current page: the top modal page, else the top of the navigation, or of the menu's detail.</summary>
         public static Page PaginaActual()
         {
             var pagina = Application.Current.MainPage;
+            if (pagina?.Navigation.ModalStack.Count > 0)
+            {
+                return pagina.Navigation.ModalStack.Last();
+            }
             if (pagina is FlyoutPage flyout)
             {
                 pagina = flyout.Detail;

@@ -64,7 +64,7 @@ namespace TempoMobile.Tests
         }
 
         [Fact]
-        public async Task Navigator_PushInitsThePageViewModel_PopHandsTheParameterAndReturnsThePrevious()
+        public async Task Navigator_PushInitsThePageViewModel_PopHandsTheParameterAndReturnsThePrevious_ShowModalPushesAModal()
         {
             var factory = new ViewFactory();
             factory.Register<ListaVM, ListaPage>();
@@ -87,6 +87,11 @@ namespace TempoMobile.Tests
             Assert.Same(detalle, result.From);
             Assert.Same(lista.BindingContext, result.To);
             Assert.Equal("hecho", detalle.Parametro);
+
+            var modal = await ((INavigator)navigator).PushAsync<DetalleVM>(showModal: true);
+
+            Assert.Same(modal, navigation.Navigation.ModalStack.Single().BindingContext);
+            Assert.Same(lista, navigation.CurrentPage);
         }
 
         [Fact]

@@ -54,10 +54,11 @@ namespace TempoMobile.Tests
             Volver();
         }
 
+        // Back: a modal page goes off the modal stack, any other off its navigation.
         internal void Volver()
         {
             var pagina = AppFixture.PaginaActual();
-            Tocar(() => pagina.Navigation.PopAsync());
+            Tocar(() => _ = pagina.Navigation.ModalStack.Contains(pagina) ? pagina.Navigation.PopModalAsync() : pagina.Navigation.PopAsync());
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() != pagina));
         }
 

@@ -8,7 +8,7 @@ namespace FenveRix.Navigation
     {
         Task<PoppedResult> PopAsync(int popCount = 1, object parameter = null);
 
-        Task<IViewModel> PushAsync<TViewModel>(Action<TViewModel> initializeAction = null, Action<TViewModel> disappearingAction = null, bool animated = true)
+        Task<IViewModel> PushAsync<TViewModel>(Action<TViewModel> initializeAction = null, Action<TViewModel> disappearingAction = null, bool showModal = false, bool noAnimation = false)
             where TViewModel : class, IViewModel;
     }
 }

@@ -114,6 +114,28 @@ namespace FenveRix.Navigation
         }
 
         /// <summary>
+        /// Navega a la página TView con la vm establecida: como modal con showModal, sin animación con noAnimation
+        /// </summary>
+        async Task<IViewModel> INavigator.PushAsync<TViewModel>(Action<TViewModel> initializeAction, Action<TViewModel> disappearingAction, bool showModal, bool noAnimation) {
+            if (!showModal)
+                return await PushAsync(initializeAction, disappearingAction, !noAnimation);
+            if (_isNavigating)
+                return null;
+            _isNavigating = true;
+
+            var view = _viewFactory.Resolve(out TViewModel viewModel, initializeAction);
+            if (disappearingAction != null)
+            {
+                view.Disappearing += (sender, e) => disappearingAction(viewModel);
+            }
+            await Navigation.PushModalAsync(view, !noAnimation);
+            viewModel.NavigatedTo();
+
+            _isNavigating = false;
+            return viewModel;
+        }
+
+        /// <summary>
         /// Navega a la página TView con la vm establecida
         /// </summary>
         public async Task<TViewModel> PushModalAsync<TViewModel>(Action<TViewModel> initializeAction = null, Action<TViewModel> disappearingAction = null, bool animated = true)

@@ -531,7 +531,7 @@ namespace TempoMobile.ViewModels.Marcajes
                         IncidenciaName = null;
                     }
                 };
-            }, null, animated: false);
+            }, null, noAnimation: true);
         }
 
         private async Task NavigateToListTareas()
@@ -554,7 +554,7 @@ namespace TempoMobile.ViewModels.Marcajes
                         TareaName = null;
                     }
                 };
-            }, null, animated: false);
+            }, null, noAnimation: true);
         }
 
         private async Task NavigateToEditor()
@@ -568,7 +568,7 @@ namespace TempoMobile.ViewModels.Marcajes
                     {
                         Comentario = text;
                     };
-            }, null, animated: false);
+            }, null, noAnimation: true);
         }
 
         private async Task NavigateToPickPhoto()
@@ -614,7 +614,7 @@ namespace TempoMobile.ViewModels.Marcajes
                 {
                     ImagenMediaFileThumb = media;
                 };
-            }, null, animated: false);
+            }, null, noAnimation: true);
         }
 
         private void SetFechaYHoradeTabla()

@@ -359,7 +359,7 @@ namespace TempoMobile.ViewModels.Marcajes
                             UpdateOptionsModel();
                         };
                     },
-                    animated: true
+                    showModal: true
                 );
         }
 
@@ -381,7 +381,7 @@ namespace TempoMobile.ViewModels.Marcajes
                             UpdateOptionsModel();
                         };
                     },
-                    animated: true
+                    showModal: true
                 );
         }
 
@@ -399,7 +399,7 @@ namespace TempoMobile.ViewModels.Marcajes
                             UpdateOptionsModel();
                         };
                     },
-                    animated: true
+                    showModal: true
                 );
         }
 
@@ -423,7 +423,7 @@ namespace TempoMobile.ViewModels.Marcajes
                             ImagenMediaFileThumb = media;
                         };
                     },
-                    animated: true
+                    showModal: true
                 );
         }
 		#endregion
