@@ -24,6 +24,11 @@ namespace Xamarin.Forms
 		void RemovePage(Page page);
 	}
 
+	public interface IPageContainer<out T> where T : Page
+	{
+		T CurrentPage { get; }
+	}
+
 	// An element's Navigation: the stack of the NavigationPage it sits in; modal pages go to the application.
 	internal sealed class NavigationProxy : INavigation
 	{
@@ -179,7 +184,7 @@ namespace Xamarin.Forms
 		}
 	}
 
-	public class NavigationPage : Page
+	public class NavigationPage : Page, IPageContainer<Page>
 	{
 		public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(NavigationPage), Color.Default);
 		public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(NavigationPage), Color.Default);
@@ -324,7 +329,7 @@ namespace Xamarin.Forms
 		}
 	}
 
-	public abstract class MultiPage<T> : Page where T : Page
+	public abstract class MultiPage<T> : Page, IPageContainer<T> where T : Page
 	{
 		IList<T> _children;
 		T _current;

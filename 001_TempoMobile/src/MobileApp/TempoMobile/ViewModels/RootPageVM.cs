@@ -220,7 +220,7 @@ namespace TempoMobile.ViewModels
         {
             FlyoutPage flyout = Application.Current.MainPage as FlyoutPage;
             Page page = flyout != null ? flyout.Detail : Application.Current.MainPage;
-            Page currentPage = (page as NavigationPage)?.CurrentPage ?? page;
+            Page currentPage = (page as IPageContainer<Page>)?.CurrentPage ?? page;
             if (currentPage?.BindingContext is TMBaseViewModel context)
             {
                 context.ClearEvents();
