@@ -196,7 +196,7 @@ namespace TempoMobile.Core.Helpers
 
         public static void VolcadoDeConfiguracionASettings(List<Configuracion> configurations)
         {
-            var assemblyVersion = new Version(VersionSettings.ApiAssemblyVersion);
+            var assemblyVersion = new Version(Bootstrapper.Container.Resolve<IAppVersionService>().GetVersion());
             var compareVersion = new Version("2.1.4");
 
             ConfiguracionSettings.ACCESO_TAREAS = false;
