@@ -1,6 +1,6 @@
 // Stand-in for Plugin.Media (+ .Abstractions): the camera and the gallery. The photo the user takes or picks is
-// the one the driver handed in beforehand (MediaDriver.Photos, in order); with none handed in, the user cancelled
-// (null), as the real plugin answers a cancel.
+// the one the driver handed in beforehand (MediaDriver.Photos, in order); a null handed in is the user's cancel (the
+// real plugin answers a cancel with null); with none handed in, nobody answered and it throws.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -108,7 +108,11 @@ namespace Plugin.Media
 
         private static Task<MediaFile> NextPhoto()
         {
-            return Task.FromResult(MediaDriver.Photos.Count > 0 ? MediaDriver.Photos.Dequeue() : null);
+            if (MediaDriver.Photos.Count == 0)
+            {
+                throw new InvalidOperationException("The app asked for a photo nobody handed in");
+            }
+            return Task.FromResult(MediaDriver.Photos.Dequeue());
         }
     }
 }
