@@ -116,7 +116,8 @@ namespace FenveRix.Navigation
         /// <summary>
         /// Navega a la página TView con la vm establecida: como modal con showModal, sin animación con noAnimation
         /// </summary>
-        async Task<IViewModel> INavigator.PushAsync<TViewModel>(Action<TViewModel> initializeAction, Action<TViewModel> disappearingAction, bool showModal, bool noAnimation) {
+        async Task<IViewModel> INavigator.PushAsync<TViewModel>(Action<TViewModel> initializeAction, Action<TViewModel> disappearingAction, bool showModal, bool noAnimation)
+        {
             if (!showModal)
                 return await PushAsync(initializeAction, disappearingAction, !noAnimation);
             if (_isNavigating)
