@@ -8,8 +8,10 @@ using TempoMobile.Models;
 using TempoMobile.Models.Marcajes;
 using TempoMobile.ViewModels;
 using TempoMobile.ViewModels.Marcajes;
+using TempoMobile.Views.Cells;
 using TempoMobile.Views.Marcajes;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xunit;
 using Position = Plugin.Geolocator.Abstractions.Position;
 
@@ -87,6 +89,22 @@ namespace TempoMobile.Tests
             Assert.Equal(guardados.Select(m => (int?)m["idEtempo"]).Reverse(), pares.SelectMany(p => new[] { p.Salida.IdEtempo, p.Entrada.IdEtempo }));
             Assert.Equal(new[] { "08:15", "15:00", "08:00", "14:30" }, pares.SelectMany(p => new[] { p.Entrada.Hour, p.Salida.Hour }));
             Assert.Equal("Médico", pares[0].Entrada.IncidenciaTareaName);
+        }
+
+        [Fact]
+        public void Historial_CadaDiaMuestraSuFecha_YUnMarcajeAbiertoSuSentidoYFecha()
+        {
+            var historial = AbrirHistorial();
+
+            // Each day's header (GroupedEntryHeaderCell) shows its date.
+            var lista = ((StackLayout)((StackLayout)((ContentPage)AppFixture.PaginaActual()).Content).Children[1]).Children.OfType<ListView>().Single();
+            Assert.True(AppFixture.Esperar(() => lista.TemplatedItems.OfType<GroupedEntryHeaderCell>()
+                .Select(c => ((Label)((StackLayout)c.View).Children.Single()).Text).SequenceEqual(new[] { "14/10/2026", "13/10/2026" })));
+
+            // The exit of the 14th, opened, shows its direction and date on the strip under the hour (Marcaje.Detalle).
+            Abrir(historial.ListGroupedMarcajes.Single(g => g.Fecha == Dia14).Single().Salida);
+            var hora = (StackLayout)((StackLayout)((ContentPage)AppFixture.PaginaActual()).Content).Children[0];
+            Assert.Equal($"{Core.TMSettings.Textos.SALIDA} 15:00 miércoles 14/10/2026", ((Label)((StackLayout)hora.Children.Last()).Children.Single()).Text);
         }
 
         [Fact]

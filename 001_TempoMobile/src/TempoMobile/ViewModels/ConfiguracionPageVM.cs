@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using FenveRix.Controls;
 using TempoMobile.Core;
 using TempoMobile.Core.NotificationCenter;
 using TempoMobile.ViewModels.Base;
@@ -32,6 +33,13 @@ namespace TempoMobile.ViewModels
             get => _time;
             set => SetProperty(ref _time, value);
         }
+
+        /// <summary>
+        /// Lo que la celda del tiempo de espera lee de su contexto: su texto, su valor (horas:minutos) y su modo.
+        /// </summary>
+        public string Text => TMSettings.Textos.TIEMPO_DE_ESPERA;
+        public string Value => $"{(int)Time.TotalHours:00}:{Time.Minutes:00}";
+        public TimePickerMode Mode => TimePickerMode.LinearHorizontal;
 
         public ICommand IsSharedDeviceChangedCommand => new Command(() =>
         {

@@ -1,5 +1,6 @@
 using FenveRix.ViewModels;
 using TempoMobile.Helpers;
+using TempoMobile.Styles;
 using Xamarin.Forms;
 
 namespace TempoMobile.Models.Equipo
@@ -26,5 +27,10 @@ namespace TempoMobile.Models.Equipo
         }
 
         public string CompleteName => PersonasHelper.GetNombreCompleto(Nombre, Apellidos);
+
+        /// <summary>
+        /// Color del estado de presencia: presente (1) el de entrada, ausente el de salida.
+        /// </summary>
+        public Color StateColor => EstadoDePresencia == 1 ? Colors.InColor : Colors.OutColor;
     }
 }

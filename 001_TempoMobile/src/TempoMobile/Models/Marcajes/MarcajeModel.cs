@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Windows.Input;
+using TempoMobile.Core;
 using TempoMobile.Styles;
 using TempoMobile.WebClient.PCL.Enumerations;
 using TempoMobile.WebClient.PCL.Models;
@@ -32,6 +34,27 @@ namespace TempoMobile.Models.Marcajes
                 if (SentidoPaso == SentidosDePaso.Entrada) return Colors.InColor;
                 if (SentidoPaso == SentidosDePaso.Salida) return Colors.OutColor;
                 return Colors.UndefinedColor;
+            }
+        }
+
+        /// <summary>
+        /// Fondo del detalle del marcaje: el color del sentido, tenue.
+        /// </summary>
+        public Color SentidoPasoColorDetalle => SentidoPasoColor.MultiplyAlpha(0.1);
+
+        /// <summary>
+        /// Sentido, hora, día y fecha del marcaje (como el detalle de un marcaje a validar).
+        /// </summary>
+        public string Detalle
+        {
+            get
+            {
+                CultureInfo ci = TMSettings.UsuarioSettings.CONECTADO ? new CultureInfo(TMSettings.UsuarioSettings.IDIOMA) : new CultureInfo("ES");
+                string sentido = SentidoPaso == SentidosDePaso.Entrada ? TMSettings.Textos.ENTRADA
+                               : SentidoPaso == SentidosDePaso.Salida ? TMSettings.Textos.SALIDA
+                               : SentidoPaso == SentidosDePaso.Automatico ? TMSettings.Textos.AUTOMATICO
+                               : SentidoPaso == SentidosDePaso.Comedor ? TMSettings.Textos.COMEDOR : string.Empty;
+                return string.Format("{0} {1} {2} {3}", sentido, Fecha.ToString("HH:mm", ci), Fecha.ToString("dddd", ci), Fecha.ToString("d", ci));
             }
         }
 
