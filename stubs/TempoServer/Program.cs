@@ -91,6 +91,8 @@ object AnotacionJson(Anotacion a, bool detalle, DateTime? dia = null)
         PersonaCI = (int?)a.UsuarioId, // the requester as a person of the team (the validation detail shows their photo: api/equipo/{u}/imagen/{id})
         ConceptoNombre = concepto?.Nombre, ConceptoColor = concepto?.Color, ConceptoNemo = concepto?.Nemo,
         solicitante?.Nombre, solicitante?.Apellidos, Documento = DocumentoJson(a.DocumentoId), a.Origen,
+        // Su justificación (eEstadoJustificado): aprobada, justificada (2); si no, pendiente de justificar (1).
+        Justificado = a.Estado == Estado.Aprobado ? 2 : 1,
         TieneValidaciones = a.Historico.Count > 0, PermitirEliminar = Estado.EstadosPendientes.Contains(a.Estado) || a.Estado == Estado.Aprobado,
         a.TipoAnotacion, Aplicacion = 2, Fecha = a.FechaInicio, Date = dia ?? a.FechaInicio, a.HoraInicio, a.HoraFin, CreadorId = a.UsuarioId,
         PersistidoEn = a.Estado == Estado.Aprobado ? a.Historico.LastOrDefault()?.Fecha ?? a.FechaSolicitud : (DateTime?)null,

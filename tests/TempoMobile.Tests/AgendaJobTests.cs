@@ -49,6 +49,14 @@ namespace TempoMobile.Tests
         private static string Eventos(MonthDataModel mes, int dia) =>
             string.Join(",", mes.Days.Single(d => d.Date == new DateTime(mes.Date.Year, mes.Date.Month, dia)).Events.Select(e => e.Text));
 
+        // The "?" that the month's cell of that December day shows while one of its events is pending.
+        private static bool Interrogacion(int dia)
+        {
+            var mes = ((ScrollView)((ContentPage)AppFixture.PaginaActual()).Content).Content.FindByName<Grid>("monthGrid");
+            var celda = (Grid)mes.Children.Single(v => ((DayDataModel)v.BindingContext).Date == new DateTime(2026, 12, dia));
+            return celda.Children.OfType<FFImageLoading.Forms.CachedImage>().Single().IsVisible;
+        }
+
         private static bool Festivo(MonthDataModel mes, int dia) => mes.Days.Single(d => d.Date == new DateTime(mes.Date.Year, mes.Date.Month, dia)).IsHoliday;
 
         private void Volver()
@@ -75,6 +83,16 @@ namespace TempoMobile.Tests
             Assert.True(AppFixture.Esperar(() => agenda.MonthModel.Date == Diciembre.AddMonths(1) && Eventos(agenda.MonthModel, 19) == "Asuntos propios"));
             Assert.True(AppFixture.Esperar(() => Festivo(agenda.MonthModel, 1) && Festivo(agenda.MonthModel, 6)));
             Assert.False(Festivo(agenda.MonthModel, 19));
+        }
+
+        [Fact]
+        public void Mes_LaAnotacionPendienteLlevaLaInterrogacionYLaAprobadaNo()
+        {
+            AbrirAgendaEnDiciembre();
+
+            // Día 22: "Asuntos propios", pendiente de validar; día 28: "Vacaciones", aprobadas.
+            Assert.True(AppFixture.Esperar(() => Interrogacion(22)));
+            Assert.False(Interrogacion(28));
         }
 
         [Fact]

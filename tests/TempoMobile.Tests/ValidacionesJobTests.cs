@@ -199,6 +199,20 @@ namespace TempoMobile.Tests
         }
 
         [Fact]
+        public void Validacion_LaFilaDeUnaSolicitudPorHorasMuestraSuFechaYSusHoras()
+        {
+            var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
+            // jorge's seeded request: "Consulta médica" on 15/12/2026 from 09:00 to 11:00, pending.
+            var celda = Esperar(() => vm.AnnotationsPendientes, 1, WebClient.PCL.Enumerations.eTipoAnotacion.IncidenciaPorHoras);
+            Label fecha = null;
+            Assert.True(AppFixture.Esperar(() => (fecha = ((TabbedPage)AppFixture.PaginaActual()).Children.Select(p => ((Grid)((ContentPage)p).Content).Children[0])
+                .OfType<BaseValidationsListView>().SelectMany(v => v.Children).OfType<ListView>().SelectMany(l => l.TemplatedItems)
+                .SingleOrDefault(c => c.BindingContext == celda)?.FindByName<Label>("fechaAnnotationlabel")) != null));
+            Assert.Equal("15/12/2026, de 09:00 a 11:00", fecha.Text);
+            _app.Salir();
+        }
+
+        [Fact]
         public async Task Validacion_DosSeleccionadasSeDeneganALaVezConUnComentario()
         {
             var ids = new[] { await Solicitar(new DateTime(2027, 3, 22)), await Solicitar(new DateTime(2027, 3, 29)) };
