@@ -153,6 +153,25 @@ namespace TempoMobile.Tests
             }
         }
 
+        [Fact]
+        public async Task EmailMalFormado_SeRechazaConElTextoDeLaAppYNoSeEnvia()
+        {
+            var perfil = EntrarEnPerfil();
+            try
+            {
+                _app.EnPrincipal(() => perfil.UserMail = "marta.sanchez@@obra");
+
+                Tocar(perfil.SaveCommand);
+
+                Assert.Equal(Textos.EMAIL_FORMATO_INCORRECTO, UserDialogsDriver.Alerts.Single().Message);
+                Assert.Equal("marta@tempo.example", (string)(await _app.Servidor.LeerAsync("api/perfiles/3", "marta", "marta1234"))["email"]);
+            }
+            finally
+            {
+                await RestaurarMarta();
+            }
+        }
+
         private static byte[] Leer(Xamarin.Forms.StreamImageSource imagen)
         {
             using (var datos = new MemoryStream())

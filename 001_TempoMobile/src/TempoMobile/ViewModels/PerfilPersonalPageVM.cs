@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Plugin.Media.Abstractions;
 using TempoMobile.Core;
+using TempoMobile.Core.Helpers;
 using TempoMobile.ViewModels.Base;
 using TempoMobile.WebClient.PCL.Models;
 using Xamarin.Forms;
@@ -13,7 +14,7 @@ namespace TempoMobile.ViewModels
     /// <summary>
     /// Perfil personal: usuario, e-mail, estado, idioma, página inicial, contraseña y foto.
     /// </summary>
-    public class PerfilPersonalPageVM : TMBaseViewModel
+    public class PerfilPersonalPageVM : BaseViewModelWithValidation
     {
         #region Fields
 
@@ -110,6 +111,24 @@ namespace TempoMobile.ViewModels
 
         #region Methods
 
+        public override void Validate()
+        {
+            Errors.Clear();
+            if (!string.IsNullOrEmpty(UserMail))
+            {
+                // Los límites de AccountService.ValidarPerfilAActualizar: 256 caracteres desde la API 9.0, 320 antes.
+                if (UserMail.Length > (ValidatorsHelpers.IsRequiredFromVersion9() ? Usuario.EMAIL_MAX_LENGTH : 320))
+                {
+                    Errors.Add(TMSettings.Textos.EMAIL_LONGITUD_NO_PERMITIDA);
+                }
+                else if (!ValidatorsHelpers.IsValidEmail(UserMail))
+                {
+                    Errors.Add(TMSettings.Textos.EMAIL_FORMATO_INCORRECTO);
+                }
+            }
+            IsValid = !Errors.Any();
+        }
+
         protected override async Task OnStart()
         {
             await base.OnStart();
@@ -134,6 +153,13 @@ namespace TempoMobile.ViewModels
 
         private async Task SaveAsync()
         {
+            Validate();
+            if (!IsValid)
+            {
+                ShowAlert(Errors.First(), TMSettings.Textos.ERROR, TMSettings.Textos.ACEPTAR);
+                return;
+            }
+
             using (ShowLoading(TMSettings.Textos.GUARDANDO_DATOS_PERFIL))
             {
                 var result = await AccountService.GuardarPerfilAsync(Username, UserMail, _idioma, Estado, _paginaInicial);
