@@ -26,7 +26,7 @@ namespace TempoMobile.Tests
         private AgendaMonthPageVM AbrirAgendaEnDiciembre()
         {
             Assert.True(_app.Entrar(_app.ArrancarEnLogin(), "marta", "marta1234"));
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesPageVM inicio && inicio.ListParesMarcajes != null));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesPageVM inicio && (inicio.SinMarcajes || inicio.ListParesMarcajes != null)));
             var menu = MenuPageVM.MenuPageVMInstance;
             Abrir(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.Single(m => m.MenuTargetType == eMenuTM.AgendaTM));
             var agenda = (AgendaMonthPageVM)Assert.IsType<AgendaPage>(AppFixture.PaginaActual()).BindingContext;
