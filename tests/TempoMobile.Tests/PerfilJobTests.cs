@@ -154,7 +154,7 @@ namespace TempoMobile.Tests
         }
 
         [Fact]
-        public async Task EmailMalFormado_SeRechazaConElTextoDeLaAppYNoSeEnvia()
+        public async Task EmailMalFormadoOComentarioLargo_SeRechazanConElTextoDeLaAppYNoSeEnvian()
         {
             var perfil = EntrarEnPerfil();
             try
@@ -165,6 +165,12 @@ namespace TempoMobile.Tests
 
                 Assert.Equal(Textos.EMAIL_FORMATO_INCORRECTO, UserDialogsDriver.Alerts.Single().Message);
                 Assert.Equal("marta@tempo.example", (string)(await _app.Servidor.LeerAsync("api/perfiles/3", "marta", "marta1234"))["email"]);
+
+                // Un comentario de estado de más de 140 caracteres tampoco se envía.
+                _app.EnPrincipal(() => { perfil.UserMail = "marta@tempo.example"; perfil.Estado = new string('x', 141); });
+                Tocar(perfil.SaveCommand);
+
+                Assert.Equal(Textos.COMENTARIO_ESTADO_LONGITUD_NO_PERMITIDA, UserDialogsDriver.Alerts.Single().Message);
             }
             finally
             {

@@ -126,6 +126,10 @@ namespace TempoMobile.ViewModels
                     Errors.Add(TMSettings.Textos.EMAIL_FORMATO_INCORRECTO);
                 }
             }
+            if (!string.IsNullOrEmpty(Estado) && Estado.Length > Usuario.COMENTARIO_ESTADO_MAX_LENGTH)
+            {
+                Errors.Add(TMSettings.Textos.COMENTARIO_ESTADO_LONGITUD_NO_PERMITIDA);
+            }
             IsValid = !Errors.Any();
         }
 
