@@ -154,7 +154,7 @@ namespace TempoMobile.Tests
         }
 
         [Fact]
-        public async Task EmailMalFormadoOComentarioLargo_SeRechazanConElTextoDeLaAppYNoSeEnvian()
+        public async Task EmailMalFormadoComentarioLargoOUsuarioVacio_SeRechazanConElTextoDeLaAppYNoSeEnvian()
         {
             var perfil = EntrarEnPerfil();
             try
@@ -171,6 +171,13 @@ namespace TempoMobile.Tests
                 Tocar(perfil.SaveCommand);
 
                 Assert.Equal(Textos.COMENTARIO_ESTADO_LONGITUD_NO_PERMITIDA, UserDialogsDriver.Alerts.Single().Message);
+
+                // Ni un nombre de usuario vacío, que el servicio no admitiría (issue 37).
+                _app.EnPrincipal(() => { perfil.Estado = ""; perfil.Username = ""; });
+                Tocar(perfil.SaveCommand);
+
+                Assert.Equal(Textos.USUARIO_LONGITUD_NO_PERMITIDA, UserDialogsDriver.Alerts.Single().Message);
+                Assert.Equal("marta", (string)(await _app.Servidor.LeerAsync("api/perfiles/3", "marta", "marta1234"))["username"]);
             }
             finally
             {

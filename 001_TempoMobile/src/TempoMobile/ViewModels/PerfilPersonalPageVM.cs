@@ -114,9 +114,14 @@ namespace TempoMobile.ViewModels
         public override void Validate()
         {
             Errors.Clear();
+            // Los límites de AccountService.ValidarPerfilAActualizar: 256 caracteres desde la API 9.0, 320 antes.
+            var maxLength = ValidatorsHelpers.IsRequiredFromVersion9() ? Usuario.USERNAME_MAX_LENGTH : 320;
+            if (string.IsNullOrEmpty(Username) || Username.Length < TMSettings.ConfiguracionSettings.USERNAME_MIN_SIZE || Username.Length > maxLength)
+            {
+                Errors.Add(TMSettings.Textos.USUARIO_LONGITUD_NO_PERMITIDA);
+            }
             if (!string.IsNullOrEmpty(UserMail))
             {
-                // Los límites de AccountService.ValidarPerfilAActualizar: 256 caracteres desde la API 9.0, 320 antes.
                 if (UserMail.Length > (ValidatorsHelpers.IsRequiredFromVersion9() ? Usuario.EMAIL_MAX_LENGTH : 320))
                 {
                     Errors.Add(TMSettings.Textos.EMAIL_LONGITUD_NO_PERMITIDA);
