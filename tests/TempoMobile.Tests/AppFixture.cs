@@ -41,12 +41,20 @@ namespace TempoMobile.Tests
             PaginaTrasPrimerArranque = Application.Current.MainPage;
         }
 
-        /// <summary>Runs what the user does (a tap, a typed value) on the app's main thread and waits for it.</summary>
+        /// <summary>Runs what the user does (a tap, a typed value), or a test's look at the app, on the app's main thread and waits for it.</summary>
         public void EnPrincipal(Action accion) => ActivityHost.RunOnMainThread(accion);
+
+        /// <summary>Reads the app's state on its main thread, where the app changes it (never halfway through a change).</summary>
+        public static T Leer<T>(Func<T> lectura)
+        {
+            var valor = default(T);
+            ActivityHost.RunOnMainThread(() => valor = lectura());
+            return valor;
+        }
 
         public static T Resolver<T>() => Bootstrapper.Container.Resolve<T>();
 
-        /// <summary>Polls (up to 10 s) until the app's async work reaches the state; false if it never does.</summary>
+        /// <summary>Polls (up to 10 s, reading on the app's main thread) until the app's async work reaches the state; false if it never does.</summary>
         public static bool Esperar(Func<bool> condicion)
         {
             var reloj = Stopwatch.StartNew();
@@ -61,12 +69,12 @@ namespace TempoMobile.Tests
             return true;
         }
 
-        // The app's main thread may be changing a list while the poll reads it: that look counts as "not yet".
+        // A look that finds the state not there yet (Single on an empty list) counts as "not yet".
         private static bool Cumple(Func<bool> condicion)
         {
             try
             {
-                return condicion();
+                return Leer(condicion);
             }
             catch (InvalidOperationException)
             {
@@ -75,7 +83,7 @@ namespace TempoMobile.Tests
         }
 
         /// <summary>The user's current page: the top modal page, else the top of the navigation, or of the menu's detail.</summary>
-        public static Page PaginaActual()
+        public static Page PaginaActual() => Leer(() =>
         {
             var pagina = Application.Current.MainPage;
             if (pagina?.Navigation.ModalStack.Count > 0)
@@ -87,7 +95,7 @@ namespace TempoMobile.Tests
                 pagina = flyout.Detail;
             }
             return pagina is NavigationPage navegacion ? navegacion.CurrentPage : pagina;
-        }
+        });
 
         /// <summary>
         /// The app's next start. A new process would build the container again and run AppInitializer.ConfigureApplication on
@@ -112,7 +120,7 @@ namespace TempoMobile.Tests
         /// </summary>
         public LoginPageVM ArrancarEnLogin()
         {
-            if (Application.Current.MainPage is RootPage)
+            if (Leer(() => Application.Current.MainPage is RootPage))
             {
                 Salir();
             }
@@ -134,7 +142,7 @@ namespace TempoMobile.Tests
             });
             Func<bool> enMenu = () => Application.Current.MainPage is RootPage && MenuPageVM.MenuPageVMInstance?.MenuOptionSelected != null;
             Esperar(() => enMenu() || UserDialogsDriver.Alerts.Any());
-            return enMenu();
+            return Leer(enMenu);
         }
 
         /// <summary>Taps the menu's "Salir"; true once the login page shows.</summary>
@@ -154,7 +162,7 @@ namespace TempoMobile.Tests
         {
             // Tests of other collections that run later read the settings of the default data folder, not this app's logins:
             // the user leaves the menu first, so no page of the session keeps reloading its data into the settings.
-            if (Application.Current.MainPage is RootPage)
+            if (Leer(() => Application.Current.MainPage is RootPage))
             {
                 Salir();
             }
@@ -163,7 +171,9 @@ namespace TempoMobile.Tests
             // What the app threw on its main thread (an async void handler) would have crashed it on a phone.
             if (ActivityHost.UnhandledExceptions.Count > 0)
             {
-                throw new AggregateException(ActivityHost.UnhandledExceptions);
+                var errores = ActivityHost.UnhandledExceptions;
+                throw new AggregateException("The app threw on its main thread:" + Environment.NewLine
+                    + string.Join(Environment.NewLine, errores.Select(e => e.ToString())), errores);
             }
         }
     }
