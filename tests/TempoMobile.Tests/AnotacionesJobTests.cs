@@ -38,10 +38,10 @@ namespace TempoMobile.Tests
             Assert.True(_app.Entrar(_app.ArrancarEnLogin(), "ana", "ana1234"));
             // The start page has loaded the user's resources (two pages loading them at once collide in SQLite).
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Marcajes.MarcajesPageVM m && (m.SinMarcajes || m.ListParesMarcajes != null)));
-            var menu = MenuPageVM.MenuPageVMInstance;
+            var menu = AppFixture.Leer(() => MenuPageVM.MenuPageVMInstance);
             _app.EnPrincipal(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == eMenuTM.AgendaTM));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is AgendaMonthPageVM));
-            var agenda = (AgendaMonthPageVM)AppFixture.PaginaActual().BindingContext;
+            var agenda = AppFixture.Leer(() => (AgendaMonthPageVM)AppFixture.PaginaActual().BindingContext);
             Assert.True(AppFixture.Esperar(() => Agenda().DictionaryEvents.ContainsKey(DateTime.Today.Year) && !agenda.syncing));
             return agenda;
         }
@@ -52,14 +52,14 @@ namespace TempoMobile.Tests
         {
             _app.EnPrincipal(() => agenda.NewAnnotationCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is RequestAnnotationPageVM vm && vm.Options != null));
-            return (RequestAnnotationPageVM)AppFixture.PaginaActual().BindingContext;
+            return AppFixture.Leer(() => (RequestAnnotationPageVM)AppFixture.PaginaActual().BindingContext);
         }
 
         // The cell of the request's table with that identifier, once the table shows it.
         private static T Celda<T>(RequestAnnotationPageVM solicitud, string identificador) where T : class
         {
             Assert.True(AppFixture.Esperar(() => solicitud.Options?.Groups[0].Any(i => i.Item.Identificador == identificador) == true));
-            return (T)solicitud.Options.Groups[0].First(i => i.Item.Identificador == identificador).Item;
+            return AppFixture.Leer(() => (T)solicitud.Options.Groups[0].First(i => i.Item.Identificador == identificador).Item);
         }
 
         // The user picks the dates (and hours) on the table's pickers.
@@ -88,7 +88,7 @@ namespace TempoMobile.Tests
         {
             _app.EnPrincipal(() => solicitud.NavigateToListIncidencesCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Base.BaseSearchListVM<T> vm && vm.Items.Any()));
-            var selector = (ViewModels.Base.BaseSearchListVM<T>)AppFixture.PaginaActual().BindingContext;
+            var selector = AppFixture.Leer(() => (ViewModels.Base.BaseSearchListVM<T>)AppFixture.PaginaActual().BindingContext);
             _app.EnPrincipal(() => selector.SelectedItem = selector.Items.First(i => i.Nombre == nombre));
             Volver();
             Assert.True(AppFixture.Esperar(() => solicitud.IncidenceName == nombre));
@@ -131,15 +131,18 @@ namespace TempoMobile.Tests
             _app.EnPrincipal(() => porHoras.SendRequestCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext == agenda && DiaDeAgenda(agenda, Dia(5)).Events.Any()));
 
-            Assert.Empty(UserDialogsDriver.Alerts);
+            Assert.Empty(AppFixture.Leer(() => UserDialogsDriver.Alerts.ToList()));
             var guardadas = await AnotacionesDeAna(Dia(3), Dia(5));
             // The server lists a multi-day annotation once per day it covers.
             var dia = guardadas.Where(a => (int)a["TipoAnotacion"] == 7).DistinctBy(a => (int)a["Id"]).Single();
             Assert.Equal((11, 1, "Mudanza", Dia(4)), ((int)dia["ConceptoId"], (int)dia["Estado"], (string)dia["Comentario"], (DateTime)dia["FechaFin"]));
             var horas = guardadas.Single(a => (int)a["TipoAnotacion"] == 11);
             Assert.Equal((21, 1, 540, 690), ((int)horas["ConceptoId"], (int)horas["Estado"], (int)horas["HoraInicio"], (int)horas["HoraFin"]));
-            Assert.Equal(new[] { (int)dia["Id"] }, DiaDeAgenda(agenda, Dia(3)).Events.Select(e => e.Id));
-            Assert.Contains(DiaDeAgenda(agenda, Dia(5)).Events, e => e.Id == (int)horas["Id"] && e.Type == eEventType.HourRange);
+            _app.EnPrincipal(() =>
+            {
+                Assert.Equal(new[] { (int)dia["Id"] }, DiaDeAgenda(agenda, Dia(3)).Events.Select(e => e.Id));
+                Assert.Contains(DiaDeAgenda(agenda, Dia(5)).Events, e => e.Id == (int)horas["Id"] && e.Type == eEventType.HourRange);
+            });
         }
 
         [Fact]
@@ -156,24 +159,24 @@ namespace TempoMobile.Tests
             Assert.True(AppFixture.Esperar(() => DiaDeAgenda(agenda, Dia(20)).Events.Any(e => e.Id == id)));
             _app.EnPrincipal(() => agenda.SelectedDayCommand.Execute(DiaDeAgenda(agenda, Dia(20))));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is AgendaCompactMonthPageVM c && c.Events.Any(e => e.Id == id)));
-            var mes = (AgendaCompactMonthPageVM)AppFixture.PaginaActual().BindingContext;
-            var lista = Xamarin.Forms.NameScopeExtensions.FindByName<Xamarin.Forms.ListView>(AppFixture.PaginaActual(), "listView");
+            var mes = AppFixture.Leer(() => (AgendaCompactMonthPageVM)AppFixture.PaginaActual().BindingContext);
+            var lista = AppFixture.Leer(() => Xamarin.Forms.NameScopeExtensions.FindByName<Xamarin.Forms.ListView>(AppFixture.PaginaActual(), "listView"));
             _app.EnPrincipal(() => lista.SelectedItem = mes.Events.First(e => e.Id == id));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is AnnotationDetailPageVM d && d.Options != null));
-            var detalle = (AnnotationDetailPageVM)AppFixture.PaginaActual().BindingContext;
+            var detalle = AppFixture.Leer(() => (AnnotationDetailPageVM)AppFixture.PaginaActual().BindingContext);
 
-            Assert.Equal(("Puente", "Vacaciones", true), (detalle.Detalle.Comentario, detalle.Detalle.ConceptoNombre, detalle.CanDeleteAnnotation));
-            var estado = (SMLinearTextCellModel)detalle.Options.Groups[1][0].Item;
-            Assert.Equal((Textos.APROBADA, "Luis Martín Ruiz"), (estado.MainLabel, estado.SecondaryLabel));
+            Assert.Equal(("Puente", "Vacaciones", true), AppFixture.Leer(() => (detalle.Detalle.Comentario, detalle.Detalle.ConceptoNombre, detalle.CanDeleteAnnotation)));
+            var estado = AppFixture.Leer(() => (SMLinearTextCellModel)detalle.Options.Groups[1][0].Item);
+            Assert.Equal((Textos.APROBADA, "Luis Martín Ruiz"), AppFixture.Leer(() => (estado.MainLabel, estado.SecondaryLabel)));
             _app.EnPrincipal(() => estado.ClickCommand.Execute(null));
-            var historico = detalle.Options.Groups[1].Select(i => i.Item).OfType<AnnotationHistoryCellModel>().Single();
-            Assert.Equal(("Luis Martín Ruiz", "De acuerdo"), (historico.Name, historico.Comment));
+            var historico = AppFixture.Leer(() => detalle.Options.Groups[1].Select(i => i.Item).OfType<AnnotationHistoryCellModel>().Single());
+            Assert.Equal(("Luis Martín Ruiz", "De acuerdo"), AppFixture.Leer(() => (historico.Name, historico.Comment)));
 
             UserDialogsDriver.Confirms.Enqueue(true);
             _app.EnPrincipal(() => detalle.DeleteCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext == mes));
             Assert.DoesNotContain(await AnotacionesDeAna(Dia(20), Dia(20)), a => (int)a["Id"] == id && (int)a["TipoAnotacion"] == 7);
-            Assert.DoesNotContain(Agenda().DictionaryEventsFiltered[DateTime.Today.Year], e => e.Id == id);
+            _app.EnPrincipal(() => Assert.DoesNotContain(Agenda().DictionaryEventsFiltered[DateTime.Today.Year], e => e.Id == id));
         }
 
         [Fact]
@@ -187,8 +190,8 @@ namespace TempoMobile.Tests
             _app.EnPrincipal(() => solicitud.SendRequestCommand.Execute(null));
 
             Assert.True(AppFixture.Esperar(() => UserDialogsDriver.Alerts.Any()));
-            Assert.Equal(Textos.FECHA_FIN_OBLIGADA, UserDialogsDriver.Alerts.Single().Message);
-            Assert.Same(solicitud, AppFixture.PaginaActual().BindingContext);
+            Assert.Equal(Textos.FECHA_FIN_OBLIGADA, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
+            Assert.Same(solicitud, AppFixture.Leer(() => AppFixture.PaginaActual().BindingContext));
             Assert.Empty(await AnotacionesDeAna(Dia(10), Dia(10)));
         }
     }

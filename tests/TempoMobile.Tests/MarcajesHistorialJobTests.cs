@@ -34,12 +34,12 @@ namespace TempoMobile.Tests
             GeolocatorDriver.SetPosition(new Position { Latitude = 40.4168, Longitude = -3.7038, Accuracy = 15 });
             Assert.True(_app.Entrar(_app.ArrancarEnLogin(), "marta", "marta1234"));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is MarcajesPage));
-            var marcajes = (MarcajesPageVM)AppFixture.PaginaActual().BindingContext;
+            var marcajes = AppFixture.Leer(() => (MarcajesPageVM)AppFixture.PaginaActual().BindingContext);
             // The history button shows once the page has loaded its data and today's clock-ins.
             Assert.True(AppFixture.Esperar(() => marcajes.ShowHistory));
             _app.EnPrincipal(() => marcajes.ShowHistoryListEntries.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is MarcajesHistorialPage));
-            var historial = (MarcajesHistorialViewModel)AppFixture.PaginaActual().BindingContext;
+            var historial = AppFixture.Leer(() => (MarcajesHistorialViewModel)AppFixture.PaginaActual().BindingContext);
             Assert.True(AppFixture.Esperar(() => historial.SinMarcajes || historial.ListGroupedMarcajes.Any()));
             _app.EnPrincipal(() =>
             {
@@ -56,7 +56,7 @@ namespace TempoMobile.Tests
         {
             _app.EnPrincipal(() => marcaje.ClickCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is MarcajesEdicionPage p && p.BindingContext is MarcajesEdicionViewModel vm && !vm.IsBusy && vm.Options != null));
-            return (MarcajesEdicionViewModel)AppFixture.PaginaActual().BindingContext;
+            return AppFixture.Leer(() => (MarcajesEdicionViewModel)AppFixture.PaginaActual().BindingContext);
         }
 
         private static SMLinearTextCellModel Celda(MarcajesEdicionViewModel edicion, string identificador) =>
@@ -66,7 +66,7 @@ namespace TempoMobile.Tests
         {
             _app.EnPrincipal(() => comando.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T));
-            return (T)AppFixture.PaginaActual().BindingContext;
+            return AppFixture.Leer(() => (T)AppFixture.PaginaActual().BindingContext);
         }
 
         private void Volver()
@@ -84,11 +84,14 @@ namespace TempoMobile.Tests
             var historial = AbrirHistorial();
 
             var guardados = (await _app.Servidor.LeerAsync("api/marcajes/0?fechaInicio=2026-10-13&fechaFin=2026-10-14", "marta", "marta1234")).AsArray();
-            Assert.Equal(new[] { Dia14, Dia13 }, historial.ListGroupedMarcajes.Select(g => g.Fecha));
-            var pares = historial.ListGroupedMarcajes.Select(g => g.Single()).ToList();
-            Assert.Equal(guardados.Select(m => (int?)m["idEtempo"]).Reverse(), pares.SelectMany(p => new[] { p.Salida.IdEtempo, p.Entrada.IdEtempo }));
-            Assert.Equal(new[] { "08:15", "15:00", "08:00", "14:30" }, pares.SelectMany(p => new[] { p.Entrada.Hour, p.Salida.Hour }));
-            Assert.Equal("Médico", pares[0].Entrada.IncidenciaTareaName);
+            _app.EnPrincipal(() =>
+            {
+                Assert.Equal(new[] { Dia14, Dia13 }, historial.ListGroupedMarcajes.Select(g => g.Fecha));
+                var pares = historial.ListGroupedMarcajes.Select(g => g.Single()).ToList();
+                Assert.Equal(guardados.Select(m => (int?)m["idEtempo"]).Reverse(), pares.SelectMany(p => new[] { p.Salida.IdEtempo, p.Entrada.IdEtempo }));
+                Assert.Equal(new[] { "08:15", "15:00", "08:00", "14:30" }, pares.SelectMany(p => new[] { p.Entrada.Hour, p.Salida.Hour }));
+                Assert.Equal("Médico", pares[0].Entrada.IncidenciaTareaName);
+            });
         }
 
         [Fact]
@@ -97,28 +100,28 @@ namespace TempoMobile.Tests
             var historial = AbrirHistorial();
 
             // Each day's header (GroupedEntryHeaderCell) shows its date.
-            var lista = ((StackLayout)((StackLayout)((ContentPage)AppFixture.PaginaActual()).Content).Children[1]).Children.OfType<ListView>().Single();
+            var lista = AppFixture.Leer(() => ((StackLayout)((StackLayout)((ContentPage)AppFixture.PaginaActual()).Content).Children[1]).Children.OfType<ListView>().Single());
             Assert.True(AppFixture.Esperar(() => lista.TemplatedItems.OfType<GroupedEntryHeaderCell>()
                 .Select(c => ((Label)((StackLayout)c.View).Children.Single()).Text).SequenceEqual(new[] { "14/10/2026", "13/10/2026" })));
 
             // The exit of the 14th, opened, shows its direction and date on the strip under the hour (Marcaje.Detalle).
-            Abrir(historial.ListGroupedMarcajes.Single(g => g.Fecha == Dia14).Single().Salida);
-            var hora = (StackLayout)((StackLayout)((ContentPage)AppFixture.PaginaActual()).Content).Children[0];
-            Assert.Equal($"{Core.TMSettings.Textos.SALIDA} 15:00 miércoles 14/10/2026", ((Label)((StackLayout)hora.Children.Last()).Children.Single()).Text);
+            Abrir(AppFixture.Leer(() => historial.ListGroupedMarcajes.Single(g => g.Fecha == Dia14).Single().Salida));
+            var hora = AppFixture.Leer(() => (StackLayout)((StackLayout)((ContentPage)AppFixture.PaginaActual()).Content).Children[0]);
+            Assert.Equal($"{Core.TMSettings.Textos.SALIDA} 15:00 miércoles 14/10/2026", AppFixture.Leer(() => ((Label)((StackLayout)hora.Children.Last()).Children.Single()).Text));
         }
 
         [Fact]
         public async Task MarcajeAbierto_CambiaSuIncidenciaYSuComentarioYElServidorLosGuarda()
         {
             var historial = AbrirHistorial();
-            var edicion = Abrir(historial.ListGroupedMarcajes.Single(g => g.Fecha == Dia13).Single().Entrada);
+            var edicion = Abrir(AppFixture.Leer(() => historial.ListGroupedMarcajes.Single(g => g.Fecha == Dia13).Single().Entrada));
 
-            var selector = Tocar<ViewModels.Base.BaseSearchListVM<Core.Models.Incidencia>>(Celda(edicion, "Incidencia").ClickCommand);
+            var selector = Tocar<ViewModels.Base.BaseSearchListVM<Core.Models.Incidencia>>(AppFixture.Leer(() => Celda(edicion, "Incidencia").ClickCommand));
             Assert.True(AppFixture.Esperar(() => selector.Items.Any()));
             _app.EnPrincipal(() => selector.SelectedItem = selector.Items.First(i => i.Nombre == "Formación"));
             Volver();
-            var editor = Tocar<EditorPageVM>(Celda(edicion, "Comentario").ClickCommand);
-            Assert.True(editor.Editable);
+            var editor = Tocar<EditorPageVM>(AppFixture.Leer(() => Celda(edicion, "Comentario").ClickCommand));
+            Assert.True(AppFixture.Leer(() => editor.Editable));
             _app.EnPrincipal(() => editor.Text = "Curso de prevención");
             Volver();
             Assert.True(AppFixture.Esperar(() => Celda(edicion, "Comentario").SecondaryLabel == "Curso de prevención"));
@@ -127,7 +130,7 @@ namespace TempoMobile.Tests
 
             // Saved, the page goes back to the history, which reloads that day.
             Assert.True(AppFixture.Esperar(() => historial.ListGroupedMarcajes.FirstOrDefault(g => g.Fecha == Dia13)?.Single().Entrada.IncidenciaTareaName == "Formación"));
-            Assert.Empty(UserDialogsDriver.Alerts);
+            Assert.Empty(AppFixture.Leer(() => UserDialogsDriver.Alerts.ToList()));
             Assert.IsType<MarcajesHistorialPage>(AppFixture.PaginaActual());
             var guardado = await Marcaje(1701);
             Assert.Equal(3, (int)guardado["incidenciaId"]);
@@ -138,16 +141,19 @@ namespace TempoMobile.Tests
         public void MarcajeQueNoPuedeEditar_SeMuestraSoloParaLeer()
         {
             var historial = AbrirHistorial();
-            var edicion = Abrir(historial.ListGroupedMarcajes.Single(g => g.Fecha == Dia14).Single().Entrada);
+            var edicion = Abrir(AppFixture.Leer(() => historial.ListGroupedMarcajes.Single(g => g.Fecha == Dia14).Single().Entrada));
 
-            Assert.Equal("Médico", Celda(edicion, "Incidencia").SecondaryLabel);
-            Assert.Equal("Reuniones", Celda(edicion, "Tarea").SecondaryLabel);
-            Assert.Equal("Cita médica", Celda(edicion, "Comentario").SecondaryLabel);
-            Assert.All(edicion.Options.Groups[0].Select(i => i.Item).OfType<SMLinearTextCellModel>().Where(c => c.Identificador != "Comentario"),
-                c => Assert.Null(c.ClickCommand));
-            Assert.Null(edicion.Options.Groups[0].Select(i => i.Item).OfType<SMLinearTextCellAndImageModel>().Single().ClickCommand);
-            var editor = Tocar<EditorPageVM>(Celda(edicion, "Comentario").ClickCommand);
-            Assert.False(editor.Editable);
+            _app.EnPrincipal(() =>
+            {
+                Assert.Equal("Médico", Celda(edicion, "Incidencia").SecondaryLabel);
+                Assert.Equal("Reuniones", Celda(edicion, "Tarea").SecondaryLabel);
+                Assert.Equal("Cita médica", Celda(edicion, "Comentario").SecondaryLabel);
+                Assert.All(edicion.Options.Groups[0].Select(i => i.Item).OfType<SMLinearTextCellModel>().Where(c => c.Identificador != "Comentario"),
+                    c => Assert.Null(c.ClickCommand));
+                Assert.Null(edicion.Options.Groups[0].Select(i => i.Item).OfType<SMLinearTextCellAndImageModel>().Single().ClickCommand);
+            });
+            var editor = Tocar<EditorPageVM>(AppFixture.Leer(() => Celda(edicion, "Comentario").ClickCommand));
+            Assert.False(AppFixture.Leer(() => editor.Editable));
             Volver();
             Volver();
         }

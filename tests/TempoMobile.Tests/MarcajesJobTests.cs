@@ -32,7 +32,7 @@ namespace TempoMobile.Tests
             GeolocatorDriver.SetPosition(new Position { Latitude = 40.4168, Longitude = -3.7038, Accuracy = 15 });
             Assert.True(_app.Entrar(_app.ArrancarEnLogin(), usuario, usuario + "1234"));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is MarcajesPage));
-            var marcajes = (MarcajesPageVM)AppFixture.PaginaActual().BindingContext;
+            var marcajes = AppFixture.Leer(() => (MarcajesPageVM)AppFixture.PaginaActual().BindingContext);
             Assert.True(AppFixture.Esperar(() => marcajes.PositionAccuracy == 15));
             return marcajes;
         }
@@ -49,7 +49,7 @@ namespace TempoMobile.Tests
         {
             Tocar(abrir);
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Base.BaseSearchListVM<T> vm && vm.Items.Any()));
-            var selector = (ViewModels.Base.BaseSearchListVM<T>)AppFixture.PaginaActual().BindingContext;
+            var selector = AppFixture.Leer(() => (ViewModels.Base.BaseSearchListVM<T>)AppFixture.PaginaActual().BindingContext);
             Tocar(() => selector.SelectedItem = selector.Items.First(cual));
             Volver();
         }
@@ -72,7 +72,7 @@ namespace TempoMobile.Tests
         internal static ExtendedMap MapaMostrado()
         {
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is MapaPage p && ((Xamarin.Forms.Grid)p.Content).Children.Any()));
-            return (ExtendedMap)((Xamarin.Forms.Grid)((MapaPage)AppFixture.PaginaActual()).Content).Children.Single();
+            return AppFixture.Leer(() => (ExtendedMap)((Xamarin.Forms.Grid)((MapaPage)AppFixture.PaginaActual()).Content).Children.Single());
         }
 
         private async Task<JsonArray> MarcajesDeHoy(string usuario)
@@ -92,14 +92,17 @@ namespace TempoMobile.Tests
             Marcar(marcajes.OutCommand);
             Assert.True(AppFixture.Esperar(() => marcajes.ListParesMarcajes.Single().Salida?.EsHueco == false && !marcajes.IsBusy));
 
-            Assert.Empty(UserDialogsDriver.Alerts);
+            Assert.Empty(AppFixture.Leer(() => UserDialogsDriver.Alerts.ToList()));
             var guardados = await MarcajesDeHoy("ana");
             Assert.Equal(new[] { 2, 3 }, guardados.Select(m => (int)m["sentidoId"]));
             Assert.All(guardados, m => Assert.Equal(40.4168, (double)m["coordenadas"]["latitud"]));
             Assert.Equal(3, (int)guardados[0]["tareaId"]);
-            var par = marcajes.ListParesMarcajes.Single();
-            Assert.Equal((int?)guardados[0]["idEtempo"], par.Entrada.IdEtempo);
-            Assert.Equal((int?)guardados[1]["idEtempo"], par.Salida.IdEtempo);
+            _app.EnPrincipal(() =>
+            {
+                var par = marcajes.ListParesMarcajes.Single();
+                Assert.Equal((int?)guardados[0]["idEtempo"], par.Entrada.IdEtempo);
+                Assert.Equal((int?)guardados[1]["idEtempo"], par.Salida.IdEtempo);
+            });
         }
 
         [Fact]
@@ -109,7 +112,7 @@ namespace TempoMobile.Tests
             var marcajes = EntrarEnMarcajes("jorge");
             Tocar(() => marcajes.NavigateToEntriesOptionsCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesOpcionesPageVM));
-            var opciones = (MarcajesOpcionesPageVM)AppFixture.PaginaActual().BindingContext;
+            var opciones = AppFixture.Leer(() => (MarcajesOpcionesPageVM)AppFixture.PaginaActual().BindingContext);
             Elegir<Core.Models.Incidencia>(() => opciones.NavigateToListIncidencesCommand.Execute(null), i => i.Nombre == "Formación");
             Elegir<Core.Models.Tarea>(() => opciones.NavigateToListTareasCommand.Execute(null), t => t.Nombre == "Reuniones");
             Tocar(() => opciones.NavigateToEditorCommand.Execute(null));
@@ -122,26 +125,26 @@ namespace TempoMobile.Tests
             System.IO.File.WriteAllBytes(foto, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
             UserDialogsDriver.ActionSheets.Enqueue(Textos.GALERIA);
             MediaDriver.HandPhoto(foto);
-            var selector = (SelectorImagenPageVM)AppFixture.PaginaActual().BindingContext;
+            var selector = AppFixture.Leer(() => (SelectorImagenPageVM)AppFixture.PaginaActual().BindingContext);
             Tocar(() => selector.AttachPhotoCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => selector.ImageIsVisible));
             Volver();
             // Back on the options, the page reloads its list (and then tells MarcajesPage the options): the user sees the photo in it.
             Assert.True(AppFixture.Esperar(() => opciones.Options.Groups.Single().Any(i => i.Item is Models.SMLinearTextCellAndImageModel m && m.ImageSource != null)));
             Volver();
-            Assert.True(marcajes.EntryHasOptions);
-            var pares = marcajes.ListParesMarcajes?.Count() ?? 0;
+            Assert.True(AppFixture.Leer(() => marcajes.EntryHasOptions));
+            var pares = AppFixture.Leer(() => marcajes.ListParesMarcajes?.Count() ?? 0);
 
             Marcar(marcajes.InCommand);
 
             Assert.True(AppFixture.Esperar(() => marcajes.ListParesMarcajes?.Count() == pares + 1 && !marcajes.IsBusy));
-            Assert.Empty(UserDialogsDriver.Alerts);
+            Assert.Empty(AppFixture.Leer(() => UserDialogsDriver.Alerts.ToList()));
             var entrada = (await MarcajesDeHoy("jorge")).Last();
             Assert.Equal(3, (int)entrada["incidenciaId"]);
             Assert.Equal(2, (int)entrada["tareaId"]);
             Assert.Equal("Curso de seguridad", (string)entrada["comentario"]);
             Assert.Equal(System.IO.Path.GetFileName(foto), (string)entrada["documento"]["nombreDocumento"]);
-            Assert.False(marcajes.EntryHasOptions);
+            Assert.False(AppFixture.Leer(() => marcajes.EntryHasOptions));
         }
 
         [Fact]
@@ -152,7 +155,7 @@ namespace TempoMobile.Tests
             Tocar(() => marcajes.NavigateToPositionCommand.Execute(null));
 
             var mapa = MapaMostrado();
-            Assert.True(mapa.IsShowingUser);
+            Assert.True(AppFixture.Leer(() => mapa.IsShowingUser));
             Assert.True(AppFixture.Esperar(() => mapa.VisibleRegion?.Center.Latitude == 40.4168 && mapa.VisibleRegion.Center.Longitude == -3.7038));
             Volver();
         }
@@ -166,7 +169,7 @@ namespace TempoMobile.Tests
             Marcar(marcajes.InCommand);
 
             Assert.True(AppFixture.Esperar(() => UserDialogsDriver.Alerts.Any()));
-            Assert.Equal(Textos.MARCAJE_TAREA_OBLIGADA, UserDialogsDriver.Alerts.Single().Message);
+            Assert.Equal(Textos.MARCAJE_TAREA_OBLIGADA, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
             Assert.Equal(antes, (await MarcajesDeHoy("luis")).Count);
         }
     }

@@ -28,10 +28,10 @@ namespace TempoMobile.Tests
             var marcajes = _usuario.EntrarEnMarcajes("luis");
             _usuario.Tocar(() => marcajes.ShowHistoryListEntries.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesHistorialViewModel));
-            var historial = (MarcajesHistorialViewModel)AppFixture.PaginaActual().BindingContext;
+            var historial = AppFixture.Leer(() => (MarcajesHistorialViewModel)AppFixture.PaginaActual().BindingContext);
             _usuario.Tocar(() => historial.NavigateToMarcajeManualCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesManualVM vm && vm.Options != null));
-            return (historial, (MarcajesManualVM)AppFixture.PaginaActual().BindingContext);
+            return (historial, AppFixture.Leer(() => (MarcajesManualVM)AppFixture.PaginaActual().BindingContext));
         }
 
         private static T Celda<T>(MarcajesManualVM manual, string identificador) => (T)manual.Options.Groups.First().First(i => i.Item.Identificador == identificador).Item;
@@ -43,7 +43,7 @@ namespace TempoMobile.Tests
             _usuario.Elegir<Core.Models.Tarea>(() => manual.NavigateToListTareasCommand.Execute(null), t => t.Nombre == "Soporte");
             _usuario.Tocar(() => manual.AttachDocumentoCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is SelectorDocumentoPageVM));
-            var selector = (SelectorDocumentoPageVM)AppFixture.PaginaActual().BindingContext;
+            var selector = AppFixture.Leer(() => (SelectorDocumentoPageVM)AppFixture.PaginaActual().BindingContext);
             var foto = Path.Combine(Path.GetTempPath(), $"parte-{Guid.NewGuid():N}.png");
             File.WriteAllBytes(foto, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
             UserDialogsDriver.ActionSheets.Enqueue(Textos.GALERIA);
@@ -62,22 +62,22 @@ namespace TempoMobile.Tests
 
             // Vuelve al historial, que muestra ese día con el marcaje.
             Assert.True(AppFixture.Esperar(() => historial.ListGroupedMarcajes.Any(g => g.Fecha.Date == dia)));
-            Assert.Empty(UserDialogsDriver.Alerts);
+            Assert.Empty(AppFixture.Leer(() => UserDialogsDriver.Alerts.ToList()));
             var guardado = (await _app.Servidor.LeerAsync($"api/marcajes/0?fechaInicio={dia:yyyy-MM-dd}&fechaFin={dia:yyyy-MM-dd}", "luis", "luis1234")).AsArray().Single();
             Assert.Equal(dia.AddHours(9.5), (DateTime)guardado["fecha"]);
             Assert.Equal(Path.GetFileName(foto), (string)guardado["documento"]["nombreDocumento"]);
 
             // El documento guardado se vuelve a ver desde el marcaje del historial.
-            var entrada = historial.ListGroupedMarcajes.First(g => g.Fecha.Date == dia).Single().Entrada;
+            var entrada = AppFixture.Leer(() => historial.ListGroupedMarcajes.First(g => g.Fecha.Date == dia).Single().Entrada);
             _usuario.Tocar(() => entrada.ClickCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesEdicionViewModel));
-            var edicion = (MarcajesEdicionViewModel)AppFixture.PaginaActual().BindingContext;
+            var edicion = AppFixture.Leer(() => (MarcajesEdicionViewModel)AppFixture.PaginaActual().BindingContext);
             Func<SMLinearTextCellAndImageModel> documento = () => edicion.Options?.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMLinearTextCellAndImageModel>().SingleOrDefault(c => c.ImageSource != null);
             Assert.True(AppFixture.Esperar(() => documento() != null));
             _usuario.Tocar(() => documento().ClickCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is SelectorDocumentoPageVM vm && vm.ImagenMediaFile != null));
             var leido = new MemoryStream();
-            ((SelectorDocumentoPageVM)AppFixture.PaginaActual().BindingContext).ImagenMediaFile.GetStream().CopyTo(leido);
+            _app.EnPrincipal(() => ((SelectorDocumentoPageVM)AppFixture.PaginaActual().BindingContext).ImagenMediaFile.GetStream().CopyTo(leido));
             Assert.Equal(File.ReadAllBytes(foto), leido.ToArray());
         }
 
@@ -92,8 +92,8 @@ namespace TempoMobile.Tests
             _usuario.Marcar(manual.InCommand);
 
             Assert.True(AppFixture.Esperar(() => UserDialogsDriver.Alerts.Any()));
-            Assert.Equal(Textos.FECHA_INCORRECTA, UserDialogsDriver.Alerts.Single().Message);
-            Assert.Same(manual, AppFixture.PaginaActual().BindingContext);
+            Assert.Equal(Textos.FECHA_INCORRECTA, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
+            Assert.Same(manual, AppFixture.Leer(() => AppFixture.PaginaActual().BindingContext));
             Assert.Equal(antes, (await _app.Servidor.LeerAsync($"api/marcajes/0?fechaInicio={hoy}&fechaFin={hoy}", "luis", "luis1234")).AsArray().Count);
         }
     }
