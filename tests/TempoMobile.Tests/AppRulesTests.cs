@@ -146,8 +146,9 @@ namespace TempoMobile.Tests
             return (verticales.Select(o => o.MenuTargetType).ToList(), horizontales.Select(o => o.MenuTargetType).ToList());
         }
 
+        // On the app's main thread, so the app never runs while the container and Application are the test's.
         [Fact]
-        public void MenuStrategy_ShowsTheOptionsTheUserMayUseAndTheServerOffers()
+        public void MenuStrategy_ShowsTheOptionsTheUserMayUseAndTheServerOffers() => Android.App.ActivityHost.RunOnMainThread(() =>
         {
             var contenedorPrevio = FenveRix.Bootstrapping.Bootstrapper.Container;
             var aplicacionPrevia = Xamarin.Forms.Application.Current;
@@ -186,6 +187,6 @@ namespace TempoMobile.Tests
                 contenedor.SetValue(null, contenedorPrevio);
                 Xamarin.Forms.Application.Current = aplicacionPrevia;
             }
-        }
+        });
     }
 }

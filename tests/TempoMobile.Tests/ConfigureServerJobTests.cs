@@ -25,7 +25,7 @@ namespace TempoMobile.Tests
         {
             _app.EnPrincipal(() => login.NavigateToExternalConfigurationCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is ConfiguracionExternaPage));
-            return (ConfiguracionExternaPageVM)AppFixture.PaginaActual().BindingContext;
+            return AppFixture.Leer(() => (ConfiguracionExternaPageVM)AppFixture.PaginaActual().BindingContext);
         }
 
         private void Guardar(ConfiguracionExternaPageVM configuracion, string servidor)
@@ -48,16 +48,22 @@ namespace TempoMobile.Tests
 
             Guardar(configuracion, _app.Servidor.BaseUrl);
 
-            Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, UserDialogsDriver.Alerts.Single().Message);
-            Assert.Equal("9.0.0.0", configuracion.ServerVersion);
-            Assert.False(string.IsNullOrEmpty(configuracion.AppVersion));
+            _app.EnPrincipal(() =>
+            {
+                Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, UserDialogsDriver.Alerts.Single().Message);
+                Assert.Equal("9.0.0.0", configuracion.ServerVersion);
+                Assert.False(string.IsNullOrEmpty(configuracion.AppVersion));
+            });
             Assert.Contains(_app.Servidor.BaseUrl, File.ReadAllText(Path.Combine(_app.CarpetaDatos, "settings.json")));
 
             // El siguiente arranque comprueba ese servidor sin avisos y entra en él.
             _app.Rearrancar();
-            Assert.Empty(UserDialogsDriver.Alerts);
-            Assert.Equal("9.0.0.0", VersionSettings.ApiAssemblyVersion);
-            login = (LoginPageVM)Assert.IsType<LoginPage>(AppFixture.PaginaActual()).BindingContext;
+            _app.EnPrincipal(() =>
+            {
+                Assert.Empty(UserDialogsDriver.Alerts);
+                Assert.Equal("9.0.0.0", VersionSettings.ApiAssemblyVersion);
+                login = (LoginPageVM)Assert.IsType<LoginPage>(AppFixture.PaginaActual()).BindingContext;
+            });
             Assert.True(_app.Entrar(login, "ana", "ana1234"));
         }
 
@@ -67,12 +73,12 @@ namespace TempoMobile.Tests
             var configuracion = AbrirConfiguracion(_app.ArrancarEnLogin());
 
             Guardar(configuracion, "servidor sin esquema");
-            Assert.Equal(Textos.URL_SERVIDOR_INCORRECTA, UserDialogsDriver.Alerts.Single().Message);
+            Assert.Equal(Textos.URL_SERVIDOR_INCORRECTA, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
 
             Guardar(configuracion, "http://127.0.0.1:9");
-            Assert.Equal(Textos.SIN_CONEXION_SERVIDOR, UserDialogsDriver.Alerts.Single().Message);
+            Assert.Equal(Textos.SIN_CONEXION_SERVIDOR, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
 
-            Assert.Equal(_app.Servidor.BaseUrl, AppFixture.Resolver<IConfiguracionService>().Servidor);
+            Assert.Equal(_app.Servidor.BaseUrl, AppFixture.Leer(() => AppFixture.Resolver<IConfiguracionService>().Servidor));
         }
 
         [Fact]
@@ -86,12 +92,12 @@ namespace TempoMobile.Tests
                     AppFixture.GuardarServidor(enPausa.BaseUrl);
                     _app.Rearrancar();
 
-                    var login = (LoginPageVM)Assert.IsType<LoginPage>(AppFixture.PaginaActual()).BindingContext;
-                    Assert.Equal(Textos.WEB_API_NO_DISPONIBLE, UserDialogsDriver.Alerts.Single().Message);
+                    var login = AppFixture.Leer(() => (LoginPageVM)Assert.IsType<LoginPage>(AppFixture.PaginaActual()).BindingContext);
+                    Assert.Equal(Textos.WEB_API_NO_DISPONIBLE, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
 
                     // Entrar queda rechazado con el mismo mensaje.
                     Assert.False(_app.Entrar(login, "ana", "ana1234"));
-                    Assert.Equal(Textos.WEB_API_NO_DISPONIBLE, UserDialogsDriver.Alerts.Single().Message);
+                    Assert.Equal(Textos.WEB_API_NO_DISPONIBLE, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
                 }
                 finally
                 {
@@ -108,9 +114,9 @@ namespace TempoMobile.Tests
             _app.Rearrancar();
 
             // Sin pasar por el login: el menú abre en la página de inicio del usuario.
-            Assert.IsType<RootPage>(Application.Current.MainPage);
+            Assert.IsType<RootPage>(AppFixture.Leer(() => Application.Current.MainPage));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Marcajes.MarcajesPage));
-            Assert.Equal("marta", UsuarioSettings.USERNAME);
+            Assert.Equal("marta", AppFixture.Leer(() => UsuarioSettings.USERNAME));
         }
 
         class ServidorEnPausa : TempoServerFixture

@@ -26,16 +26,19 @@ namespace TempoMobile.Tests
 
             // luis valida a los demás: su menú tiene Validación con el número de pendientes que da el servidor.
             var pendientes = (int)(await _app.Servidor.LeerAsync("api/validacion/2/validacionespendientes", "luis", "luis1234"))["pendingValidations"];
-            var menu = MenuPageVM.MenuPageVMInstance;
+            var menu = AppFixture.Leer(() => MenuPageVM.MenuPageVMInstance);
             Assert.True(pendientes > 0);
             Assert.True(AppFixture.Esperar(() => menu.MenuVerticalOptions.Single(m => m.MenuTargetType == eMenuTM.Validacion).ValueCounter == pendientes));
-            Assert.Equal(eMenuTM.Marcajes, menu.MenuOptionSelected.MenuTargetType);
-            Assert.IsType<Views.Marcajes.MarcajesPage>(AppFixture.PaginaActual());
-            Assert.Contains(menu.MenuHorizontalOptions, m => m.MenuTargetType == eMenuTM.Logout);
+            _app.EnPrincipal(() =>
+            {
+                Assert.Equal(eMenuTM.Marcajes, menu.MenuOptionSelected.MenuTargetType);
+                Assert.IsType<Views.Marcajes.MarcajesPage>(AppFixture.PaginaActual());
+                Assert.Contains(menu.MenuHorizontalOptions, m => m.MenuTargetType == eMenuTM.Logout);
+            });
 
             // marta no tiene el permiso de validar: no hay Validación en su menú.
             Assert.True(_app.Entrar(_app.ArrancarEnLogin(), "marta", "marta1234"));
-            Assert.DoesNotContain(MenuPageVM.MenuPageVMInstance.MenuVerticalOptions, m => m.MenuTargetType == eMenuTM.Validacion);
+            _app.EnPrincipal(() => Assert.DoesNotContain(MenuPageVM.MenuPageVMInstance.MenuVerticalOptions, m => m.MenuTargetType == eMenuTM.Validacion));
         }
 
         [Fact]
@@ -45,9 +48,9 @@ namespace TempoMobile.Tests
 
             Assert.False(_app.Entrar(login, "ana", "otra"));
 
-            Assert.Equal("Usuario o contraseña incorrectos.", UserDialogsDriver.Alerts.Single().Message);
+            Assert.Equal("Usuario o contraseña incorrectos.", AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
             Assert.IsType<LoginPage>(AppFixture.PaginaActual());
-            Assert.False(UsuarioSettings.CONECTADO);
+            Assert.False(AppFixture.Leer(() => UsuarioSettings.CONECTADO));
         }
 
         [Fact]
@@ -57,7 +60,7 @@ namespace TempoMobile.Tests
 
             Assert.False(_app.Entrar(login, "ana", ""));
 
-            Assert.Equal(Textos.CAMPO_REQUERIDO, UserDialogsDriver.Alerts.Single().Message);
+            Assert.Equal(Textos.CAMPO_REQUERIDO, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
             Assert.IsType<LoginPage>(AppFixture.PaginaActual());
         }
 
@@ -68,7 +71,7 @@ namespace TempoMobile.Tests
 
             Assert.True(_app.Salir());
 
-            Assert.False(UsuarioSettings.CONECTADO);
+            Assert.False(AppFixture.Leer(() => UsuarioSettings.CONECTADO));
             _app.Rearrancar();
             Assert.IsType<LoginPage>(AppFixture.PaginaActual());
         }
@@ -83,12 +86,12 @@ namespace TempoMobile.Tests
             Assert.True((await _app.Servidor.EnviarAsync(HttpMethod.Put, "api/perfiles/4", "jorge", "jorge1234", new { password = "nueva1234" })).IsSuccessStatusCode);
             try
             {
-                var menu = MenuPageVM.MenuPageVMInstance;
+                var menu = AppFixture.Leer(() => MenuPageVM.MenuPageVMInstance);
                 UserDialogsDriver.Alerts.Clear();
                 _app.EnPrincipal(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == eMenuTM.EquipoTM));
 
                 Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is LoginPage));
-                Assert.Contains(Textos.NO_AUTORIZADO, UserDialogsDriver.Alerts.Select(a => a.Message));
+                Assert.Contains(Textos.NO_AUTORIZADO, AppFixture.Leer(() => UserDialogsDriver.Alerts.Select(a => a.Message).ToList()));
             }
             finally
             {

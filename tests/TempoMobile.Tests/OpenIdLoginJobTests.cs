@@ -39,25 +39,27 @@ namespace TempoMobile.Tests
                 {
                     EssentialsDriver.Answer<Permissions.LocationWhenInUse>(PermissionStatus.Granted);
                     GeolocatorDriver.SetPosition(new Position { Latitude = 40.4168, Longitude = -3.7038, Accuracy = 15 });
-                    int abiertas = ActivityHost.StartedIntents.Count;
+                    int abiertas = AppFixture.Leer(() => ActivityHost.StartedIntents.Count);
                     UserDialogsDriver.Alerts.Clear();
                     _app.EnPrincipal(() => login.LoginCommand.Execute(null));
                     Assert.StartsWith(servidor.BaseUrl + "/oidc/authorize?", await Navegar(abiertas));
 
                     // ana, la usuaria del proveedor, sin contraseña en la app: cada llamada entra con el par Bearer o da 401.
                     Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is MarcajesPage));
-                    var marcajes = (MarcajesPageVM)AppFixture.PaginaActual().BindingContext;
+                    var marcajes = AppFixture.Leer(() => (MarcajesPageVM)AppFixture.PaginaActual().BindingContext);
                     Assert.True(AppFixture.Esperar(() => marcajes.SinMarcajes || marcajes.ListParesMarcajes != null));
-                    _app.EnPrincipal(() => { });
-                    Assert.Equal("ana", UsuarioSettings.USERNAME);
-                    Assert.True(string.IsNullOrEmpty(UsuarioSettings.PASSWORD));
-                    Assert.Empty(UserDialogsDriver.Alerts);
+                    _app.EnPrincipal(() =>
+                    {
+                        Assert.Equal("ana", UsuarioSettings.USERNAME);
+                        Assert.True(string.IsNullOrEmpty(UsuarioSettings.PASSWORD));
+                        Assert.Empty(UserDialogsDriver.Alerts);
+                    });
 
                     // Salir cierra también la sesión del proveedor: su refresh token deja de valer (se toca sin la máscara de carga).
                     Assert.True(AppFixture.Esperar(() => UserDialogsDriver.LoadingsShowing == 0));
-                    var refresco = UsuarioSettings.REFRESHTOKEN;
-                    abiertas = ActivityHost.StartedIntents.Count;
-                    var menu = MenuPageVM.MenuPageVMInstance;
+                    var refresco = AppFixture.Leer(() => UsuarioSettings.REFRESHTOKEN);
+                    abiertas = AppFixture.Leer(() => ActivityHost.StartedIntents.Count);
+                    var menu = AppFixture.Leer(() => MenuPageVM.MenuPageVMInstance);
                     _app.EnPrincipal(() => menu.MenuHorizontalOptionSelected = menu.MenuHorizontalOptions.First(m => m.MenuTargetType == Core.Enumerations.eMenuTM.Logout));
                     Assert.StartsWith(servidor.BaseUrl + "/oidc/endsession?", await Navegar(abiertas));
                     Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is LoginPage));
@@ -85,13 +87,16 @@ namespace TempoMobile.Tests
                 var login = Arrancar(servidor);
                 try
                 {
-                    int abiertas = ActivityHost.StartedIntents.Count;
+                    int abiertas = AppFixture.Leer(() => ActivityHost.StartedIntents.Count);
                     UserDialogsDriver.Alerts.Clear();
                     _app.EnPrincipal(() => login.LoginCommand.Execute(null));
 
-                    Assert.Equal(string.Format(Textos.OPEN_ID_PARAMETER_ERROR, "IssuerUrl"), UserDialogsDriver.Alerts.Single().Message);
-                    Assert.Equal(abiertas, ActivityHost.StartedIntents.Count);
-                    Assert.IsType<LoginPage>(AppFixture.PaginaActual());
+                    _app.EnPrincipal(() =>
+                    {
+                        Assert.Equal(string.Format(Textos.OPEN_ID_PARAMETER_ERROR, "IssuerUrl"), UserDialogsDriver.Alerts.Single().Message);
+                        Assert.Equal(abiertas, ActivityHost.StartedIntents.Count);
+                        Assert.IsType<LoginPage>(AppFixture.PaginaActual());
+                    });
                 }
                 finally
                 {
@@ -106,7 +111,7 @@ namespace TempoMobile.Tests
             _app.ArrancarEnLogin();
             AppFixture.GuardarServidor(servidor.BaseUrl);
             _app.Rearrancar();
-            return (LoginPageVM)Assert.IsType<LoginPage>(AppFixture.PaginaActual()).BindingContext;
+            return AppFixture.Leer(() => (LoginPageVM)Assert.IsType<LoginPage>(AppFixture.PaginaActual()).BindingContext);
         }
 
         /// <summary>Back to the shared server (forms login) for the other tests.</summary>
@@ -123,7 +128,7 @@ namespace TempoMobile.Tests
         private async Task<string> Navegar(int abiertas)
         {
             Assert.True(AppFixture.Esperar(() => ActivityHost.StartedIntents.Count > abiertas));
-            var pagina = ActivityHost.StartedIntents[abiertas];
+            var pagina = AppFixture.Leer(() => ActivityHost.StartedIntents[abiertas]);
             Assert.Equal(Intent.ActionView, pagina.Action);
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
             {

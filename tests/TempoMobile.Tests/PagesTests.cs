@@ -28,15 +28,15 @@ namespace TempoMobile.Tests
             foreach (var (viewModel, pagina) in registro.Pares)
             {
                 // The year agenda is only opened from the month agenda, which gives it its date first.
-                var page = viewModel == typeof(AgendaYearPageVM)
+                var page = AppFixture.Leer(() => viewModel == typeof(AgendaYearPageVM)
                     ? ViewFactory.Instance.Resolve<AgendaYearPageVM>(vm => vm.Init(DateTime.Today))
-                    : ViewFactory.Instance.Resolve(viewModel);
+                    : ViewFactory.Instance.Resolve(viewModel));
 
                 Assert.IsType(pagina, page);
-                Assert.IsType(viewModel, page.BindingContext);
+                Assert.IsType(viewModel, AppFixture.Leer(() => page.BindingContext));
                 if (page is ContentPage contenido)
                 {
-                    Assert.NotNull(contenido.Content);
+                    Assert.NotNull(AppFixture.Leer(() => contenido.Content));
                 }
             }
         }

@@ -31,10 +31,13 @@ namespace TempoMobile.Tests
 
             // Sin servidor, InitializeAppPage (la primera página de AppInitializer) pasa en el acto a la de login;
             // la base de datos queda en la carpeta de datos de la aplicación.
-            Assert.Same(AppInitializer.Instance.Application, Application.Current);
-            var navegacion = Assert.IsType<NavigationPage>(_app.PaginaTrasPrimerArranque);
-            var login = Assert.IsType<LoginPage>(navegacion.CurrentPage);
-            Assert.IsType<LoginPageVM>(login.BindingContext);
+            _app.EnPrincipal(() =>
+            {
+                Assert.Same(AppInitializer.Instance.Application, Application.Current);
+                var navegacion = Assert.IsType<NavigationPage>(_app.PaginaTrasPrimerArranque);
+                var login = Assert.IsType<LoginPage>(navegacion.CurrentPage);
+                Assert.IsType<LoginPageVM>(login.BindingContext);
+            });
             Assert.True(File.Exists(Path.Combine(carpetaDatos, "TempoMobileDB")));
         }
 
