@@ -58,8 +58,9 @@ namespace TempoMobile.Tests
                 else
                     menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == opcion);
             });
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T));
-            return (T)AppFixture.PaginaActual().BindingContext;
+            object contexto = null;
+            Assert.True(AppFixture.Esperar(() => (contexto = AppFixture.PaginaActual().BindingContext) is T));
+            return (T)contexto;
         }
 
         [Fact]
@@ -78,20 +79,20 @@ namespace TempoMobile.Tests
                     configuracion.Time = TimeSpan.FromSeconds(4);
                     configuracion.SaveCommand.Execute(null);
                 });
-                Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, UserDialogsDriver.Alerts.Single().Message);
-                Assert.True(configuracionServicio.DispositivoCompartido);
+                Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
+                Assert.True(AppFixture.Leer(() => configuracionServicio.DispositivoCompartido));
 
                 // A touch starts the inactivity timeout; nothing else happens and the session closes.
                 _app.EnPrincipal(() => ActivityHost.Running.OfType<MainActivity>().Last().DispatchTouchEvent(null));
-                Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is LoginPage));
+                LoginPageVM login = null;
+                Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is LoginPage pagina && (login = (LoginPageVM)pagina.BindingContext) != null));
 
                 // The login page hides "save credentials", and a start after a login doesn't resume the session.
-                var login = (LoginPageVM)AppFixture.PaginaActual().BindingContext;
-                Assert.False(login.ShowSaveCredentials);
+                Assert.False(AppFixture.Leer(() => login.ShowSaveCredentials));
                 Assert.True(_app.Entrar(login, "marta", "marta1234", guardarCredenciales: true));
                 _app.Rearrancar();
                 Assert.IsType<LoginPage>(AppFixture.PaginaActual());
-                Assert.Equal(string.Empty, ((LoginPageVM)AppFixture.PaginaActual().BindingContext).Username);
+                Assert.Equal(string.Empty, AppFixture.Leer(() => ((LoginPageVM)AppFixture.PaginaActual().BindingContext).Username));
             }
             finally
             {
@@ -99,7 +100,7 @@ namespace TempoMobile.Tests
                 configuracionServicio.Timeout = timeout;
                 // Once the device is no longer shared, the credentials saved at the login resume the session: the user leaves.
                 _app.Rearrancar();
-                if (Xamarin.Forms.Application.Current.MainPage is RootPage)
+                if (AppFixture.Leer(() => Xamarin.Forms.Application.Current.MainPage is RootPage))
                 {
                     AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Marcajes.MarcajesPageVM m && m.PositionAccuracy == 20);
                     _app.Salir();
@@ -116,11 +117,11 @@ namespace TempoMobile.Tests
             var link = Abrir<LinkPageVM>(eMenuTM.Link);
 
             Assert.True(AppFixture.Esperar(() => EssentialsDriver.LaunchedUris.Any()));
-            var fichero = new Uri(EssentialsDriver.LaunchedUris.Single()).LocalPath;
+            var fichero = new Uri(AppFixture.Leer(() => EssentialsDriver.LaunchedUris.Single())).LocalPath;
             Assert.Equal(Path.Combine(FileSystem.AppDataDirectory, Textos.LINK + ".pdf"), fichero);
             Assert.Equal(Convert.FromBase64String((string)_app.Servidor.Datos["politicaPrivacidad"]), File.ReadAllBytes(fichero));
-            Assert.Equal(Textos.INFO_LINK_OPENING, link.StateMessage);
-            Assert.Empty(UserDialogsDriver.Alerts);
+            Assert.Equal(Textos.INFO_LINK_OPENING, AppFixture.Leer(() => link.StateMessage));
+            Assert.Empty(AppFixture.Leer(() => UserDialogsDriver.Alerts.ToArray()));
         }
 
         [Fact]
@@ -133,8 +134,8 @@ namespace TempoMobile.Tests
                 Abrir<LinkPageVM>(eMenuTM.Link);
 
                 Assert.True(AppFixture.Esperar(() => UserDialogsDriver.Alerts.Any()));
-                Assert.Equal((string)_anterior.Datos["textos"]["es-ES"]["ap_error_PoliticaPrivacidadPDFPath_ElArchivoConfiguradoNoExiste"], UserDialogsDriver.Alerts.Single().Message);
-                Assert.Empty(EssentialsDriver.LaunchedUris);
+                Assert.Equal((string)_anterior.Datos["textos"]["es-ES"]["ap_error_PoliticaPrivacidadPDFPath_ElArchivoConfiguradoNoExiste"], AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
+                Assert.Empty(AppFixture.Leer(() => EssentialsDriver.LaunchedUris.ToArray()));
             }
             finally
             {

@@ -36,8 +36,9 @@ namespace TempoMobile.Tests
         private T Abrir<T>(string usuario, eMenuTM opcion) where T : BaseEquipoPageVM<Persona>
         {
             EntrarYAbrir(_app, usuario, opcion);
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T vm && vm.IsActiveAllPersons && !vm.UpdatingList));
-            return (T)AppFixture.PaginaActual().BindingContext;
+            T equipo = null;
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T vm && (equipo = vm).IsActiveAllPersons && !vm.UpdatingList));
+            return equipo;
         }
 
         private void Pestana(BaseEquipoPageVM<Persona> vm, int pestana)
@@ -54,14 +55,16 @@ namespace TempoMobile.Tests
             var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
 
             Pestana(equipo, 1);
-            Assert.Contains("Ortega Vega", Apellidos(equipo.PresentPersons));
-            Assert.DoesNotContain(equipo.PresentPersons, p => p.Apellidos.StartsWith("Equipo"));
-            var sara = equipo.PresentPersons.Single(p => p.Apellidos == "Ortega Vega");
+            var presentes = AppFixture.Leer(() => Apellidos(equipo.PresentPersons));
+            Assert.Contains("Ortega Vega", presentes);
+            Assert.DoesNotContain(presentes, a => a.StartsWith("Equipo"));
+            var sara = AppFixture.Leer(() => equipo.PresentPersons.Single(p => p.Apellidos == "Ortega Vega"));
             Assert.True(AppFixture.Esperar(() => sara.Stream?.Length > 0));
 
             Pestana(equipo, 2);
-            Assert.Contains("Equipo 01", Apellidos(equipo.AbsentPersons));
-            Assert.DoesNotContain("Ortega Vega", Apellidos(equipo.AbsentPersons));
+            var ausentes = AppFixture.Leer(() => Apellidos(equipo.AbsentPersons));
+            Assert.Contains("Equipo 01", ausentes);
+            Assert.DoesNotContain("Ortega Vega", ausentes);
         }
 
         [Fact]
@@ -69,9 +72,10 @@ namespace TempoMobile.Tests
         {
             var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
             // The stand-in's list shows every row of the first page (40): its last row appearing loads the next one, as scrolling to the end does.
-            Assert.True(AppFixture.Esperar(() => equipo.AllPersons.Count > 40 && !equipo.UpdatingList));
-            Assert.Contains("Sánchez Gil", Apellidos(equipo.AllPersons));
-            Assert.Equal(equipo.AllPersons.Count, equipo.AllPersons.Select(p => p.Id).Distinct().Count());
+            Persona[] todas = null;
+            Assert.True(AppFixture.Esperar(() => (todas = equipo.AllPersons.ToArray()).Length > 40 && !equipo.UpdatingList));
+            Assert.Contains("Sánchez Gil", Apellidos(todas));
+            Assert.Equal(todas.Length, todas.Select(p => p.Id).Distinct().Count());
 
             _app.EnPrincipal(() =>
             {
@@ -79,7 +83,7 @@ namespace TempoMobile.Tests
                 equipo.ServerSearchCommand.Execute("Ortega");
             });
             Assert.True(AppFixture.Esperar(() => equipo.AllPersons.Count == 1 && !equipo.UpdatingList));
-            Assert.Equal("Sara", equipo.AllPersons.Single().Nombre);
+            Assert.Equal("Sara", AppFixture.Leer(() => equipo.AllPersons.Single().Nombre));
         }
 
         [Fact]
@@ -88,11 +92,11 @@ namespace TempoMobile.Tests
             var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
             Pestana(equipo, 1);
             _app.EnPrincipal(() => equipo.SelectedItem = equipo.PresentPersons.Single(p => p.Apellidos == "Ortega Vega"));
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonPageVM vm && vm.Options != null));
-            var persona = (PersonPageVM)AppFixture.PaginaActual().BindingContext;
+            PersonPageVM persona = null;
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonPageVM vm && (persona = vm).Options != null));
 
-            Assert.Equal("10/12/2026 07:05 " + Core.TMSettings.Textos.ENTRADA, persona.UltimoMarcajeString);
-            var celdas = persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMLinearTextCellModel>().ToList();
+            Assert.Equal("10/12/2026 07:05 " + Core.TMSettings.Textos.ENTRADA, AppFixture.Leer(() => persona.UltimoMarcajeString));
+            var celdas = AppFixture.Leer(() => persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMLinearTextCellModel>().ToList());
             EssentialsDriver.LaunchedUris.Clear();
             EssentialsDriver.Emails.Clear();
             _app.EnPrincipal(() =>
@@ -101,8 +105,8 @@ namespace TempoMobile.Tests
                 persona.SendEmailCommand.Execute(celdas.Single(c => c.SecondaryLabel == "sara@tempo.example"));
             });
             Assert.True(AppFixture.Esperar(() => EssentialsDriver.Emails.Any()));
-            Assert.Equal(new[] { "tel:600000100" }, EssentialsDriver.LaunchedUris);
-            Assert.Equal(new[] { "sara@tempo.example" }, EssentialsDriver.Emails.Single().To);
+            Assert.Equal(new[] { "tel:600000100" }, AppFixture.Leer(() => EssentialsDriver.LaunchedUris.ToArray()));
+            Assert.Equal(new[] { "sara@tempo.example" }, AppFixture.Leer(() => EssentialsDriver.Emails.Single().To.ToArray()));
         }
 
         [Fact]
@@ -111,22 +115,22 @@ namespace TempoMobile.Tests
             var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
             Pestana(equipo, 1);
             _app.EnPrincipal(() => equipo.SelectedItem = equipo.PresentPersons.Single(p => p.Apellidos == "Herrera Campos"));
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonPageVM vm && vm.Options != null));
-            var persona = (PersonPageVM)AppFixture.PaginaActual().BindingContext;
-            var personaPage = AppFixture.PaginaActual();
+            PersonPageVM persona = null;
+            Page personaPage = null;
+            Assert.True(AppFixture.Esperar(() => (personaPage = AppFixture.PaginaActual()).BindingContext is PersonPageVM vm && (persona = vm).Options != null));
 
-            var ultimo = persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMUltimoMarcajeCellPersonaModel>().Single();
+            var ultimo = AppFixture.Leer(() => persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMUltimoMarcajeCellPersonaModel>().Single());
             _app.EnPrincipal(() => ultimo.ClickCommand.Execute(null));
             var mapa = MarcajesJobTests.MapaMostrado();
             Assert.True(AppFixture.Esperar(() => mapa.Pins.Any()));
-            Assert.Equal((41.9794, 2.8214, Core.TMSettings.Textos.ULTIMO_MARCAJE), mapa.Pins.Select(p => (p.Position.Latitude, p.Position.Longitude, p.Label)).Single());
+            Assert.Equal((41.9794, 2.8214, Core.TMSettings.Textos.ULTIMO_MARCAJE), AppFixture.Leer(() => mapa.Pins.Select(p => (p.Position.Latitude, p.Position.Longitude, p.Label)).Single()));
             Assert.True(AppFixture.Esperar(() => mapa.VisibleRegion.Center.Latitude == 41.9794 && mapa.VisibleRegion.Center.Longitude == 2.8214));
             _app.EnPrincipal(() => AppFixture.PaginaActual().Navigation.PopAsync());
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() == personaPage));
 
             _app.EnPrincipal(() => persona.ClickComentarioCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is ComentarioPage));
-            var texto = ((StackLayout)((ComentarioPage)AppFixture.PaginaActual()).Content).Children.OfType<Label>().Single().Text;
+            var texto = AppFixture.Leer(() => ((StackLayout)((ComentarioPage)AppFixture.PaginaActual()).Content).Children.OfType<Label>().Single().Text);
             Assert.Equal("En la obra de Girona hasta el viernes", texto);
         }
 
@@ -137,10 +141,11 @@ namespace TempoMobile.Tests
             var bloc = Abrir<BlocTabbedPageVM>("marta", eMenuTM.BlocTMTabbedPage);
 
             Pestana(bloc, 1);
-            Assert.Contains("Ortega Vega", Apellidos(bloc.PresentPersons));
+            Assert.Contains("Ortega Vega", AppFixture.Leer(() => Apellidos(bloc.PresentPersons)));
             Pestana(bloc, 2);
-            Assert.Contains("Equipo 01", Apellidos(bloc.AbsentPersons));
-            Assert.DoesNotContain("Ortega Vega", Apellidos(bloc.AbsentPersons));
+            var ausentes = AppFixture.Leer(() => Apellidos(bloc.AbsentPersons));
+            Assert.Contains("Equipo 01", ausentes);
+            Assert.DoesNotContain("Ortega Vega", ausentes);
         }
     }
 }

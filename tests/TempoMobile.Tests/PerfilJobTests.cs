@@ -46,7 +46,7 @@ namespace TempoMobile.Tests
         /// </summary>
         internal static void Navegar(AppFixture app, Action accion)
         {
-            var antes = UsuarioSettings.FECHA_ULTIMA_SINCRONIZACION;
+            var antes = AppFixture.Leer(() => UsuarioSettings.FECHA_ULTIMA_SINCRONIZACION);
             app.EnPrincipal(accion);
             Assert.True(AppFixture.Esperar(() => UsuarioSettings.FECHA_ULTIMA_SINCRONIZACION != antes));
         }
@@ -61,8 +61,9 @@ namespace TempoMobile.Tests
         {
             var menu = MenuPageVM.MenuPageVMInstance;
             Navegar(_app, () => menu.MenuHorizontalOptionSelected = menu.MenuHorizontalOptions.First(m => m.MenuTargetType == eMenuTM.PerfilPersonal));
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PerfilPersonalPageVM p && p.LanguageName != null));
-            return (PerfilPersonalPageVM)AppFixture.PaginaActual().BindingContext;
+            PerfilPersonalPageVM perfil = null;
+            Assert.True(AppFixture.Esperar(() => (perfil = AppFixture.PaginaActual().BindingContext as PerfilPersonalPageVM)?.LanguageName != null));
+            return perfil;
         }
 
         // Opens a picker of the profile (SelectorIdiomaVM doesn't reload the resources), taps the item and goes back.
@@ -72,8 +73,8 @@ namespace TempoMobile.Tests
                 Navegar(_app, () => abrir.Execute(null));
             else
                 _app.EnPrincipal(() => abrir.Execute(null));
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is BaseSearchListVM<T> vm && vm.Items.Any()));
-            var selector = (BaseSearchListVM<T>)AppFixture.PaginaActual().BindingContext;
+            BaseSearchListVM<T> selector = null;
+            Assert.True(AppFixture.Esperar(() => (selector = AppFixture.PaginaActual().BindingContext as BaseSearchListVM<T>)?.Items.Any() == true));
             _app.EnPrincipal(() => selector.SelectedItem = selector.Items.First(cual));
             Volver();
         }
@@ -131,7 +132,7 @@ namespace TempoMobile.Tests
                 MediaDriver.HandPhoto(ruta);
                 UserDialogsDriver.ActionSheets.Enqueue(Textos.GALERIA);
                 Navegar(_app, () => perfil.PickPhotoCommand.Execute(null));
-                var selector = (SelectorImagenPageVM)AppFixture.PaginaActual().BindingContext;
+                var selector = AppFixture.Leer(() => (SelectorImagenPageVM)AppFixture.PaginaActual().BindingContext);
                 _app.EnPrincipal(() => selector.AttachPhotoCommand.Execute(null));
                 Assert.True(AppFixture.Esperar(() => selector.ImageIsVisible));
                 Volver();
@@ -139,7 +140,7 @@ namespace TempoMobile.Tests
 
                 Tocar(perfil.SaveCommand);
 
-                Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, UserDialogsDriver.Alerts.Single().Message);
+                Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
                 Assert.Equal("marta.sanchez@tempo.example", (string)(await _app.Servidor.LeerAsync("api/perfiles/3", "marta", "marta1234"))["email"]);
                 var nueva = await Foto();
                 Assert.NotEqual(original, nueva);
@@ -163,20 +164,20 @@ namespace TempoMobile.Tests
 
                 Tocar(perfil.SaveCommand);
 
-                Assert.Equal(Textos.EMAIL_FORMATO_INCORRECTO, UserDialogsDriver.Alerts.Single().Message);
+                Assert.Equal(Textos.EMAIL_FORMATO_INCORRECTO, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
                 Assert.Equal("marta@tempo.example", (string)(await _app.Servidor.LeerAsync("api/perfiles/3", "marta", "marta1234"))["email"]);
 
                 // Un comentario de estado de más de 140 caracteres tampoco se envía.
                 _app.EnPrincipal(() => { perfil.UserMail = "marta@tempo.example"; perfil.Estado = new string('x', 141); });
                 Tocar(perfil.SaveCommand);
 
-                Assert.Equal(Textos.COMENTARIO_ESTADO_LONGITUD_NO_PERMITIDA, UserDialogsDriver.Alerts.Single().Message);
+                Assert.Equal(Textos.COMENTARIO_ESTADO_LONGITUD_NO_PERMITIDA, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
 
                 // Ni un nombre de usuario vacío, que el servicio no admitiría (issue 37).
                 _app.EnPrincipal(() => { perfil.Estado = ""; perfil.Username = ""; });
                 Tocar(perfil.SaveCommand);
 
-                Assert.Equal(Textos.USUARIO_LONGITUD_NO_PERMITIDA, UserDialogsDriver.Alerts.Single().Message);
+                Assert.Equal(Textos.USUARIO_LONGITUD_NO_PERMITIDA, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
                 Assert.Equal("marta", (string)(await _app.Servidor.LeerAsync("api/perfiles/3", "marta", "marta1234"))["username"]);
             }
             finally
@@ -199,14 +200,14 @@ namespace TempoMobile.Tests
         {
             var perfil = EntrarEnPerfil();
             Navegar(_app, () => perfil.ChangePasswordCoomand.Execute(null));
-            var cambio = (ChangePasswordPageVM)AppFixture.PaginaActual().BindingContext;
+            var cambio = AppFixture.Leer(() => (ChangePasswordPageVM)AppFixture.PaginaActual().BindingContext);
             try
             {
                 foreach (var (nueva, confirmacion, mensaje) in new[] { ("marta5678", "marta5679", Textos.PASSWORDS_NO_COINCIDEN), ("abc", "abc", Textos.PASSWORD_VALIDACION_LONGITUD) })
                 {
                     _app.EnPrincipal(() => (cambio.NewPassword, cambio.NewPasswordConfirmation) = (nueva, confirmacion));
                     Tocar(cambio.SaveCommand);
-                    Assert.Equal(mensaje, UserDialogsDriver.Alerts.Single().Message);
+                    Assert.Equal(mensaje, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
                 }
                 Assert.True((await _app.Servidor.EnviarAsync(HttpMethod.Get, "api/perfiles/3", "marta", "marta1234")).IsSuccessStatusCode);
 
@@ -214,8 +215,8 @@ namespace TempoMobile.Tests
                 _app.EnPrincipal(() => (cambio.NewPassword, cambio.NewPasswordConfirmation) = ("marta5678", "marta5678"));
                 Navegar(_app, () => cambio.SaveCommand.Execute(null));
 
-                Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, UserDialogsDriver.Alerts.Single().Message);
-                Assert.IsType<PerfilPersonalPageVM>(AppFixture.PaginaActual().BindingContext);
+                Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
+                Assert.IsType<PerfilPersonalPageVM>(AppFixture.Leer(() => AppFixture.PaginaActual().BindingContext));
                 Assert.True(_app.Salir());
                 Assert.False(_app.Entrar(_app.ArrancarEnLogin(), "marta", "marta1234"));
                 EntrarEnMarcajes(_app, _app.ArrancarEnLogin(), "marta", "marta5678");
@@ -234,7 +235,7 @@ namespace TempoMobile.Tests
             try
             {
                 Elegir<Core.Models.Idioma>(perfil.ChangeLanguageCommand, i => i.Cultura == "en-GB", recarga: false);
-                Assert.Equal("English", perfil.LanguageName);
+                Assert.Equal("English", AppFixture.Leer(() => perfil.LanguageName));
 
                 Tocar(perfil.SaveCommand);
 
@@ -242,7 +243,7 @@ namespace TempoMobile.Tests
                 var menu = MenuPageVM.MenuPageVMInstance;
                 Navegar(_app, () => menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == eMenuTM.MarcajesViewMenu));
                 Assert.True(AppFixture.Esperar(() => MenuPageVM.MenuPageVMInstance.MenuHorizontalOptions.Any(m => m.Title == "Log out")));
-                Assert.Equal("Save", Textos.GUARDAR);
+                Assert.Equal("Save", AppFixture.Leer(() => Textos.GUARDAR));
             }
             finally
             {
@@ -257,20 +258,20 @@ namespace TempoMobile.Tests
             try
             {
                 Navegar(_app, () => perfil.ChangePaginaInicialCommand.Execute(null));
-                var selector = (SelectorPaginaInicialVM)AppFixture.PaginaActual().BindingContext;
+                var selector = AppFixture.Leer(() => (SelectorPaginaInicialVM)AppFixture.PaginaActual().BindingContext);
                 Models.eMenuTMModel[] opciones = null;
-                Assert.True(AppFixture.Esperar(() => { _app.EnPrincipal(() => opciones = selector.Items?.ToArray()); return opciones?.Length > 0; }));
+                Assert.True(AppFixture.Esperar(() => (opciones = selector.Items?.ToArray())?.Length > 0));
                 Assert.Equal(opciones.Select(o => o.eMenu).Distinct(), opciones.Select(o => o.eMenu));
                 _app.EnPrincipal(() => selector.SelectedItem = opciones.First(m => m.eMenu == eMenuTM.Equipo));
                 Volver();
                 Tocar(perfil.SaveCommand);
-                Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, UserDialogsDriver.Alerts.Single().Message);
+                Assert.Equal(Textos.DATOS_GUARDADOS_TEXT, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
                 Assert.True(_app.Salir());
 
                 Assert.True(_app.Entrar(_app.ArrancarEnLogin(), "marta", "marta1234"));
 
-                var sincronizado = UsuarioSettings.FECHA_ULTIMA_SINCRONIZACION;
-                Assert.Equal(eMenuTM.Equipo, MenuPageVM.MenuPageVMInstance.MenuOptionSelected.MenuTargetType);
+                var sincronizado = AppFixture.Leer(() => UsuarioSettings.FECHA_ULTIMA_SINCRONIZACION);
+                Assert.Equal(eMenuTM.Equipo, AppFixture.Leer(() => MenuPageVM.MenuPageVMInstance.MenuOptionSelected.MenuTargetType));
                 Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.EquipoBloc.EquipoPageVM));
 
                 // The start page is kept on the device: marta starts on Marcajes again.

@@ -21,8 +21,9 @@ namespace TempoMobile.Tests
         private PuntosReunionPageVM AbrirPuntos()
         {
             EquipoJobTests.EntrarYAbrir(_app, "luis", eMenuTM.PersonasPresentesTM);
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PuntosReunionPageVM vm && vm.PuntosDeReunion.Any(p => p.Id == "3") && vm.IsVisibleDesconfirmarTodos));
-            return (PuntosReunionPageVM)AppFixture.PaginaActual().BindingContext;
+            PuntosReunionPageVM puntos = null;
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PuntosReunionPageVM vm && (puntos = vm).PuntosDeReunion.Any(p => p.Id == "3") && vm.IsVisibleDesconfirmarTodos));
+            return puntos;
         }
 
         private static int? PendientesDelComedor(PuntosReunionPageVM puntos) => puntos.PuntosDeReunion.FirstOrDefault(p => p.Id == "3")?.PendientesConfirmacion;
@@ -31,8 +32,8 @@ namespace TempoMobile.Tests
         private PersonasPresentesPageVM AbrirComedor(PuntosReunionPageVM puntos)
         {
             _app.EnPrincipal(() => puntos.SelectedPuntoDeReunion = puntos.PuntosDeReunion.Single(p => p.Id == "3"));
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonasPresentesPageVM vm && vm.IsActivePresentPeople));
-            var personas = (PersonasPresentesPageVM)AppFixture.PaginaActual().BindingContext;
+            PersonasPresentesPageVM personas = null;
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonasPresentesPageVM vm && (personas = vm).IsActivePresentPeople));
             Asentar(personas);
             return personas;
         }
@@ -62,21 +63,21 @@ namespace TempoMobile.Tests
         public async Task ConfirmarYDevolverAPendiente_MueveLaPersonaDePestanaYCambiaLosPendientesDelPunto()
         {
             var puntos = AbrirPuntos();
-            Assert.Equal(2, PendientesDelComedor(puntos));
+            Assert.Equal(2, AppFixture.Leer(() => PendientesDelComedor(puntos)));
             var personas = AbrirComedor(puntos);
-            var irene = personas.PresentPeople.Single(p => p.Id == 1003);
+            var irene = AppFixture.Leer(() => personas.PresentPeople.Single(p => p.Id == 1003));
 
             _app.EnPrincipal(() => irene.ConfirmCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => personas.ConfirmedPeople.Contains(irene) && PendientesDelComedor(puntos) == 1));
-            Assert.DoesNotContain(irene, personas.PresentPeople);
+            Assert.DoesNotContain(irene, AppFixture.Leer(() => personas.PresentPeople.ToArray()));
             Assert.Equal(new[] { 1003 }, await Confirmados());
 
             _app.EnPrincipal(() => personas.CurrentPageChangedCommand.Execute(1));
             Assert.True(AppFixture.Esperar(() => personas.IsActiveConfirmedPersons && !personas.UpdatingList));
-            var confirmada = personas.ConfirmedPeople.Single();
+            var confirmada = AppFixture.Leer(() => personas.ConfirmedPeople.Single());
             _app.EnPrincipal(() => confirmada.PendienteCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => personas.PresentPeople.Contains(confirmada) && PendientesDelComedor(puntos) == 2));
-            Assert.Empty(personas.ConfirmedPeople);
+            Assert.Empty(AppFixture.Leer(() => personas.ConfirmedPeople.ToArray()));
             Assert.Empty(await Confirmados());
             Volver();
         }
@@ -98,7 +99,7 @@ namespace TempoMobile.Tests
             personas = AbrirComedor(puntos);
             _app.EnPrincipal(() => personas.CurrentPageChangedCommand.Execute(1));
             Assert.True(AppFixture.Esperar(() => personas.IsActiveConfirmedPersons && !personas.UpdatingList));
-            Assert.Empty(personas.ConfirmedPeople);
+            Assert.Empty(AppFixture.Leer(() => personas.ConfirmedPeople.ToArray()));
             Volver();
         }
 
@@ -107,11 +108,11 @@ namespace TempoMobile.Tests
         {
             var personas = AbrirComedor(AbrirPuntos());
             _app.EnPrincipal(() => personas.SelectedItem = personas.PresentPeople.Single(p => p.Id == 1003));
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonaPresentePageVM vm && vm.Options != null));
-            var persona = (PersonaPresentePageVM)AppFixture.PaginaActual().BindingContext;
+            PersonaPresentePageVM persona = null;
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonaPresentePageVM vm && (persona = vm).Options != null));
 
-            var contacto = persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMPersonaContactoCellModel>().Single();
-            Assert.Equal(("Sara Ortega Vega", "600000100"), (contacto.NombreCompleto, contacto.Telefono));
+            var contacto = AppFixture.Leer(() => persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMPersonaContactoCellModel>().Single());
+            Assert.Equal(("Sara Ortega Vega", "600000100"), AppFixture.Leer(() => (contacto.NombreCompleto, contacto.Telefono)));
             EssentialsDriver.LaunchedUris.Clear();
             _app.EnPrincipal(() => persona.MakeCallCommand.Execute(contacto));
             Assert.True(AppFixture.Esperar(() => EssentialsDriver.LaunchedUris.Contains("tel:600000100")));
