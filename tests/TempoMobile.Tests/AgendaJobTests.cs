@@ -29,8 +29,8 @@ namespace TempoMobile.Tests
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesPageVM inicio && (inicio.SinMarcajes || inicio.ListParesMarcajes != null)));
             var menu = MenuPageVM.MenuPageVMInstance;
             Abrir(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.Single(m => m.MenuTargetType == eMenuTM.AgendaTM));
-            var agenda = (AgendaMonthPageVM)Assert.IsType<AgendaPage>(AppFixture.PaginaActual()).BindingContext;
-            var hoy = agenda.MonthModel.Date;
+            var agenda = AppFixture.Leer(() => (AgendaMonthPageVM)Assert.IsType<AgendaPage>(AppFixture.PaginaActual()).BindingContext);
+            var hoy = AppFixture.Leer(() => agenda.MonthModel.Date);
             Assert.True(AppFixture.Esperar(() => AppFixture.Resolver<IAgendaService>().DictionaryEvents.ContainsKey(hoy.Year) && !agenda.syncing));
             _app.EnPrincipal(() => agenda.ChangeMonthCommand.Execute((Diciembre.Year - hoy.Year) * 12 + Diciembre.Month - hoy.Month));
             Assert.True(AppFixture.Esperar(() => Eventos(agenda.MonthModel, 28) == "Vacaciones"));
@@ -71,18 +71,21 @@ namespace TempoMobile.Tests
         {
             var agenda = AbrirAgendaEnDiciembre();
 
-            Assert.Equal("Consulta médica,Vacaciones", Eventos(agenda.MonthModel, 29));
-            Assert.Equal("Vacaciones", Eventos(agenda.MonthModel, 30));
-            Assert.Equal("", Eventos(agenda.MonthModel, 31));
-            Assert.True(Festivo(agenda.MonthModel, 8) && Festivo(agenda.MonthModel, 25));
-            Assert.False(Festivo(agenda.MonthModel, 28));
+            _app.EnPrincipal(() =>
+            {
+                Assert.Equal("Consulta médica,Vacaciones", Eventos(agenda.MonthModel, 29));
+                Assert.Equal("Vacaciones", Eventos(agenda.MonthModel, 30));
+                Assert.Equal("", Eventos(agenda.MonthModel, 31));
+                Assert.True(Festivo(agenda.MonthModel, 8) && Festivo(agenda.MonthModel, 25));
+                Assert.False(Festivo(agenda.MonthModel, 28));
+            });
 
             // Enero de 2027 es de otro año: se pide al servidor al pasar al mes siguiente.
             _app.EnPrincipal(() => agenda.ChangeMonthCommand.Execute(1));
 
             Assert.True(AppFixture.Esperar(() => agenda.MonthModel.Date == Diciembre.AddMonths(1) && Eventos(agenda.MonthModel, 19) == "Asuntos propios"));
             Assert.True(AppFixture.Esperar(() => Festivo(agenda.MonthModel, 1) && Festivo(agenda.MonthModel, 6)));
-            Assert.False(Festivo(agenda.MonthModel, 19));
+            Assert.False(AppFixture.Leer(() => Festivo(agenda.MonthModel, 19)));
         }
 
         [Fact]
@@ -92,7 +95,7 @@ namespace TempoMobile.Tests
 
             // Día 22: "Asuntos propios", pendiente de validar; día 28: "Vacaciones", aprobadas.
             Assert.True(AppFixture.Esperar(() => Interrogacion(22)));
-            Assert.False(Interrogacion(28));
+            Assert.False(AppFixture.Leer(() => Interrogacion(28)));
         }
 
         [Fact]
@@ -102,17 +105,20 @@ namespace TempoMobile.Tests
 
             // Un día con eventos abre el mes compacto con la lista de ese día (sus filas se reparten el alto de la pantalla).
             Abrir(() => agenda.SelectedDayCommand.Execute(agenda.MonthModel.Days.Single(d => d.Date == new DateTime(2026, 12, 29))));
-            var compacto = (AgendaCompactMonthPageVM)Assert.IsType<AgendaCompactMonthPage>(AppFixture.PaginaActual()).BindingContext;
+            var compacto = AppFixture.Leer(() => (AgendaCompactMonthPageVM)Assert.IsType<AgendaCompactMonthPage>(AppFixture.PaginaActual()).BindingContext);
             Assert.True(AppFixture.Esperar(() => compacto.Events.Count == 2));
-            Assert.Equal(new[] { "Vacaciones", "Consulta médica" }, compacto.Events.Select(e => e.Text));
+            Assert.Equal(new[] { "Vacaciones", "Consulta médica" }, AppFixture.Leer(() => compacto.Events.Select(e => e.Text).ToList()));
 
             // El año: un evento por día con eventos, y sus festivos.
             _app.EnPrincipal(() => compacto.ChangeYearCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is AgendaYearPage));
-            var anyo = (AgendaYearPageVM)AppFixture.PaginaActual().BindingContext;
+            var anyo = AppFixture.Leer(() => (AgendaYearPageVM)AppFixture.PaginaActual().BindingContext);
             Assert.True(AppFixture.Esperar(() => anyo.Events.Any(e => e.Date == new DateTime(2026, 12, 30))));
-            Assert.Equal(new[] { "Vacaciones", "Vacaciones", "Vacaciones" }, new[] { 28, 29, 30 }.Select(d => anyo.Events.Single(e => e.Date == new DateTime(2026, 12, d)).Text));
-            Assert.DoesNotContain(anyo.Events, e => e.Date == new DateTime(2026, 12, 31));
+            _app.EnPrincipal(() =>
+            {
+                Assert.Equal(new[] { "Vacaciones", "Vacaciones", "Vacaciones" }, new[] { 28, 29, 30 }.Select(d => anyo.Events.Single(e => e.Date == new DateTime(2026, 12, d)).Text));
+                Assert.DoesNotContain(anyo.Events, e => e.Date == new DateTime(2026, 12, 31));
+            });
             Assert.True(AppFixture.Esperar(() => anyo.Holidays?.Contains(new DateTime(2026, 12, 8)) == true));
 
             // Un día del año vuelve al mes compacto en ese día; atrás, al mes (el mes compacto no queda en la pila).
@@ -127,13 +133,14 @@ namespace TempoMobile.Tests
             var agenda = AbrirAgendaEnDiciembre();
 
             Abrir(() => agenda.FilterAnnotationsCommand.Execute(null));
-            var filtro = (FiltroAnotacionesPageVM)Assert.IsType<FiltroAnotacionesPage>(AppFixture.PaginaActual()).BindingContext;
+            var filtro = AppFixture.Leer(() => (FiltroAnotacionesPageVM)Assert.IsType<FiltroAnotacionesPage>(AppFixture.PaginaActual()).BindingContext);
             _app.EnPrincipal(() => filtro.Incidencias.Single(i => i.IncidenciaName == "Vacaciones").Checked = false);
             Volver();
 
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is AgendaPage && Eventos(agenda.MonthModel, 28) == ""));
-            Assert.Equal("Consulta médica", Eventos(agenda.MonthModel, 29));
-            Assert.Equal("", Eventos(agenda.MonthModel, 30));
+            // The 28th, 29th and 30th as the wait saw them, in one look once the 28th is filtered.
+            string[] eventos = null;
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is AgendaPage && (eventos = new[] { 28, 29, 30 }.Select(d => Eventos(agenda.MonthModel, d)).ToArray())[0] == ""));
+            Assert.Equal(new[] { "", "Consulta médica", "" }, eventos);
         }
     }
 }

@@ -45,18 +45,20 @@ namespace TempoMobile.Tests
             var menu = MenuPageVM.MenuPageVMInstance;
             _app.EnPrincipal(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == opcion));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T));
-            return (T)AppFixture.PaginaActual().BindingContext;
+            return AppFixture.Leer(() => (T)AppFixture.PaginaActual().BindingContext);
         }
 
         private static ValidationCellModel Esperar(Func<IEnumerable<ValidationCellModel>> lista, int id, WebClient.PCL.Enumerations.eTipoAnotacion tipo = WebClient.PCL.Enumerations.eTipoAnotacion.Incidencia)
         {
             ValidationCellModel celda = null;
-            Assert.True(AppFixture.Esperar(() => (celda = lista().ToList().FirstOrDefault(c => c.Id == id && c.Type == tipo)) != null));
+            Assert.True(AppFixture.Esperar(() => (celda = lista().FirstOrDefault(c => c.Id == id && c.Type == tipo)) != null));
             return celda;
         }
 
         private void Pestaña<T>(BaseValidationsPageVM<T> vm, int pestaña) where T : class, WebClient.PCL.Models.IValidationsResponse
         {
+            // La máscara de carga (p. ej. la página siguiente que la lista pide tras un borrado) tapa las pestañas: el usuario espera a que se quite.
+            Assert.True(AppFixture.Esperar(() => UserDialogsDriver.LoadingsShowing == 0));
             _app.EnPrincipal(() => vm.CurrentPageChangedCommand.Execute(pestaña));
             Assert.True(AppFixture.Esperar(() => !vm.UpdatingList));
         }
@@ -64,8 +66,8 @@ namespace TempoMobile.Tests
         // El usuario toca la fila de la celda en la lista de la pestaña que la muestra.
         private void Tocar(ValidationCellModel celda)
         {
-            var lista = ((TabbedPage)AppFixture.PaginaActual()).Children.Select(p => ((Grid)((ContentPage)p).Content).Children[0]).OfType<BaseValidationsListView>()
-                .SelectMany(v => v.Children).OfType<ListView>().Single(l => l.ItemsSource.Cast<object>().Contains(celda));
+            var lista = AppFixture.Leer(() => ((TabbedPage)AppFixture.PaginaActual()).Children.Select(p => ((Grid)((ContentPage)p).Content).Children[0]).OfType<BaseValidationsListView>()
+                .SelectMany(v => v.Children).OfType<ListView>().Single(l => l.ItemsSource.Cast<object>().Contains(celda)));
             _app.EnPrincipal(() => lista.SelectedItem = celda);
         }
 
@@ -76,8 +78,8 @@ namespace TempoMobile.Tests
             var vm = Abrir<MyValidationsPageVM>("jorge", eMenuTM.ConsultaValidaciones);
             Tocar(Esperar(() => vm.AnnotationsPendientes, id));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Anotaciones.AnnotationDetailPage p && p.BindingContext is MyValidationsDetailPageVM d && d.Detalle != null));
-            var detalle = (MyValidationsDetailPageVM)AppFixture.PaginaActual().BindingContext;
-            Assert.Equal((id, "Prueba validaciones", "Asuntos propios"), (detalle.Detalle.Id, detalle.Detalle.Comentario, detalle.Detalle.ConceptoNombre));
+            var detalle = AppFixture.Leer(() => (MyValidationsDetailPageVM)AppFixture.PaginaActual().BindingContext);
+            Assert.Equal((id, "Prueba validaciones", "Asuntos propios"), AppFixture.Leer(() => (detalle.Detalle.Id, detalle.Detalle.Comentario, detalle.Detalle.ConceptoNombre)));
             _app.Salir();
         }
 
@@ -87,14 +89,15 @@ namespace TempoMobile.Tests
             var id = await Solicitar(new DateTime(2027, 4, 12));
             var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
             Tocar(Esperar(() => vm.AnnotationsPendientes, id));
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Anotaciones.ValidationDetailPage p && p.BindingContext is ValidationsDetailPageVM d && d.Detalle?.Id == id));
-            var detalle = (ValidationsDetailPageVM)AppFixture.PaginaActual().BindingContext;
-            Assert.True(detalle.ShowValidationOptions);
+            // El detalle acaba de cargar cuando se quita su máscara de carga.
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Anotaciones.ValidationDetailPage p && p.BindingContext is ValidationsDetailPageVM d && d.Detalle?.Id == id && UserDialogsDriver.LoadingsShowing == 0));
+            var detalle = AppFixture.Leer(() => (ValidationsDetailPageVM)AppFixture.PaginaActual().BindingContext);
+            Assert.True(AppFixture.Leer(() => detalle.ShowValidationOptions));
             var foto = await (await _app.Servidor.EnviarAsync(HttpMethod.Get, "api/equipo/2/imagen/4", "luis", "luis1234")).Content.ReadAsByteArrayAsync();
-            var datos = new System.IO.MemoryStream();
-            Assert.True(AppFixture.Esperar(() => detalle.Image is StreamImageSource));
-            ((StreamImageSource)detalle.Image).Stream(default).Result.CopyTo(datos);
-            Assert.Equal(foto, datos.ToArray());
+            // La foto llega después del detalle: hasta entonces se ve el icono por defecto (sin bytes).
+            byte[] datos = null;
+            Assert.True(AppFixture.Esperar(() => (datos = Bytes(detalle.Image)).Length > 0));
+            Assert.Equal(foto, datos);
 
             UserDialogsDriver.Prompts.Enqueue(new PromptResult(true, "Aprobada en el detalle"));
             _app.EnPrincipal(() => detalle.ApprovalCommand.Execute(null));
@@ -112,7 +115,7 @@ namespace TempoMobile.Tests
             Assert.True((await _app.Servidor.EnviarAsync(HttpMethod.Post, "api/marcajes", "jorge", "jorge1234", new { UID = 4, SentidoId = 2, Fecha = fecha, Comentario = "Olvidé marcar" })).IsSuccessStatusCode);
             var mias = Abrir<MyValidationsPageVM>("jorge", eMenuTM.ConsultaValidaciones);
             ValidationCellModel celda = null;
-            Assert.True(AppFixture.Esperar(() => (celda = mias.AnnotationsPendientes.ToList().FirstOrDefault(c => c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Movimiento && c.InitialDate == fecha)) != null));
+            Assert.True(AppFixture.Esperar(() => (celda = mias.AnnotationsPendientes.FirstOrDefault(c => c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Movimiento && c.InitialDate == fecha)) != null));
             Tocar(celda);
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Marcajes.MarcajesEdicionConsultaValidacionesViewModel m && m.Comentario == "Olvidé marcar"));
             _app.Salir();
@@ -144,11 +147,11 @@ namespace TempoMobile.Tests
             Assert.True((await _app.Servidor.EnviarAsync(HttpMethod.Post, "api/marcajes", "jorge", "jorge1234", new { UID = 4, SentidoId = 2, Fecha = fecha, Comentario = "Se me olvidó fichar al llegar" })).IsSuccessStatusCode);
             var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
             ValidationCellModel celda = null;
-            Assert.True(AppFixture.Esperar(() => (celda = vm.AnnotationsPendientes.ToList().FirstOrDefault(c => c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Movimiento && c.InitialDate == fecha)) != null));
+            Assert.True(AppFixture.Esperar(() => (celda = vm.AnnotationsPendientes.FirstOrDefault(c => c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Movimiento && c.InitialDate == fecha)) != null));
             Tocar(celda);
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is Views.Anotaciones.ValidationDetailPage p && p.BindingContext is ViewModels.Marcajes.MarcajesEdicionValidacionViewModel m && !m.IsBusy && m.Marcaje != null));
-            var vistas = Visibles(((ContentPage)AppFixture.PaginaActual()).Content).ToList();
-            var textos = vistas.OfType<Label>().Select(l => l.Text).ToList();
+            var vistas = AppFixture.Leer(() => Visibles(((ContentPage)AppFixture.PaginaActual()).Content).ToList());
+            var textos = AppFixture.Leer(() => vistas.OfType<Label>().Select(l => l.Text).ToList());
             Assert.Contains("08:45", textos);
             Assert.Contains("Entrada 08:45 lunes 26/4/2027", textos);
             Assert.Contains("Jorge Pérez Díaz", textos);
@@ -156,7 +159,7 @@ namespace TempoMobile.Tests
             var circulo = vistas.OfType<ImageCircle.Forms.Plugin.Abstractions.CircleImage>().Single();
             Assert.True(AppFixture.Esperar(() => Bytes(circulo.Source).SequenceEqual(foto)));
 
-            var aprobar = vistas.OfType<Button>().Single(b => b.Text == Core.TMSettings.Textos.APROBAR);
+            var aprobar = AppFixture.Leer(() => vistas.OfType<Button>().Single(b => b.Text == Core.TMSettings.Textos.APROBAR));
             Assert.True(AppFixture.Esperar(() => UserDialogsDriver.LoadingsShowing == 0));
             UserDialogsDriver.Prompts.Enqueue(new PromptResult(true, "Visto"));
             _app.EnPrincipal(() => aprobar.SendClicked());
@@ -172,14 +175,15 @@ namespace TempoMobile.Tests
         {
             var id = await Solicitar(new DateTime(2027, 3, 1));
             var vm = Abrir<MyValidationsPageVM>("jorge", eMenuTM.ConsultaValidaciones);
-            Assert.True(Esperar(() => vm.AnnotationsPendientes, id).PendienteValidar);
+            var celda = Esperar(() => vm.AnnotationsPendientes, id);
+            Assert.True(AppFixture.Leer(() => celda.PendienteValidar));
 
             var aprobada = await _app.Servidor.EnviarAsync(HttpMethod.Post, "api/validacion/2/validar", "luis", "luis1234", new { Id = id, TipoAnotacion = Incidencia, TipoValidacion = 1, Comentario = "Vale" });
             Assert.True(aprobada.IsSuccessStatusCode);
             Pestaña(vm, 2);
             Esperar(() => vm.AnnotationsAprobadas, id);
             Pestaña(vm, 1);
-            Assert.DoesNotContain(vm.AnnotationsPendientes, c => c.Id == id && c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Incidencia);
+            _app.EnPrincipal(() => Assert.DoesNotContain(vm.AnnotationsPendientes, c => c.Id == id && c.Type == WebClient.PCL.Enumerations.eTipoAnotacion.Incidencia));
             _app.Salir();
         }
 
@@ -189,7 +193,7 @@ namespace TempoMobile.Tests
             var id = await Solicitar(new DateTime(2027, 3, 8));
             var vm = Abrir<MyValidationsPageVM>("jorge", eMenuTM.ConsultaValidaciones);
             var celda = Esperar(() => vm.AnnotationsPendientes, id);
-            Assert.True(celda.CanDelete);
+            Assert.True(AppFixture.Leer(() => celda.CanDelete));
 
             UserDialogsDriver.Confirms.Enqueue(true);
             _app.EnPrincipal(() => celda.DeleteCommand.Execute(null));
@@ -205,13 +209,16 @@ namespace TempoMobile.Tests
         public void MisVariables_MuestranLasDelServidorConSusValoresFormateados()
         {
             Abrir<MisVariablesPageVM>("ana", eMenuTM.ConsultaVariablesPersona);
-            var grid = AppFixture.PaginaActual().FindByName<FenveRix.Controls.BindableGrid>("grid");
+            var grid = AppFixture.Leer(() => AppFixture.PaginaActual().FindByName<FenveRix.Controls.BindableGrid>("grid"));
             Assert.True(AppFixture.Esperar(() => grid.Children.Count == 2));
             Func<SMVariableView, string, string> texto = (vista, etiqueta) => vista.FindByName<Label>(etiqueta).Text;
-            var vistas = grid.Children.OfType<SMVariableView>().ToList();
-            Assert.Equal(new[] { "Saldo horario", "Vacaciones" }, vistas.Select(v => texto(v, "titleLabel")));
-            Assert.Equal(new[] { "02:30", "12" }, vistas.Select(v => texto(v, "labelValue")));
-            Assert.Equal("23", texto(vistas[1], "labelTotalValue"));
+            _app.EnPrincipal(() =>
+            {
+                var vistas = grid.Children.OfType<SMVariableView>().ToList();
+                Assert.Equal(new[] { "Saldo horario", "Vacaciones" }, vistas.Select(v => texto(v, "titleLabel")));
+                Assert.Equal(new[] { "02:30", "12" }, vistas.Select(v => texto(v, "labelValue")));
+                Assert.Equal("23", texto(vistas[1], "labelTotalValue"));
+            });
             _app.Salir();
         }
 
@@ -221,15 +228,15 @@ namespace TempoMobile.Tests
             var id = await Solicitar(new DateTime(2027, 3, 15));
             var vm = Abrir<ValidationsPageVM>("luis", eMenuTM.Validacion);
             var celda = Esperar(() => vm.AnnotationsPendientes, id);
-            var badge = MenuPageVM.MenuPageVMInstance.MenuVerticalOptions.Single(m => m.MenuTargetType == eMenuTM.Validacion);
+            var badge = AppFixture.Leer(() => MenuPageVM.MenuPageVMInstance.MenuVerticalOptions.Single(m => m.MenuTargetType == eMenuTM.Validacion));
             var pendientes = (int)(await _app.Servidor.LeerAsync("api/validacion/2/validacionespendientes", "luis", "luis1234"))["pendingValidations"];
             Assert.True(AppFixture.Esperar(() => badge.ValueCounter == pendientes));
 
             UserDialogsDriver.Prompts.Enqueue(new PromptResult(false, null));
             _app.EnPrincipal(() => celda.OnDenialCommand.Execute(null));
-            Assert.Empty(UserDialogsDriver.Prompts);
+            Assert.Empty(AppFixture.Leer(() => UserDialogsDriver.Prompts.ToList()));
             Assert.Equal(1, (int)(await EnServidor(id))["Estado"]);
-            Assert.Contains(celda, vm.AnnotationsPendientes);
+            _app.EnPrincipal(() => Assert.Contains(celda, vm.AnnotationsPendientes));
 
             UserDialogsDriver.Prompts.Enqueue(new PromptResult(true, "De acuerdo"));
             _app.EnPrincipal(() => celda.OnApprovalCommand.Execute(null));
@@ -251,7 +258,7 @@ namespace TempoMobile.Tests
             Assert.True(AppFixture.Esperar(() => (fecha = ((TabbedPage)AppFixture.PaginaActual()).Children.Select(p => ((Grid)((ContentPage)p).Content).Children[0])
                 .OfType<BaseValidationsListView>().SelectMany(v => v.Children).OfType<ListView>().SelectMany(l => l.TemplatedItems)
                 .SingleOrDefault(c => c.BindingContext == celda)?.FindByName<Label>("fechaAnnotationlabel")) != null));
-            Assert.Equal("15/12/2026, de 09:00 a 11:00", fecha.Text);
+            Assert.Equal("15/12/2026, de 09:00 a 11:00", AppFixture.Leer(() => fecha.Text));
             _app.Salir();
         }
 
@@ -263,7 +270,7 @@ namespace TempoMobile.Tests
             var celdas = ids.Select(id => Esperar(() => vm.AnnotationsPendientes, id)).ToList();
 
             _app.EnPrincipal(() => vm.ChangeMasivoCommand.Execute(null));
-            Assert.All(celdas, c => Assert.True(c.MassiveModeVisible));
+            _app.EnPrincipal(() => Assert.All(celdas, c => Assert.True(c.MassiveModeVisible)));
             celdas.ForEach(c => _app.EnPrincipal(() => c.AnotToMassiveValidationCommand.Execute(null)));
             UserDialogsDriver.Prompts.Enqueue(new PromptResult(true, "Sin cobertura"));
             _app.EnPrincipal(() => vm.DenialCommand.Execute(null));
