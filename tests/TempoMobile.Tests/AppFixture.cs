@@ -8,10 +8,12 @@ using Acr.UserDialogs;
 using Android.App;
 using Autofac;
 using FenveRix.Bootstrapping;
+using Plugin.Geolocator;
 using TempoMobile.Core.Enumerations;
 using TempoMobile.Core.Services.Interfaces;
 using TempoMobile.Droid;
 using TempoMobile.ViewModels;
+using TempoMobile.ViewModels.Marcajes;
 using TempoMobile.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -102,12 +104,18 @@ namespace TempoMobile.Tests
         /// the settings persisted in the data folder; the container can't be built twice in one process, so this runs that same
         /// ConfigureApplication (AUTENTICADO from the saved session, a new TempoMobileApp showing InitializeAppPage, which checks
         /// the server) and waits until InitializeAppPage has moved on. AutoMapper's static configuration is per process: reset first.
+        /// The old process's work would end with it; here the old app's goes on, so the user closes the app once its start page
+        /// has loaded (two pages storing the resources at once collide in SQLite), and the GPS listener of the old app's page
+        /// ends, as the process's would (the new page starts its own).
         /// </summary>
         public void Rearrancar()
         {
+            Esperar(() => !(PaginaActual().BindingContext is MarcajesPageVM m) || m.SinMarcajes || m.ListParesMarcajes != null);
+            Esperar(() => UserDialogsDriver.LoadingsShowing == 0);
             UserDialogsDriver.Alerts.Clear();
             EnPrincipal(() =>
             {
+                CrossGeolocator.Current.StopListeningAsync();
                 AutoMapper.Mapper.Reset();
                 typeof(AppInitializer).GetMethod("ConfigureApplication", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(AppInitializer.Instance, null);
             });
