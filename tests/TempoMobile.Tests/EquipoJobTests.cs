@@ -32,12 +32,14 @@ namespace TempoMobile.Tests
             app.EnPrincipal(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == opcion));
         }
 
-        // The page's first tab (all) is loaded.
+        // The page's first tab (all) is loaded, and its loading mask (the page loads the tab twice on appearing) has gone: it keeps the
+        // user's taps off the tabs (a tab's load while another runs shares its page counter).
         private T Abrir<T>(string usuario, eMenuTM opcion) where T : BaseEquipoPageVM<Persona>
         {
             EntrarYAbrir(_app, usuario, opcion);
             T equipo = null;
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T vm && (equipo = vm).IsActiveAllPersons && !vm.UpdatingList));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T vm && (equipo = vm).IsActiveAllPersons && !vm.UpdatingList
+                && Acr.UserDialogs.UserDialogsDriver.LoadingsShowing == 0));
             return equipo;
         }
 

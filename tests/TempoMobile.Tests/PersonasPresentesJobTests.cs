@@ -42,7 +42,7 @@ namespace TempoMobile.Tests
         {
             _app.EnPrincipal(() => { });
             _app.EnPrincipal(() => { });
-            Assert.True(AppFixture.Esperar(() => !personas.UpdatingList));
+            Assert.True(AppFixture.Esperar(() => !personas.UpdatingList && UserDialogsDriver.LoadingsShowing == 0));
         }
 
         private void Volver()
