@@ -5,7 +5,10 @@ using System.Reflection;
 using Android.App;
 using FenveRix.Factory;
 using FenveRix.ViewModels;
+using TempoMobile.Core.NotificationCenter;
 using TempoMobile.Droid;
+using TempoMobile.Models;
+using TempoMobile.ViewModels;
 using TempoMobile.ViewModels.Anotaciones;
 using Xamarin.Forms;
 using Xunit;
@@ -38,7 +41,21 @@ namespace TempoMobile.Tests
                 {
                     Assert.NotNull(AppFixture.Leer(() => contenido.Content));
                 }
+                if (AppFixture.Leer(() => page.BindingContext) is RootPageVM raiz)
+                {
+                    ActivityHost.RunOnMainThread(() => Desuscribir(raiz));
+                }
             }
+        }
+
+        // A RootPageVM takes the menu's choices and the 401 and inactivity notices until its logout; on a phone only the app's
+        // one is there. The one built here lets them go, or the app's next logout would run twice (two end-session pages).
+        private static void Desuscribir(RootPageVM raiz)
+        {
+            MessagingCenter.Unsubscribe<SideMenuItem>(raiz, "MenuItemSelected");
+            MessagingCenter.Unsubscribe<SideMenuItem>(raiz, "CloseMenu");
+            Timeout.Instance.OnTimeout -= (Timeout.TimeoutHandler)Delegate.CreateDelegate(typeof(Timeout.TimeoutHandler), raiz, "HandleOnTimeout");
+            Unauthorized.OnUnauthorized -= (Unauthorized.UnauthorizedHandler)Delegate.CreateDelegate(typeof(Unauthorized.UnauthorizedHandler), raiz, "HandleOnUnauthorized");
         }
 
         // Records the pairs AppInitializer registers.
