@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using FenveRix.Behaviors;
 using TempoMobile.Core.Enumerations;
@@ -32,14 +33,13 @@ namespace TempoMobile.Tests
             app.EnPrincipal(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == opcion));
         }
 
-        // The page's first tab (all) is loaded, and its loading mask (the page loads the tab twice on appearing) has gone: it keeps the
-        // user's taps off the tabs (a tab's load while another runs shares its page counter).
+        // The page's first tab (all) is loaded, with the pages its rows ask for.
         private T Abrir<T>(string usuario, eMenuTM opcion) where T : BaseEquipoPageVM<Persona>
         {
             EntrarYAbrir(_app, usuario, opcion);
             T equipo = null;
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T vm && (equipo = vm).IsActiveAllPersons && !vm.UpdatingList
-                && Acr.UserDialogs.UserDialogsDriver.LoadingsShowing == 0));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T vm && (equipo = vm).IsActiveAllPersons && !vm.UpdatingList));
+            Asentar(equipo);
             return equipo;
         }
 
@@ -47,6 +47,20 @@ namespace TempoMobile.Tests
         {
             _app.EnPrincipal(() => vm.CurrentPageChangedCommand.Execute(pestana));
             Assert.True(AppFixture.Esperar(() => (pestana == 1 ? vm.IsActivePresentPersons : vm.IsActiveAbsentPersons) && !vm.UpdatingList));
+            Asentar(vm);
+        }
+
+        // The list shows its rows on the main thread's next pass and the last one asks for the next page (PagedListView), under the
+        // loading mask, which keeps the user's taps off the tabs (a tab's load while another runs shares its page counter): the user
+        // taps once the rows shown so far ask for no more.
+        private static void Asentar(BaseEquipoPageVM<Persona> vm)
+        {
+            Func<bool> quieta = () => !vm.UpdatingList && Acr.UserDialogs.UserDialogsDriver.LoadingsShowing == 0;
+            do
+            {
+                Assert.True(AppFixture.Esperar(quieta));
+            }
+            while (!AppFixture.Leer(quieta));
         }
 
         private static string[] Apellidos(System.Collections.Generic.IEnumerable<Persona> personas) => personas.Select(p => p.Apellidos).ToArray();
