@@ -51,6 +51,8 @@ namespace TempoMobile.Calendar
         public YearMonthView()
         {
             InitializeComponent();
+            Initial_monthLabel_FontSize = this.monthLabel.FontSize;
+            Initial_grid_RowDefinitions_Height = this.grid.RowDefinitions.First().Height;
         }
 
         public YearMonthView Init(DateTime date)
