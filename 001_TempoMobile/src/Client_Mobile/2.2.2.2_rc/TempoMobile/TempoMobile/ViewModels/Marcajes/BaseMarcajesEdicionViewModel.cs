@@ -359,7 +359,7 @@ namespace TempoMobile.ViewModels.Marcajes
                 int originalDocId = OriginalData[DOCUMENTO_IDENTIFICADOR] != null ? ((Documento)OriginalData[DOCUMENTO_IDENTIFICADOR]).CodigoInterno : ID_CAMPO_NO_SELECCIONADO;
                 int newDocId = Documento != null ? Documento.CodigoInterno : ID_CAMPO_NO_SELECCIONADO;
 
-                if (originalIncidencia != IncidenciaName || originalTarea != TareaName || originalComment != Comentario ||
+                if ((string)originalIncidencia != IncidenciaName || (string)originalTarea != TareaName || (string)originalComment != Comentario ||
                     OriginalData[DOCUMENTO_IDENTIFICADOR] != null && originalDocId != newDocId ||
                     OriginalData[DOCUMENTO_IDENTIFICADOR] == null && Documento != null)
                 {
@@ -395,7 +395,7 @@ namespace TempoMobile.ViewModels.Marcajes
 
             bool adjuntoAlgoNuevo = OriginalData[DOCUMENTO_IDENTIFICADOR] != null && originalDocId != newDocId ||
                                     OriginalData[DOCUMENTO_IDENTIFICADOR] == null && Documento != null;
-            bool cambiadoLaIncidencia = (originalIncidencia != IncidenciaName);
+            bool cambiadoLaIncidencia = ((string)originalIncidencia != IncidenciaName);
 
             if (TMSettings.PermisosSettings.CONSULTA_MOVIMIENTOS_OBLIGAR_CAMBIAR_INCIDENCIA_ADJUNTAR_DOCUMENTOS &&
                     adjuntoAlgoNuevo == true && cambiadoLaIncidencia == false)
@@ -746,7 +746,7 @@ namespace TempoMobile.ViewModels.Marcajes
             await Navigator.PushAsync<EditorPageVM>(vm =>
                {
                    vm.Text = Comentario;
-                   vm.Editable = CanModifyDocument;
+                   vm.Editable = CanModifyComment;
                    vm.OnTextEditorChanged += (sender, text) =>
                    {
                        this.Comentario = text;
