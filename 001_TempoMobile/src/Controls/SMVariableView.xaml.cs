@@ -189,8 +189,7 @@ namespace TempoMobile.Controls
             var info = args.Info;
             var canvas = args.Surface.Canvas;
             var size = Math.Min(info.Width, info.Height);
-            var newSize = Math.Max(info.Width, info.Height);
-            canvas.Translate((float)((newSize - size) / 2), 0);
+            canvas.Translate((float)((info.Width - size) / 2), (float)((info.Height - size) / 2));
 
             canvas.Clear();
             canvas.Save();
