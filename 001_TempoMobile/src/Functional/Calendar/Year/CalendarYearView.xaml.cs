@@ -69,6 +69,9 @@ namespace TempoMobile.Calendar
         public CalendarYearView()
         {
             InitializeComponent();
+            Initial_year_FontSize = year.FontSize;
+            Initial_yearPicker_FontSize = yearPicker.FontSize;
+            Initial_GridPickerContainer_RowDefinitions_Height = GridPickerContainer.RowDefinitions.First().Height;
             SetItems();
         }
         #endregion
