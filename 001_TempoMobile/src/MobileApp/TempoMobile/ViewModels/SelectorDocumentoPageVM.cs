@@ -237,6 +237,7 @@ namespace TempoMobile.ViewModels
                 }
                 else
                 {
+                    DocumentoImage = null;
                     InvalidDocumentPreview = true;
                 }
             }
