@@ -207,6 +207,9 @@ namespace TempoMobile.ViewModels.Base
         public virtual void ClearEvents()
         {
             Lifecycle.Instance.OnResume -= HandleOnResume;
+            Lifecycle.Instance.OnResume -= HandleOnResumeOpenID;
+            Lifecycle.Instance.OnPause -= HandleOnPauseOpenID;
+            Lifecycle.Instance.OnStop -= HandleOnPauseOpenID;
         }
 
         public virtual async Task UpdateUI(bool reloadImage = false)
