@@ -111,6 +111,8 @@ namespace TempoMobile.Controls
 			{
 				Children.Add(ListView);
 				Children.Add(_noResultsView);
+				if (footerView != null)
+					Children.Add(footerView, 0, 1, 1, 2);
 			}
 
 			BackgroundColor = ColorExtensions.BackGroundColor();
