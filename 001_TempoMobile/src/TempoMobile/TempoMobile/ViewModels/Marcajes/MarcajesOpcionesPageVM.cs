@@ -378,6 +378,10 @@ namespace TempoMobile.ViewModels.Marcajes
                             {
                                 TareaName = TareaSelected.Nombre;
                             }
+                            else
+                            {
+                                TareaName = null;
+                            }
                             UpdateOptionsModel();
                         };
                     },
