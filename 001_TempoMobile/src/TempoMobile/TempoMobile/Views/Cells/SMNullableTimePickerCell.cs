@@ -230,7 +230,7 @@ namespace TempoMobile.Views.Cells
             if (e.PropertyName.Equals("NullableTime"))
             {
                 SetValueText();
-                Time = _timePicker.Time;
+                Time = _timePicker.NullableTime;
             }
         }
 
