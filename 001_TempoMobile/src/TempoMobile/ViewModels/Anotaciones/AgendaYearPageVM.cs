@@ -304,10 +304,13 @@ namespace TempoMobile.ViewModels.Anotaciones
                 return;
             }
 
-            if (Events.Any())
+            Device.BeginInvokeOnMainThread(() =>
             {
-                Events.ClearAll();
-            }
+                if (Events.Any())
+                {
+                    Events.ClearAll();
+                }
+            });
 
             if (!_agendaService.DictionaryEventsFilteredIgnoreHorarioGrupoHorario.ContainsKey(Year))
             {
