@@ -334,6 +334,10 @@ namespace TempoMobile.ViewModels.Anotaciones
             catch (Exception e)
             {
                 CrashReport.Instance.Send(e);
+                IsBusy = false;
+                CloseDialog(dlg);
+                ShowAlert(TMSettings.Textos.SIN_CONEXION_SERVIDOR, TMSettings.Textos.ERROR, TMSettings.Textos.ACEPTAR);
+                return;
             }
 
             if (response.Success && response.Result != null && response.Result.Annotations != null)
