@@ -238,6 +238,11 @@ namespace TempoMobile.ViewModels.Marcajes
                     List<Marcaje> listaMarcajes = webClientResponse.Result;
                     if (!listaMarcajes.Any())
                     {
+                        var emptyDayItem = ListGroupedMarcajes.FirstOrDefault(item => item.Fecha.Date == fecha.Date);
+                        if (emptyDayItem != null)
+                        {
+                            ListGroupedMarcajes.Remove(emptyDayItem);
+                        }
                         _page++;
                     }
                     else
