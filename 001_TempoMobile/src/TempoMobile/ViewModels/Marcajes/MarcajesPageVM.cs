@@ -487,6 +487,7 @@ namespace TempoMobile.ViewModels.Marcajes
         private async Task<bool> CheckValidAndReadyMarcaje(int sentidoDePaso)
         {
             if (IsBusy) { return false; }
+            IsBusy = true;
 
             if (GeolocalizacionVisibility && !_geolocalizacionCorrecta)
             {
@@ -503,6 +504,7 @@ namespace TempoMobile.ViewModels.Marcajes
                 }
 
                 ShowAlert(Errors.First(), resultTitle, TMSettings.Textos.ACEPTAR);
+                IsBusy = false;
                 return false;
             }
 
@@ -514,6 +516,7 @@ namespace TempoMobile.ViewModels.Marcajes
                 {
                     LocationMessage = TMSettings.Textos.GEOLOCALIZACION_DESACTIVADA;
                     ShowAlert(TMSettings.Textos.GEOLOCALIZACION_NO_PERMITIDA, TMSettings.Textos.GEOLOCALIZACION_ERROR, TMSettings.Textos.ACEPTAR);
+                    IsBusy = false;
                     return false;
                 }
             }
@@ -521,6 +524,7 @@ namespace TempoMobile.ViewModels.Marcajes
             if (PermisosSettings.MARCAJE_TAREA_OBLIGADA && sentidoDePaso == 2 && TareaSelected is null)
             {
                 ShowAlert(TMSettings.Textos.MARCAJE_TAREA_OBLIGADA, TMSettings.Textos.ERROR, TMSettings.Textos.ACEPTAR);
+                IsBusy = false;
                 return false;
             }
 
