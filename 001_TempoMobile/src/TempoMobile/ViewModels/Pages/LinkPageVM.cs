@@ -51,8 +51,8 @@ namespace TempoMobile.ViewModels
             if (!_skipInitData)
             {
                 InitData();
-                SolicitarPermisoEscrituraDownloads();
-                CargarDocumentoAsync();
+                await SolicitarPermisoEscrituraDownloads();
+                await CargarDocumentoAsync();
                 _skipInitData = true;
             }
             else
