@@ -112,6 +112,7 @@ namespace TempoMobile.Views.Cells
 
         void _switch_Toggled(object sender, ToggledEventArgs e)
         {
+            IsToggled = e.Value;
             if (IsToggledChangedCommand != null && IsToggledChangedCommand.CanExecute(_switch.IsToggled))
                 IsToggledChangedCommand.Execute(_switch.IsToggled);
         }
