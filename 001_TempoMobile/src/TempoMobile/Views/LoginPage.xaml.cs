@@ -61,7 +61,7 @@ namespace TempoMobile.Views
                 if (Device.RuntimePlatform == "iOS" && height == 812)
                 {
                     var topMargin = Device.RuntimePlatform == "iOS" ? 50 : 0;
-                    mainGrid.Margin = new Thickness(0, 0, 0, topMargin);
+                    mainGrid.Margin = new Thickness(0, topMargin, 0, 0);
                 }
                 else
                 {
