@@ -37,6 +37,8 @@ namespace TempoMobile.Views
         {
             Device.StartTimer(TimeSpan.FromMilliseconds(Device.RuntimePlatform == "Android" ? 500 : 0), () =>
             {
+                if (_map.Parent != null)
+                    return false;
                 _grid.Children.Add(_map);
                 _map.SetBinding(ExtendedMap.RegionProperty, "Region", BindingMode.TwoWay);
                 _map.SetBinding(ExtendedMap.PinsItemsSourceProperty, "Pins");
