@@ -23,7 +23,7 @@ namespace TempoMobile.ViewModels.Marcajes
             else if (apiAssemblyVersion >= new System.Version(3, 0, 0))
             {
                 _puedeModificarDocumento = SPMDocumentos.ADJUNTAR_DOCUMENTOS_AL_MARCAJE && SPMDocumentos.CONSULTA_MOVIMIENTOS_ADJUNTAR_DOCUMENTOS;
-                _puedeModificarComentario = _puedeModificarIncidencia || _puedeModificarDocumento;
+                _puedeModificarComentario = SPMDocumentos.CONSULTA_MOVIMIENTOS_MODIFICAR || _puedeModificarDocumento;
             }
 
             _puedeModificarIncidencia = SPMDocumentos.CONSULTA_MOVIMIENTOS_MODIFICAR;
