@@ -129,6 +129,8 @@ namespace TempoMobile.Views.Cells
 
             if (_datePicker.NullableDate.HasValue)
                 Value = _datePicker.NullableDate.Value.ToString("d", culture);
+            else if (!string.IsNullOrEmpty(Value))
+                Value = string.Empty;
         }
 
         private static void OnTextLabelChanged(BindableObject bindable, object oldValue, object newValue)
