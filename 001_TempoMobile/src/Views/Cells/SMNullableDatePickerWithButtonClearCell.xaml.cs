@@ -151,6 +151,8 @@ namespace TempoMobile.Views.Cells
 
             if (_datePicker.NullableDate.HasValue)
                 Value = _datePicker.NullableDate.Value.ToString("d", culture);
+            else
+                Value = null;
         }
 
         private void ShowButtonClear(bool hasButtonClear, string value)
@@ -163,6 +165,7 @@ namespace TempoMobile.Views.Cells
                             "borrar_fecha_gris" : "borrar_fecha_blanco";
 
                 _clearButton.Source = ImageSource.FromResource(resourceNameImage);
+                _clearButton.IsEnabled = true;
                 _clearButton.Command = new Command(() =>
                 {
                     Value = null;
