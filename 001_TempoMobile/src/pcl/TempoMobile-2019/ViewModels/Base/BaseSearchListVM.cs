@@ -89,7 +89,7 @@ namespace TempoMobile.ViewModels.Base
         private async Task CargarItems()
         {
             var items = await this.GetItems();
-            this.Items = items as IList<T> ?? (_lookAfterNullResultSearch ? items?.ToList() ?? new List<T>() : null);
+            this.Items = items as IList<T> ?? items?.ToList() ?? (_lookAfterNullResultSearch ? new List<T>() : null);
 
             if (_initialSelectedItem != null)
             {
