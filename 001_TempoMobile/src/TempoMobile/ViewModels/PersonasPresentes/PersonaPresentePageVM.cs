@@ -363,7 +363,7 @@ namespace TempoMobile.ViewModels.PersonasPresentes
         private async Task NavigateToMap() 
         {
             var ultimoMarcaje = PersonaPresente.UltimoMarcaje;
-            if (ultimoMarcaje != null && ultimoMarcaje.MarcajeGeolocalizado && ultimoMarcaje.Latitud != null && ultimoMarcaje.Longitud > 0 && ultimoMarcaje.Longitud != null && ultimoMarcaje.Longitud > 0) 
+            if (ultimoMarcaje != null && ultimoMarcaje.MarcajeGeolocalizado && ultimoMarcaje.Latitud != null && ultimoMarcaje.Latitud != 0 && ultimoMarcaje.Longitud != null && ultimoMarcaje.Longitud != 0) 
             {
                 this.SkipNextBaseDataUpdateOnResume = true;
 

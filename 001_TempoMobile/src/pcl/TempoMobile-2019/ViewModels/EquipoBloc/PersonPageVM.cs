@@ -499,7 +499,7 @@ namespace TempoMobile.ViewModels.EquipoBloc
         {
             var marcaje = Persona.UltimoMarcaje;
 
-            if (marcaje != null && marcaje.MarcajeGeolocalizado && marcaje.Latitud != null && (double)marcaje.Latitud > 0 && marcaje.Longitud != null && (double)marcaje.Longitud > 0)
+            if (marcaje != null && marcaje.MarcajeGeolocalizado && marcaje.Latitud != null && (double)marcaje.Latitud != 0 && marcaje.Longitud != null && (double)marcaje.Longitud != 0)
             {
                 this.SkipNextBaseDataUpdateOnResume = true;
 
