@@ -96,6 +96,9 @@ namespace TempoMobile.WebClient
             return fn.Invoke(Retries)
                 .ContinueWith(task =>
                 {
+                    if (task.IsCanceled)
+                        throw new TaskCanceledException(task);
+
                     if (task.Exception is not null)
                     {
                         if (MustRetry(task.Exception.InnerException))
