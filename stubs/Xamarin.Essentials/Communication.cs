@@ -23,12 +23,33 @@ namespace Xamarin.Essentials
         }
     }
 
+    public class ReadOnlyFile
+    {
+        public ReadOnlyFile(string fullPath)
+        {
+            FullPath = fullPath;
+        }
+
+        public string FullPath { get; }
+    }
+
+    public class OpenFileRequest
+    {
+        public ReadOnlyFile File { get; set; }
+    }
+
     public static class Launcher
     {
         public static Task OpenAsync(string uri)
         {
             EssentialsDriver.LaunchedUris.Add(uri);
             return Task.CompletedTask;
+        }
+
+        /// <summary>The file is recorded as its file URI.</summary>
+        public static Task OpenAsync(OpenFileRequest request)
+        {
+            return OpenAsync(new System.Uri(request.File.FullPath).AbsoluteUri);
         }
     }
 }

@@ -56,7 +56,7 @@ namespace FenveRix.Droid
 
         public override async Task<string> Open(string fullPathName)
         {
-            await Launcher.OpenAsync(new Uri(fullPathName).AbsoluteUri);
+            await Launcher.OpenAsync(new OpenFileRequest { File = new ReadOnlyFile(fullPathName) });
             return fullPathName;
         }
 
