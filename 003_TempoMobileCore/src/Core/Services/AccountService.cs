@@ -154,10 +154,10 @@ namespace TempoMobile.Core.Services
                 var imagenRedimensionada = await _imageHelper.Redimensionar(imagen, 150);
                 response = await GuardarImagenPerfilAsync(usuario.UsuarioId, imagenRedimensionada);
 
-                if (response.Success && response.WebApiException?.Error != null)
+                if (response.Success)
                 {
-                    if (response.WebApiException.HttpStatusCode != HttpStatusCode.Forbidden || 
-                        response.WebApiException.HttpStatusCode != HttpStatusCode.BadRequest) // para error de login, usuario no activo, etc..
+                    if (response.WebApiException?.HttpStatusCode != HttpStatusCode.Forbidden || 
+                        response.WebApiException?.HttpStatusCode != HttpStatusCode.BadRequest) // para error de login, usuario no activo, etc..
                     {
                         usuario.Imagen = imagen;
                     }
@@ -297,6 +297,7 @@ namespace TempoMobile.Core.Services
                 catch(Exception ex)
                 {
                     CrashReport.Instance.Send(ex);
+                    response = new WebClientResult() { Success = false };
                 }
             }
             else
@@ -318,6 +319,7 @@ namespace TempoMobile.Core.Services
             catch (Exception ex)
             {
                 CrashReport.Instance.Send(ex);
+                response = new WebClientResult() { Success = false };
             }
 
             return response;
