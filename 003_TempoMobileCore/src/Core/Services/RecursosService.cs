@@ -79,7 +79,7 @@ namespace TempoMobile.Core.Services
                     CrashReport.Instance.Send(e);
                 }
 
-                if (clientResponse.Success)
+                if (clientResponse != null && clientResponse.Success)
                 {
                     response.Success = true;
 
@@ -107,7 +107,7 @@ namespace TempoMobile.Core.Services
                 else
                 {
                     response.Success = false;
-                    response.WebApiException = clientResponse.WebApiException;
+                    response.WebApiException = clientResponse?.WebApiException;
                 }
             }
 
