@@ -111,7 +111,7 @@ namespace TempoMobile.Core.WebApiHelpers
                 AccessTokenExpiration = accessTokenExpiration.DateTime,
                 UserName = userName,
                 AuthenticationTime = aut,
-                RefreshTokenExpirationLimited = accessDate.DateTime
+                RefreshTokenExpirationLimited = accessDate.UtcDateTime
             };
             await usuarioRepository.UpdateToken(token);
             // actualizamos el valor en el setting
@@ -133,7 +133,8 @@ namespace TempoMobile.Core.WebApiHelpers
         {
             try
             {
-                if (source == null) source = new CancellationTokenSource();
+                CancelProcess();
+                source = new CancellationTokenSource();
                 Task.Run(() => { RefreshToken(source); }, source.Token);
 
             }
@@ -168,6 +169,7 @@ namespace TempoMobile.Core.WebApiHelpers
                     OpenId_REFRESH_ERROR exception = new OpenId_REFRESH_ERROR(strFormatResult);
                     Core.CrashReporting.CrashReport.Instance.Send(exception);
                     NotificationCenter.Unauthorized.RaiseUnauthorizedEvent("NO HAY CONEXION");
+                    UsuarioSettings.RefreshingToken = false;
                     return;
                 }
                 LoginResult loginResult = result.Result;
@@ -197,6 +199,7 @@ namespace TempoMobile.Core.WebApiHelpers
             {
                 OpenId_REFRESH_ERROR exception = new OpenId_REFRESH_ERROR(strFormatResult);
                 Core.CrashReporting.CrashReport.Instance.Send(exception);
+                UsuarioSettings.RefreshingToken = false;
             }
         }
 
