@@ -208,6 +208,7 @@ namespace TempoMobile.Core.Models.Calendar.Month
 		{
 			this.id = id;
 			this.aplicacion = aplicacion;
+			_estado = nuevoEstado;
 
 			this.SetEstadoPendiente(nuevoEstado);
 		}
