@@ -62,6 +62,8 @@ namespace FenveRix.Controls
 
         private bool isUpdating;
 
+        private NotifyCollectionChangedEventHandler _collectionChangedHandler;
+
         public BindableGrid()
         {
             SetGridSpacings();
@@ -83,14 +85,22 @@ namespace FenveRix.Controls
 
         private void ItemsSourceChanged(BindableObject bindable, IList oldValue, IList newValue)
         {
+            if (oldValue is INotifyCollectionChanged oldCollection && _collectionChangedHandler != null) oldCollection.CollectionChanged -= _collectionChangedHandler;
+
             if (ItemsSource == null) return;
 
             Children.Clear();
 
-            UpdateValues(oldValue, newValue);
+            UpdateValues(null, newValue);
 
-            if (newValue is INotifyCollectionChanged observableCollection) observableCollection.CollectionChanged += (sender, args) =>
+            if (newValue is INotifyCollectionChanged observableCollection) observableCollection.CollectionChanged += _collectionChangedHandler = (sender, args) =>
             {
+                if (args.Action == NotifyCollectionChangedAction.Reset)
+                {
+                    Children.Clear();
+                    UpdateValues(null, ItemsSource);
+                    return;
+                }
                 UpdateValues(args.OldItems, args.NewItems);
             };
         }
@@ -116,6 +126,8 @@ namespace FenveRix.Controls
                 }
 
             isUpdating = false;
+
+            UpdateViewPositions();
         }
 
 
