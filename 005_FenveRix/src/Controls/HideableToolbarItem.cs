@@ -22,7 +22,15 @@ namespace FenveRix.Controls
         {
             base.OnParentSet();
             if (Parent is Page page)
+            {
                 _page = page;
+                if (!IsVisible)
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (!IsVisible && page.ToolbarItems.Contains(this))
+                            page.ToolbarItems.Remove(this);
+                    });
+            }
         }
 
         static void OnIsVisibleChanged(BindableObject bindable, object oldValue, object newValue)
