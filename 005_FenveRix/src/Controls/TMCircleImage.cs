@@ -50,7 +50,16 @@ namespace FenveRix.Controls
         {
             var image = (TMCircleImage)bindable;
             var stream = (Stream)newValue;
-            image.Source = stream != null ? ImageSource.FromStream(() => stream)
+            byte[] bytes = null;
+            if (stream != null)
+            {
+                using (var copy = new MemoryStream())
+                {
+                    stream.CopyTo(copy);
+                    bytes = copy.ToArray();
+                }
+            }
+            image.Source = bytes != null ? ImageSource.FromStream(() => new MemoryStream(bytes))
                 : image.Placeholder != null ? ImageSource.FromFile(image.Placeholder) : null;
         }
     }
