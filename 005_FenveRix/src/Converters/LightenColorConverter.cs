@@ -9,7 +9,7 @@ namespace FenveRix.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var amount = System.Convert.ToDouble(parameter);
+            var amount = System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture);
             var color = (Color)value;
             return Application.Current.RequestedTheme == OSAppTheme.Light
                 || Application.Current.RequestedTheme == OSAppTheme.Unspecified ?
