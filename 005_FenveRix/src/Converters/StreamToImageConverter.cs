@@ -10,7 +10,15 @@ namespace FenveRix.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var fileStream = (Stream)value;
-            return ImageSource.FromStream(() => fileStream);
+            if (fileStream == null)
+                return ImageSource.FromStream(() => fileStream);
+            byte[] bytes;
+            using (var buffer = new MemoryStream())
+            {
+                fileStream.CopyTo(buffer);
+                bytes = buffer.ToArray();
+            }
+            return ImageSource.FromStream(() => new MemoryStream(bytes));
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
