@@ -14,7 +14,7 @@ namespace FenveRix.Extensions
 
             var theta = lon1 - lon2;
             var dist = Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) * Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta));
-            dist = Math.Acos(dist);
+            dist = Math.Acos(Math.Min(1.0, Math.Max(-1.0, dist)));
             dist = Rad2Deg(dist);
             dist = dist * 60 * 1.1515;
             if (unit == 'K')
