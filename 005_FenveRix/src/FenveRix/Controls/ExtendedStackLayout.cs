@@ -48,6 +48,8 @@ namespace FenveRix.Controls
 
         private Label _elipsisLabel;
 
+        private NotifyCollectionChangedEventHandler _collectionChangedHandler;
+
         
         public bool ShowElipsisIfExceedsNumber
         {
@@ -56,6 +58,12 @@ namespace FenveRix.Controls
         }
         private void ItemsSourceChanged(BindableObject bindable, IList oldValue, IList newValue)
         {
+            var oldCollection = oldValue as INotifyCollectionChanged;
+            if (oldCollection != null && _collectionChangedHandler != null)
+            {
+                oldCollection.CollectionChanged -= _collectionChangedHandler;
+            }
+
             Children.Clear();
 
             if (newValue == null)
@@ -63,13 +71,13 @@ namespace FenveRix.Controls
                 return;
             }
             
-            UpdateValues(oldValue, newValue);
+            UpdateValues(null, newValue);
 
             var collection = newValue as INotifyCollectionChanged;
             
             if (collection != null)
             {
-                 collection.CollectionChanged += ((sender, args) =>
+                 collection.CollectionChanged += (_collectionChangedHandler = (sender, args) =>
                  {
                      ThreadHelper.RunOnMainThread(() =>
                      {
