@@ -39,16 +39,19 @@ namespace FenveRix.Navigation
 
             _isNavigating = true;
 
-            RemovePreviousPagesFromLastPage(popCount);
+            IViewModel fromVM;
+            try {
+                RemovePreviousPagesFromLastPage(popCount);
 
-            var fromPage = await Navigation.PopAsync();
-            var fromVM = fromPage.BindingContext as IViewModel;
-            if (parameter != null) {
-                await fromVM.ReceiveParam(parameter);
+                var fromPage = await Navigation.PopAsync();
+                fromVM = fromPage.BindingContext as IViewModel;
+                if (parameter != null) {
+                    await fromVM.ReceiveParam(parameter);
+                }
+                fromVM.NavigatedFrom();
+            } finally {
+                _isNavigating = false;
             }
-            fromVM.NavigatedFrom();
-
-            _isNavigating = false;
 
             return new PoppedResult() { From = fromVM, To = Navigation.NavigationStack.Last().BindingContext as IViewModel };
 
@@ -63,19 +66,22 @@ namespace FenveRix.Navigation
 
             _isNavigating = true;
 
-            RemovePreviousPagesFromLastPage(popCount);
-
-            var fromPage = await Navigation.PopModalAsync();
-            var fromVM = fromPage.BindingContext as IViewModel;
-           
-            if (parameter != null) {
-                await fromVM.ReceiveParam(parameter);
+            IViewModel fromVM;
+            try {
+                var fromPage = await Navigation.PopModalAsync();
+                for (var i = 1; i < popCount; i++)
+                    await Navigation.PopModalAsync();
+                fromVM = fromPage.BindingContext as IViewModel;
+               
+                if (parameter != null) {
+                    await fromVM.ReceiveParam(parameter);
+                }
+                fromVM.NavigatedFrom();
+            } finally {
+                _isNavigating = false;
             }
-            fromVM.NavigatedFrom();
 
-            _isNavigating = false;
-
-            return new PoppedResult() { From = fromVM, To = Navigation.ModalStack.Last().BindingContext as IViewModel };
+            return new PoppedResult() { From = fromVM, To = (Navigation.ModalStack.LastOrDefault() ?? Navigation.NavigationStack.LastOrDefault())?.BindingContext as IViewModel };
         }
 
         /// <summary>
@@ -244,10 +250,11 @@ namespace FenveRix.Navigation
                 }
             }
 
-            await Navigation.PopAsync();
+            var poppedPage = await Navigation.PopAsync();
+            (poppedPage.BindingContext as IViewModel)?.NavigatedFrom();
 
             viewModel = view.BindingContext as TViewModel;
-            viewModel.NavigatedFrom();
+            viewModel.NavigatedTo();
 
             _isNavigating = false;
 
