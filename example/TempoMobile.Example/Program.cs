@@ -51,9 +51,9 @@ namespace TempoMobile.Example
             else if (pagina is FlyoutPage flyout)
             {
                 pagina = flyout.Detail is NavigationPage detalle ? detalle.CurrentPage : flyout.Detail;
-                Console.WriteLine($"Detalle: {pagina.GetType().Name}");
+                Console.WriteLine($"Detalle: {pagina?.GetType().Name}");
             }
-            Console.WriteLine($"Título: {pagina.Title}");
+            Console.WriteLine($"Título: {pagina?.Title}");
             if (pagina is ContentPage contenido)
             {
                 Recorrer(contenido.Content);
