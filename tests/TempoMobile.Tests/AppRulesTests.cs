@@ -87,6 +87,17 @@ namespace TempoMobile.Tests
         }
 
         [Fact]
+        public void DayEventModel_UpdateWithTheServersStateAfterADelete_KeepsThatState()
+        {
+            var evento = new DayEventModel(1, 0, (int)eAplicacion.eTempo, new DateTime(2026, 12, 9), EstadoAnotacionETempo.Aprobado.Id, null, true, eTipoAnotacion.Incidencia);
+
+            evento.Update(1, EstadoAnotacionETempo.PendienteEliminado.Id, (int)eAplicacion.eTempo);
+
+            Assert.Equal(EstadoAnotacionETempo.PendienteEliminado.Id, evento.Estado);
+            Assert.False(evento.CanDelete());
+        }
+
+        [Fact]
         public void ContadorHelper_ShowsMinutesInTheCountersFormat()
         {
             Assert.Equal("1:30", ContadorHelper.MinutosToStringFormateado(90, eFormatoHorario.HorasMinuto));

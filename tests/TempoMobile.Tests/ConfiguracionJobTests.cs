@@ -9,6 +9,7 @@ using TempoMobile.Core.Services.Interfaces;
 using TempoMobile.Droid;
 using TempoMobile.ViewModels;
 using TempoMobile.Views;
+using TempoMobile.Views.Cells;
 using Xamarin.Essentials;
 using Xunit;
 using static TempoMobile.Core.TMSettings;
@@ -105,6 +106,28 @@ namespace TempoMobile.Tests
                     AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is ViewModels.Marcajes.MarcajesPageVM m && m.PositionAccuracy == 20);
                     _app.Salir();
                 }
+            }
+        }
+
+        // The user flips "Dispositivo compartido" on the page itself: the switch's cell hands the value to the view model that saves it.
+        [Fact]
+        public void InterruptorDispositivoCompartido_LlegaAlModeloQueLoGuarda()
+        {
+            PerfilJobTests.EntrarEnMarcajes(_app, ArrancarEnLoginAnterior(), "marta", "marta1234");
+            try
+            {
+                var configuracion = Abrir<ConfiguracionPageVM>(eMenuTM.Configuracion, horizontal: true);
+                var interruptor = AppFixture.Leer(() => ((Xamarin.Forms.Grid)((Xamarin.Forms.TableView)((Xamarin.Forms.ContentPage)AppFixture.PaginaActual()).Content)
+                    .Root.SelectMany(s => s).OfType<SMLinearTextAndSwitchCell>().Single().View).Children.OfType<SMSwitch>().Single());
+
+                _app.EnPrincipal(() => interruptor.IsToggled = true);
+                Assert.True(AppFixture.Leer(() => configuracion.IsSharedDevice));
+                _app.EnPrincipal(() => interruptor.IsToggled = false);
+                Assert.False(AppFixture.Leer(() => configuracion.IsSharedDevice));
+            }
+            finally
+            {
+                _app.Salir();
             }
         }
 

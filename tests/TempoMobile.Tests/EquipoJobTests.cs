@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using FenveRix.Behaviors;
+using FenveRix.Controls;
 using TempoMobile.Core.Enumerations;
 using TempoMobile.Models;
 using TempoMobile.ViewModels;
@@ -14,29 +16,44 @@ using Persona = TempoMobile.Models.Equipo.Persona;
 
 namespace TempoMobile.Tests
 {
+    /// <summary>The seed, with Nuria Herrera's last clock-in in Madrid: west of Greenwich, its longitude is negative.</summary>
+    public class ServidorConUltimoMarcajeEnMadrid : TempoServerFixture
+    {
+        public ServidorConUltimoMarcajeEnMadrid() : base(datos =>
+        {
+            var coordenadas = datos["marcajes"].AsArray().Single(m => (int)m["uid"] == 140)["coordenadas"];
+            coordenadas["latitud"] = 40.4168;
+            coordenadas["longitud"] = -3.7038;
+        })
+        {
+        }
+    }
+
     // Issue 22: the team (EquipoPage), the bloc (BlocTabbedPage) and a person's detail (PersonPage).
     // Seed: luis's team is ana, marta, jorge, Sara Ortega and Nuria Herrera (present: their last clock-in is an entry; Nuria's is geolocated,
     // and she has a status comment) and 37 "Equipo NN" (never clocked in): 42 people, two more than a page.
     [Collection(nameof(StartTests))]
-    public class EquipoJobTests
+    public class EquipoJobTests : IClassFixture<ServidorConUltimoMarcajeEnMadrid>
     {
         private readonly AppFixture _app;
+        private readonly ServidorConUltimoMarcajeEnMadrid _madrid;
 
-        public EquipoJobTests(AppFixture app) => _app = app;
+        public EquipoJobTests(AppFixture app, ServidorConUltimoMarcajeEnMadrid madrid) => (_app, _madrid) = (app, madrid);
 
-        // Logs in and, once the start page (Marcajes) has loaded (its loading dialog keeps the menu shut), taps the menu item.
-        internal static void EntrarYAbrir(AppFixture app, string usuario, eMenuTM opcion)
+        // Logs in (on a fresh start, or on the login page given) and, once the start page (Marcajes) has loaded (its loading dialog
+        // keeps the menu shut), taps the menu item.
+        internal static void EntrarYAbrir(AppFixture app, string usuario, eMenuTM opcion, LoginPageVM login = null)
         {
-            Assert.True(app.Entrar(app.ArrancarEnLogin(), usuario, usuario + "1234"));
+            Assert.True(app.Entrar(login ?? app.ArrancarEnLogin(), usuario, usuario + "1234"));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is MarcajesPageVM m && (m.SinMarcajes || m.ListParesMarcajes != null)));
             var menu = MenuPageVM.MenuPageVMInstance;
             app.EnPrincipal(() => menu.MenuOptionSelected = menu.MenuVerticalOptions.First(m => m.MenuTargetType == opcion));
         }
 
         // The page's first tab (all) is loaded, with the pages its rows ask for.
-        private T Abrir<T>(string usuario, eMenuTM opcion) where T : BaseEquipoPageVM<Persona>
+        private T Abrir<T>(string usuario, eMenuTM opcion, LoginPageVM login = null) where T : BaseEquipoPageVM<Persona>
         {
-            EntrarYAbrir(_app, usuario, opcion);
+            EntrarYAbrir(_app, usuario, opcion, login);
             T equipo = null;
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is T vm && (equipo = vm).IsActiveAllPersons && !vm.UpdatingList));
             Asentar(equipo);
@@ -61,6 +78,21 @@ namespace TempoMobile.Tests
                 Assert.True(AppFixture.Esperar(quieta));
             }
             while (!AppFixture.Leer(quieta));
+        }
+
+        // From the present tab, luis opens Nuria Herrera and taps her last clock-in (geolocated): the map shows it.
+        private ExtendedMap UltimoMarcajeDeNuriaEnElMapa(EquipoPageVM equipo, out PersonPageVM persona)
+        {
+            Pestana(equipo, 1);
+            _app.EnPrincipal(() => equipo.SelectedItem = equipo.PresentPersons.Single(p => p.Apellidos == "Herrera Campos"));
+            PersonPageVM detalle = null;
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext is PersonPageVM vm && (detalle = vm).Options != null));
+            persona = detalle;
+            var ultimo = AppFixture.Leer(() => detalle.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMUltimoMarcajeCellPersonaModel>().Single());
+            _app.EnPrincipal(() => ultimo.ClickCommand.Execute(null));
+            var mapa = MarcajesJobTests.MapaMostrado();
+            Assert.True(AppFixture.Esperar(() => mapa.Pins.Any()));
+            return mapa;
         }
 
         private static string[] Apellidos(System.Collections.Generic.IEnumerable<Persona> personas) => personas.Select(p => p.Apellidos).ToArray();
@@ -129,25 +161,34 @@ namespace TempoMobile.Tests
         public void Persona_AbreSuUltimoMarcajeEnElMapaYSuComentario()
         {
             var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM);
-            Pestana(equipo, 1);
-            _app.EnPrincipal(() => equipo.SelectedItem = equipo.PresentPersons.Single(p => p.Apellidos == "Herrera Campos"));
-            PersonPageVM persona = null;
-            Page personaPage = null;
-            Assert.True(AppFixture.Esperar(() => (personaPage = AppFixture.PaginaActual()).BindingContext is PersonPageVM vm && (persona = vm).Options != null));
-
-            var ultimo = AppFixture.Leer(() => persona.Options.Groups.SelectMany(g => g).Select(i => i.Item).OfType<SMUltimoMarcajeCellPersonaModel>().Single());
-            _app.EnPrincipal(() => ultimo.ClickCommand.Execute(null));
-            var mapa = MarcajesJobTests.MapaMostrado();
-            Assert.True(AppFixture.Esperar(() => mapa.Pins.Any()));
+            var mapa = UltimoMarcajeDeNuriaEnElMapa(equipo, out var persona);
             Assert.Equal((41.9794, 2.8214, Core.TMSettings.Textos.ULTIMO_MARCAJE), AppFixture.Leer(() => mapa.Pins.Select(p => (p.Position.Latitude, p.Position.Longitude, p.Label)).Single()));
             Assert.True(AppFixture.Esperar(() => mapa.VisibleRegion.Center.Latitude == 41.9794 && mapa.VisibleRegion.Center.Longitude == 2.8214));
             _app.EnPrincipal(() => AppFixture.PaginaActual().Navigation.PopAsync());
-            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() == personaPage));
+            Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual().BindingContext == persona));
 
             _app.EnPrincipal(() => persona.ClickComentarioCommand.Execute(null));
             Assert.True(AppFixture.Esperar(() => AppFixture.PaginaActual() is ComentarioPage));
             var texto = AppFixture.Leer(() => ((StackLayout)((ComentarioPage)AppFixture.PaginaActual()).Content).Children.OfType<Label>().Single().Text);
             Assert.Equal("En la obra de Girona hasta el viernes", texto);
+        }
+
+        [Fact]
+        public void Persona_UnUltimoMarcajeAlOesteDeGreenwichTambienSeAbreEnElMapa()
+        {
+            _app.ArrancarEnLogin();
+            AppFixture.GuardarServidor(_madrid.BaseUrl);
+            _app.Rearrancar();
+            try
+            {
+                var equipo = Abrir<EquipoPageVM>("luis", eMenuTM.EquipoTM, (LoginPageVM)AppFixture.PaginaActual().BindingContext);
+                var mapa = UltimoMarcajeDeNuriaEnElMapa(equipo, out _);
+                Assert.Equal((40.4168, -3.7038), AppFixture.Leer(() => mapa.Pins.Select(p => (p.Position.Latitude, p.Position.Longitude)).Single()));
+            }
+            finally
+            {
+                _app.Salir();
+            }
         }
 
         [Fact]

@@ -95,6 +95,27 @@ namespace TempoMobile.Tests
         }
 
         [Fact]
+        public async Task Navigator_APopThatFailsLeavesItFreeToNavigate_ClosingTheOnlyModalReturnsToThePageBelow()
+        {
+            var factory = new ViewFactory();
+            factory.Register<ListaVM, ListaPage>();
+            factory.Register<DetalleVM, DetallePage>();
+            var lista = factory.Resolve<ListaVM>();
+            new Application().MainPage = new NavigationPage(lista);
+            var navigator = new Navigator(new MainPageNavigation(), factory);
+            await navigator.PushAsync<DetalleVM>();
+
+            await Assert.ThrowsAsync<ArgumentNullException>(() => navigator.PopAsync(3));
+            Assert.NotNull(await navigator.PopAsync());
+
+            var modal = await ((INavigator)navigator).PushAsync<DetalleVM>(showModal: true);
+            var cerrado = await navigator.PopModalAsync();
+
+            Assert.Same(modal, cerrado.From);
+            Assert.Same(lista.BindingContext, cerrado.To);
+        }
+
+        [Fact]
         public void ViewFactory_SingleInstancePageIsReusedWithANewViewModel_UnregisteredThrows()
         {
             var factory = new ViewFactory();
