@@ -13,7 +13,7 @@ using static TempoMobile.Core.TMSettings;
 
 namespace TempoMobile.Tests
 {
-    // Issue 18: the agenda (month, compact month, year) and its filter, on marta's seeded annotations of December 2026 and January 2027.
+    // The agenda (month, compact month, year) and its filter, on marta's seeded annotations of December 2026 and January 2027.
     [Collection(nameof(StartTests))]
     public class AgendaJobTests
     {

@@ -19,7 +19,7 @@ using Position = Plugin.Geolocator.Abstractions.Position;
 
 namespace TempoMobile.Tests
 {
-    // Issue 19: request an annotation on RequestAnnotationPage (from the agenda), and an annotation's detail (AnnotationDetailPage).
+    // Request an annotation on RequestAnnotationPage (from the agenda), and an annotation's detail (AnnotationDetailPage).
     // ana's requests go pending to luis; ana has the permissions that make the end date mandatory (550, 7001).
     [Collection(nameof(StartTests))]
     public class AnotacionesJobTests

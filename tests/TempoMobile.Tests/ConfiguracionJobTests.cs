@@ -30,7 +30,7 @@ namespace TempoMobile.Tests
         }
     }
 
-    // Issue 25: device settings (shared device, inactivity timeout) on ConfiguracionPage, and the privacy policy of LinkPage.
+    // Device settings (shared device, inactivity timeout) on ConfiguracionPage, and the privacy policy of LinkPage.
     [Collection(nameof(StartTests))]
     public class ConfiguracionJobTests : IClassFixture<ServidorAnteriorA9>
     {

@@ -12,7 +12,7 @@ using Application = Xamarin.Forms.Application;
 
 namespace TempoMobile.Tests
 {
-    // Issue 12: the server the user types on the configuration page, and the start's check of it (version, break, saved session).
+    // The server the user types on the configuration page, and the start's check of it (version, break, saved session).
     [Collection(nameof(StartTests))]
     public class ConfigureServerJobTests
     {

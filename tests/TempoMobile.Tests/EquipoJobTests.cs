@@ -29,7 +29,7 @@ namespace TempoMobile.Tests
         }
     }
 
-    // Issue 22: the team (EquipoPage), the bloc (BlocTabbedPage) and a person's detail (PersonPage).
+    // The team (EquipoPage), the bloc (BlocTabbedPage) and a person's detail (PersonPage).
     // Seed: luis's team is ana, marta, jorge, Sara Ortega and Nuria Herrera (present: their last clock-in is an entry; Nuria's is geolocated,
     // and she has a status comment) and 37 "Equipo NN" (never clocked in): 42 people, two more than a page.
     [Collection(nameof(StartTests))]

@@ -11,7 +11,7 @@ using Application = Xamarin.Forms.Application;
 
 namespace TempoMobile.Tests
 {
-    // Issue 13: log in with user and password, the side menu from the permissions, and log out (menu "Salir", a 401).
+    // Log in with user and password, the side menu from the permissions, and log out (menu "Salir", a 401).
     [Collection(nameof(StartTests))]
     public class LoginJobTests
     {

@@ -17,7 +17,7 @@ using Position = Plugin.Geolocator.Abstractions.Position;
 
 namespace TempoMobile.Tests
 {
-    // Issue 17: the clock-in history (MarcajesHistorialPage) and a clock-in opened from it (MarcajesEdicionPage).
+    // The clock-in history (MarcajesHistorialPage) and a clock-in opened from it (MarcajesEdicionPage).
     // Marta's clock-ins of 13 and 14 October 2026 (data.json, idEtempo 1701-1704) are this job's only.
     [Collection(nameof(StartTests))]
     public class MarcajesHistorialJobTests

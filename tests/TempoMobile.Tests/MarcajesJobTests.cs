@@ -17,7 +17,7 @@ using Position = Plugin.Geolocator.Abstractions.Position;
 
 namespace TempoMobile.Tests
 {
-    // Issue 15: clock in and out on MarcajesPage (geolocated, mandatory task), with the options of MarcajesOpcionesPage.
+    // Clock in and out on MarcajesPage (geolocated, mandatory task), with the options of MarcajesOpcionesPage.
     [Collection(nameof(StartTests))]
     public class MarcajesJobTests
     {

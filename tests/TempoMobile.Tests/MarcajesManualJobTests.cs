@@ -13,7 +13,7 @@ using static TempoMobile.Core.TMSettings;
 
 namespace TempoMobile.Tests
 {
-    // Issue 16: the manual clock-in (MarcajesManualPage) at a chosen date with its document, and the document read back (SelectorDocumentoPage).
+    // The manual clock-in (MarcajesManualPage) at a chosen date with its document, and the document read back (SelectorDocumentoPage).
     [Collection(nameof(StartTests))]
     public class MarcajesManualJobTests
     {

@@ -21,7 +21,7 @@ using Application = Xamarin.Forms.Application;
 
 namespace TempoMobile.Tests
 {
-    // Issue 14: log in with OpenID (login type 9) through the provider in the browser, and its configuration check.
+    // Log in with OpenID (login type 9) through the provider in the browser, and its configuration check.
     [Collection(nameof(StartTests))]
     public class OpenIdLoginJobTests
     {

@@ -20,7 +20,7 @@ using static TempoMobile.Core.TMSettings;
 
 namespace TempoMobile.Tests
 {
-    // Issue 24: profile and photo, change password, language and start page, from PerfilPersonalPage (user marta, restored after each test).
+    // Profile and photo, change password, language and start page, from PerfilPersonalPage (user marta, restored after each test).
     [Collection(nameof(StartTests))]
     public class PerfilJobTests
     {
@@ -173,7 +173,7 @@ namespace TempoMobile.Tests
 
                 Assert.Equal(Textos.COMENTARIO_ESTADO_LONGITUD_NO_PERMITIDA, AppFixture.Leer(() => UserDialogsDriver.Alerts.Single().Message));
 
-                // Ni un nombre de usuario vacío, que el servicio no admitiría (issue 37).
+                // Ni un nombre de usuario vacío, que el servicio no admitiría.
                 _app.EnPrincipal(() => { perfil.Estado = ""; perfil.Username = ""; });
                 Tocar(perfil.SaveCommand);
 

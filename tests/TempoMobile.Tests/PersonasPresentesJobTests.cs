@@ -9,7 +9,7 @@ using Xunit;
 
 namespace TempoMobile.Tests
 {
-    // Issue 23: the muster roll. Seed: meeting point 3 "Comedor" holds two present visitors, Irene Blanco (1003) and Tomás Cano (1004),
+    // The muster roll. Seed: meeting point 3 "Comedor" holds two present visitors, Irene Blanco (1003) and Tomás Cano (1004),
     // whose contact is Sara Ortega (600000100). luis may un-confirm everybody.
     [Collection(nameof(StartTests))]
     public class PersonasPresentesJobTests

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace TempoMobile.Tests
 {
-    // Issues 20 and 21: jorge's requests under the tabs of My validations (delete a pending one), ana's variables, and luis
+    // Jorge's requests under the tabs of My validations (delete a pending one), ana's variables, and luis
     // approving and denying them on the validation list (one, two at once, a cancelled comment) with the menu's badge.
     [Collection(nameof(StartTests))]
     public class ValidacionesJobTests
@@ -139,7 +139,7 @@ namespace TempoMobile.Tests
             return datos.ToArray();
         }
 
-        // Issue 30: el marcaje solicitado, abierto desde su fila, muestra su hora, sentido, fecha y solicitante, y su botón Aprobar lo aprueba.
+        // El marcaje solicitado, abierto desde su fila, muestra su hora, sentido, fecha y solicitante, y su botón Aprobar lo aprueba.
         [Fact]
         public async Task Validacion_UnMarcajeSolicitadoMuestraQuiénYQuéPideYSeApruebaConSuBotón()
         {
