@@ -236,9 +236,9 @@ namespace TempoMobile.ViewModels.Anotaciones
                     {
                         if (result.Result.Annotations != null)
                         {
-                            var junk = Mapper.Map<List<DayEventModel>>(result.Result.Annotations.ToList());
+                            var events = Mapper.Map<List<DayEventModel>>(result.Result.Annotations.ToList());
 
-                            var mapped = junk.Where(ev => ev.Date.Year == MonthModel.Date.Year).ToList();
+                            var mapped = events.Where(ev => ev.Date.Year == MonthModel.Date.Year).ToList();
 
                             if (_agendaService.DictionaryEvents.ContainsKey(MonthModel.Date.Year))
                             {
@@ -417,11 +417,11 @@ namespace TempoMobile.ViewModels.Anotaciones
                                 ShowAlert(anot.Mensaje, anot.SolicitudRealizada ? string.Empty : TMSettings.Textos.ERROR, TMSettings.Textos.ACEPTAR);
                             }
 
-                            var junk = annotations.Where(anot => anot.SolicitudRealizada)
+                            var requestedAnnotations = annotations.Where(anot => anot.SolicitudRealizada)
                                                 .Select(anot => anot.Anotacion)
                                                 .ToList();
 
-                            var groupedByYears = Mapper.Map<List<DayEventModel>>(junk.SplitAnnotations(new DateTime(junk.Select(x => x.FechaInicio).FirstOrDefault().Year, 12, 31)));
+                            var groupedByYears = Mapper.Map<List<DayEventModel>>(requestedAnnotations.SplitAnnotations(new DateTime(requestedAnnotations.Select(x => x.FechaInicio).FirstOrDefault().Year, 12, 31)));
                             
                             foreach (var year in groupedByYears.Select(ev => ev.Date.Year).Distinct().ToList())
                             {
