@@ -470,18 +470,18 @@ namespace TempoMobile.ViewModels.Marcajes
 
         private async Task In()
         {
-            if (!await CheckValidAndReadyMarcaje(2)) { return; }
+            if (!await CheckValidAndReadyMarcaje((int)SentidosDePaso.Entrada)) { return; }
 
-            await RealizarMarcaje(2);
+            await RealizarMarcaje((int)SentidosDePaso.Entrada);
         }
 
         private async Task Out()
         {
             if (!EnabledSalida) { return; }
 
-            if (!await CheckValidAndReadyMarcaje(3)) { return; }
+            if (!await CheckValidAndReadyMarcaje((int)SentidosDePaso.Salida)) { return; }
 
-            await RealizarMarcaje(3);
+            await RealizarMarcaje((int)SentidosDePaso.Salida);
         }
 
         private async Task<bool> CheckValidAndReadyMarcaje(int sentidoDePaso)
@@ -521,7 +521,7 @@ namespace TempoMobile.ViewModels.Marcajes
                 }
             }
 
-            if (PermisosSettings.MARCAJE_TAREA_OBLIGADA && sentidoDePaso == 2 && TareaSelected is null)
+            if (PermisosSettings.MARCAJE_TAREA_OBLIGADA && sentidoDePaso == (int)SentidosDePaso.Entrada && TareaSelected is null)
             {
                 ShowAlert(TMSettings.Textos.MARCAJE_TAREA_OBLIGADA, TMSettings.Textos.ERROR, TMSettings.Textos.ACEPTAR);
                 IsBusy = false;
