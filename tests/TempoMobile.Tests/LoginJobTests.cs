@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -23,6 +24,9 @@ namespace TempoMobile.Tests
         public async Task BuenLogin_AbreElMenuConLasOpcionesDeSusPermisosYLasValidacionesPendientes()
         {
             Assert.True(_app.Entrar(_app.ArrancarEnLogin(), "luis", "luis1234"));
+            // La contraseña que usan las llamadas no queda en claro en los ajustes.
+            Assert.Equal("luis1234", AppFixture.Leer(() => UsuarioSettings.PASSWORD));
+            Assert.DoesNotContain("luis1234", File.ReadAllText(Path.Combine(_app.CarpetaDatos, "settings.json")));
 
             // luis valida a los demás: su menú tiene Validación con el número de pendientes que da el servidor.
             var pendientes = (int)(await _app.Servidor.LeerAsync("api/validacion/2/validacionespendientes", "luis", "luis1234"))["pendingValidations"];

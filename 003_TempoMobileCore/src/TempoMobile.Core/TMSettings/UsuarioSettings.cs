@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
+using TempoMobile.Core.Helpers;
 
 namespace TempoMobile.Core; public static partial class TMSettings
 {
@@ -52,8 +53,8 @@ namespace TempoMobile.Core; public static partial class TMSettings
 
         public static string PASSWORD
         {
-            get { return AppSettings.GetValueOrDefault("PASSWORD", string.Empty); }
-            set { AppSettings.AddOrUpdateValue("PASSWORD", value); }
+            get { return CryptoHelper.Decrypt(AppSettings.GetValueOrDefault("PASSWORD", string.Empty)) ?? string.Empty; }
+            set { AppSettings.AddOrUpdateValue("PASSWORD", CryptoHelper.Encrypt(value)); }
         }
 
         public static string EMAIL
