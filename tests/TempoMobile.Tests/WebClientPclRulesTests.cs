@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json;
 using TempoMobile.WebClient.PCL.Enumerations;
@@ -10,7 +11,7 @@ using Xunit;
 
 namespace TempoMobile.Tests
 {
-    // Rules of part 004 that the jobs rest on: the feature version gate and the annotation JSON converters.
+    // Rules of part 004 that the jobs rest on: the feature version gate and the JSON converters.
     public class FeatureGateTests
     {
         [Fact]
@@ -76,6 +77,25 @@ namespace TempoMobile.Tests
             var porHoras = Assert.IsType<AnotacionIncidenciaPorHorasDetalle>(detalle);
             Assert.Equal(540, porHoras.HoraInicio);
             Assert.Equal(2, detalle.Historico.Count());
+        }
+
+        [Fact]
+        public void Date_converter_reads_back_what_it_wrote_under_a_day_first_culture()
+        {
+            var cultura = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var converter = new WebClient.PCL.Converters.DateTimeConverter();
+                var json = JsonConvert.SerializeObject(new DateTime(2026, 12, 5), converter);
+
+                Assert.Equal("\"12/05/2026\"", json);
+                Assert.Equal(new DateTime(2026, 12, 5), JsonConvert.DeserializeObject<DateTime?>(json, converter));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = cultura;
+            }
         }
     }
 }

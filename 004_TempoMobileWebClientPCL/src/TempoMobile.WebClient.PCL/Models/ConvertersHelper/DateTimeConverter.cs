@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;
+using System.Globalization;
 
 namespace TempoMobile.WebClient.PCL.Converters
 {
@@ -9,7 +10,7 @@ namespace TempoMobile.WebClient.PCL.Converters
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			DateTime tmp;
-			if (reader.Value != null && DateTime.TryParse(reader.Value.ToString(), out tmp))
+			if (reader.Value != null && DateTime.TryParse(Convert.ToString(reader.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out tmp))
 				return (DateTime?)tmp;
 
 			return null;
@@ -17,7 +18,7 @@ namespace TempoMobile.WebClient.PCL.Converters
 
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 		{
-			writer.WriteValue(((DateTime)value).ToString("MM/dd/yyyy"));
+			writer.WriteValue(((DateTime)value).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
 		}
 	}
 }
